@@ -1,0 +1,26 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using DigitalRuby.Tween;
+
+namespace MIVATOR
+{
+  public class UIMainPopupQuickLaunch : MonoBehaviour
+  {
+    public MainPopup.PanelTypes popupType;
+
+    Button button;
+
+    void Start()
+    {
+      button = GetComponent<Button>();
+      button.onClick.RemoveAllListeners();
+      button.onClick.AddListener(() => onClick());
+    }
+
+    void onClick()
+    {
+      MainPopup.Display(popupType, null);
+    }
+  }
+}
