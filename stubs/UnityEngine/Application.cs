@@ -1,0 +1,11 @@
+// Stand-in for UnityEngine.Application (Unity engine, not available here). The host part or a test points
+// persistentDataPath at a folder of its own through EngineHost.
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "unity-persistent");
+    }
+}
