@@ -21,12 +21,12 @@ public class genBelt:MonoBehaviour
 
 		for( int i = 0; i < numberOfLinks; i++ )
 		{
-			Instantiate( link, new Vector3( 0f, 0f, 0f ), Quaternion.identity );
+			GameObject copy = Instantiate( link, new Vector3( 0f, 0f, 0f ), Quaternion.identity );
 
 			Vector3 scale = new Vector3(scale_x, scale_y, scale_z);
-			link.transform.localScale = scale;
+			copy.transform.localScale = scale;
 
-			anicuv = (CurveAnimator)link.GetComponent( typeof( CurveAnimator ) );
+			anicuv = (CurveAnimator)copy.GetComponent( typeof( CurveAnimator ) );
 			anicuv.Speed = speed;
 			// The link at index i starts at spacing * i along the curve: 0, 0.17, 0.34 and so on.
 			anicuv.Offset = spacing * i;
