@@ -43,8 +43,6 @@ namespace UnityEngine
         public bool activeInHierarchy => m_ActiveSelf && (m_Transform.parent == null || m_Transform.parent.gameObject.activeInHierarchy);
         public Scene scene => SceneManager.SceneOf(this);
 
-        public bool CompareTag(string tag) => this.tag == tag;
-
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value) return;
@@ -99,16 +97,6 @@ namespace UnityEngine
                 Collect(child.gameObject, includeInactive, found);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (var t = m_Transform; t != null; t = t.parent)
-            {
-                var found = t.gameObject.GetComponent<T>();
-                if (found != null) return found;
-            }
-            return default;
-        }
-
         /// <summary>Finds an active object by name, or by a path of names separated by '/'; a leading '/'
         /// asks for a root.</summary>
         public static GameObject Find(string name)
@@ -125,12 +113,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-
-        public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            EngineHost.SceneObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 }

@@ -9,13 +9,6 @@ namespace UnityEngine
     public enum HideFlags
     {
         None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
         HideAndDontSave = 61
     }
 
@@ -54,7 +47,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Destroy(obj, 0f);
         public static void Destroy(Object obj, float t) => EngineHost.ScheduleDestroy(obj, t);
-        public static void DestroyImmediate(Object obj) => EngineHost.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target) => EngineHost.KeepOnLoad(target);
 
         public static T Instantiate<T>(T original) where T : Object =>
@@ -75,8 +67,6 @@ namespace UnityEngine
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 
         public static T[] FindObjectsOfType<T>() where T : Object => EngineHost.FindLive<T>().ToArray();
-
-        public static Object FindObjectOfType(Type type) => EngineHost.FindLive<Object>().FirstOrDefault(type.IsInstanceOfType);
 
         internal Object CloneAsset()
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.PlayerPrefs (Unity engine, not available here): int, float and string values by
+// Stand-in for UnityEngine.PlayerPrefs (Unity engine, not available here): int and float values by
 // key, written through to PlayerPrefs.json under Application.persistentDataPath.
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +12,6 @@ namespace UnityEngine
         {
             public Dictionary<string, int> Ints { get; set; } = new Dictionary<string, int>();
             public Dictionary<string, float> Floats { get; set; } = new Dictionary<string, float>();
-            public Dictionary<string, string> Strings { get; set; } = new Dictionary<string, string>();
         }
 
         private static Store s_Store;
@@ -32,32 +31,14 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue = 0) => Current.Ints.TryGetValue(key, out var v) ? v : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Current.Floats.TryGetValue(key, out var v) ? v : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Current.Strings.TryGetValue(key, out var v) ? v : defaultValue;
 
         public static void SetInt(string key, int value) { Remove(key); Current.Ints[key] = value; Save(); }
         public static void SetFloat(string key, float value) { Remove(key); Current.Floats[key] = value; Save(); }
-        public static void SetString(string key, string value) { Remove(key); Current.Strings[key] = value; Save(); }
-
-        public static bool HasKey(string key) =>
-            Current.Ints.ContainsKey(key) || Current.Floats.ContainsKey(key) || Current.Strings.ContainsKey(key);
-
-        public static void DeleteKey(string key)
-        {
-            Remove(key);
-            Save();
-        }
 
         private static void Remove(string key)
         {
             Current.Ints.Remove(key);
             Current.Floats.Remove(key);
-            Current.Strings.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            s_Store = new Store();
-            Save();
         }
 
         public static void Save()

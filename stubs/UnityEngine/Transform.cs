@@ -80,31 +80,11 @@ namespace UnityEngine
             EngineHost.OnHierarchyActiveChanged(go, wasActive);
         }
 
-        public int GetSiblingIndex() => m_Parent != null ? m_Parent.m_Children.IndexOf(this) : 0;
-
         public void SetAsLastSibling()
         {
             if (m_Parent == null) return;
             m_Parent.m_Children.Remove(this);
             m_Parent.m_Children.Add(this);
-        }
-
-        public Transform Find(string path)
-        {
-            var t = this;
-            foreach (var part in path.Split('/'))
-            {
-                t = t.m_Children.Find(c => c.name == part);
-                if (t == null) return null;
-            }
-            return t;
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; t != null; t = t.m_Parent)
-                if (t == parent) return true;
-            return false;
         }
 
         public Vector3 TransformPoint(Vector3 position)
