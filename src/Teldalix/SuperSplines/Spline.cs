@@ -166,40 +166,34 @@ namespace Teldalix.SuperSplines {
                 _length += segment.Length;
             }
 
-            // Each occurrence of a node stands at the start of its segment; the last node of an open spline
-            // stands at 1.
-            var occurrences = new Dictionary<SplineNode, List<NodeParameters>>();
             var distance = 0f;
-            for (var i = 0; i < count; i++) {
-                if (!occurrences.TryGetValue(Nodes[i], out var list)) {
-                    occurrences[Nodes[i]] = list = new List<NodeParameters>();
-                }
-                var position = _length > 0f ? distance / _length : 0f;
-                list.Add(new NodeParameters(this, list.Count, !IsClosed && i == 0, !IsClosed && i == count - 1, i < segmentCount ? position : 1f));
-                if (i < segmentCount) distance += _segments[i].Length;
-            }
-
-            distance = 0f;
             for (var i = 0; i < segmentCount; i++) {
                 var segment = _segments[i];
                 segment.StartParameter = distance / _length;
                 distance += segment.Length;
                 segment.EndParameter = i == segmentCount - 1 ? 1f : distance / _length;
-                segment.StartNodeParameters = FindOccurrence(occurrences, i);
-                segment.EndNodeParameters = FindOccurrence(occurrences, (i + 1) % count);
+            }
+
+            // Each occurrence of a node stands at the start of its segment; the last node of an open spline
+            // stands at 1.
+            var occurrences = new Dictionary<SplineNode, List<NodeParameters>>();
+            var byIndex = new NodeParameters[count];
+            for (var i = 0; i < count; i++) {
+                if (!occurrences.TryGetValue(Nodes[i], out var list)) {
+                    occurrences[Nodes[i]] = list = new List<NodeParameters>();
+                }
+                byIndex[i] = new NodeParameters(this, list.Count, !IsClosed && i == 0, !IsClosed && i == count - 1,
+                    i < segmentCount ? _segments[i].StartParameter : 1f);
+                list.Add(byIndex[i]);
+            }
+            for (var i = 0; i < segmentCount; i++) {
+                _segments[i].StartNodeParameters = byIndex[i];
+                _segments[i].EndNodeParameters = byIndex[(i + 1) % count];
             }
 
             foreach (var pair in occurrences) {
                 pair.Key.SetOccurrences(this, pair.Value);
             }
-        }
-
-        private NodeParameters FindOccurrence(Dictionary<SplineNode, List<NodeParameters>> occurrences, int index) {
-            var occurrence = 0;
-            for (var i = 0; i < index; i++) {
-                if (Nodes[i] == Nodes[index]) occurrence++;
-            }
-            return occurrences[Nodes[index]][occurrence];
         }
 
         /// <summary>
