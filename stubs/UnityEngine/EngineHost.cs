@@ -168,16 +168,8 @@ namespace UnityEngine
         internal static void OnEnabledChanged(MonoBehaviour behaviour)
         {
             if (behaviour.gameObject.m_IsAsset || !behaviour.m_Awake || !behaviour.gameObject.activeInHierarchy) return;
-            if (behaviour.enabled && !behaviour.m_OnEnableCalled)
-            {
-                behaviour.m_OnEnableCalled = true;
-                Send(behaviour, "OnEnable");
-            }
-            else if (!behaviour.enabled && behaviour.m_OnEnableCalled)
-            {
-                behaviour.m_OnEnableCalled = false;
-                Send(behaviour, "OnDisable");
-            }
+            if (behaviour.enabled) Enable(behaviour);
+            else Disable(behaviour);
         }
 
         private static void Wake(MonoBehaviour behaviour)
@@ -187,11 +179,23 @@ namespace UnityEngine
                 behaviour.m_Awake = true;
                 Send(behaviour, "Awake");
             }
-            if (behaviour.enabled && !behaviour.m_OnEnableCalled && !behaviour.m_Destroyed && behaviour.gameObject.activeInHierarchy)
-            {
-                behaviour.m_OnEnableCalled = true;
-                Send(behaviour, "OnEnable");
-            }
+            Enable(behaviour);
+        }
+
+        /// <summary>OnEnable once, for an enabled behaviour of an active object.</summary>
+        private static void Enable(MonoBehaviour behaviour)
+        {
+            if (!behaviour.enabled || behaviour.m_OnEnableCalled || behaviour.m_Destroyed || !behaviour.gameObject.activeInHierarchy) return;
+            behaviour.m_OnEnableCalled = true;
+            Send(behaviour, "OnEnable");
+        }
+
+        /// <summary>OnDisable once, for a behaviour whose OnEnable ran.</summary>
+        private static void Disable(MonoBehaviour behaviour)
+        {
+            if (!behaviour.m_OnEnableCalled) return;
+            behaviour.m_OnEnableCalled = false;
+            Send(behaviour, "OnDisable");
         }
 
         private static void Activate(GameObject go)
@@ -207,9 +211,7 @@ namespace UnityEngine
             foreach (var behaviour in go.m_Components.OfType<MonoBehaviour>().ToList())
             {
                 StopCoroutines(c => c.m_Owner == behaviour);
-                if (!behaviour.m_OnEnableCalled) continue;
-                behaviour.m_OnEnableCalled = false;
-                Send(behaviour, "OnDisable");
+                Disable(behaviour);
             }
             foreach (var child in go.transform.m_Children.ToList())
                 if (child.gameObject.m_ActiveSelf) Deactivate(child.gameObject);
@@ -396,11 +398,7 @@ namespace UnityEngine
             if (component is MonoBehaviour behaviour)
             {
                 StopCoroutines(c => c.m_Owner == behaviour);
-                if (behaviour.m_OnEnableCalled)
-                {
-                    behaviour.m_OnEnableCalled = false;
-                    Send(behaviour, "OnDisable");
-                }
+                Disable(behaviour);
                 if (behaviour.m_Awake) Send(behaviour, "OnDestroy");
                 s_Behaviours.Remove(behaviour);
             }
