@@ -49,6 +49,11 @@ namespace UnityEngine
             SceneManager.s_Builders.Add(new KeyValuePair<string, Action>(name, build));
         }
 
+        /// <summary>Attaches a StateMachineBehaviour to a state of the animator's controller: Animator.Play calls
+        /// its OnStateExit and OnStateEnter as the state is left and entered.</summary>
+        public static void AttachStateBehaviour(Animator animator, string state, StateMachineBehaviour behaviour) =>
+            animator.m_StateBehaviours.Add(new KeyValuePair<string, StateMachineBehaviour>(state, behaviour));
+
         /// <summary>One frame: Start for new behaviours, the fixed steps that fit, Update, coroutines,
         /// LateUpdate, end-of-frame coroutines, then the destroys and scene load asked for during the frame.</summary>
         public static void Step(float deltaTime = DefaultFrameTime)

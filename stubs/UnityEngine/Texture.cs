@@ -1,4 +1,4 @@
-// Stand-ins for UnityEngine.Texture and Texture2D (Unity engine, not available here): a Texture2D holds real
+// Stand-ins for UnityEngine.Texture, Texture2D and Sprite (Unity engine, not available here): a Texture2D holds real
 // pixels, row 0 at the bottom; nothing is drawn.
 namespace UnityEngine
 {
@@ -21,4 +21,10 @@ namespace UnityEngine
 
         public Color[] GetPixels() => (Color[])m_Pixels.Clone();
     }
+}
+
+namespace UnityEngine
+{
+    /// <summary>Stand-in for UnityEngine.Sprite: an image asset, drawn by nothing here.</summary>
+    public class Sprite : Object { }
 }

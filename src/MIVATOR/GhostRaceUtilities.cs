@@ -1,0 +1,10 @@
+namespace MIVATOR {
+	public class GhostRaceUtilities {
+		/// <summary>
+		/// The recorded run that a challenge hands on for its ghost; no recorder fills it yet.
+		/// </summary>
+		[System.Serializable]
+		public class GhostRaceData {
+		}
+	}
+}
