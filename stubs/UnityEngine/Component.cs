@@ -70,5 +70,7 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(c => c.m_Owner == this && c.m_Routine == routine);
         public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(c => c == routine);
         public void StopAllCoroutines() => EngineHost.StopCoroutines(c => c.m_Owner == this);
+
+        public static void print(object message) => Debug.Log(message);
     }
 }

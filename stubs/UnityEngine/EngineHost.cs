@@ -22,6 +22,7 @@ namespace UnityEngine
         private static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
         private static readonly List<KeyValuePair<Object, double>> s_PendingDestroy = new List<KeyValuePair<Object, double>>();
         private static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
         private static double s_Time, s_FixedTime, s_UnscaledTime;
         private static int s_Tick;
 
@@ -70,6 +71,7 @@ namespace UnityEngine
                     Time.fixedTime = Time.time = (float)s_FixedTime;
                     Time.deltaTime = Time.fixedDeltaTime;
                     Broadcast("FixedUpdate");
+                    FireTriggers();
                     Resume(typeof(WaitForFixedUpdate));
                 }
                 Time.time = (float)s_Time;
@@ -107,6 +109,7 @@ namespace UnityEngine
             s_Behaviours.Clear();
             s_Coroutines.Clear();
             s_PendingDestroy.Clear();
+            s_Touching.Clear();
             s_Time = s_FixedTime = s_UnscaledTime = 0;
             Time.Reset();
             SceneManager.Reset();
@@ -255,6 +258,37 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
             }
+        }
+
+        /// <summary>OnTriggerEnter, then OnTriggerStay each step, then OnTriggerExit once they part (or one is
+        /// disabled, deactivated or destroyed), to both objects of each pair of enabled colliders on active objects
+        /// whose world bounds overlap, where one is a trigger and one has a Rigidbody that the other does not share.
+        /// Disabled behaviours get them too.</summary>
+        private static void FireTriggers()
+        {
+            var colliders = FindLive<Collider>().Where(c => c.enabled).ToList();
+            var touching = new HashSet<(Collider, Collider)>();
+            for (var i = 0; i < colliders.Count; i++)
+                for (var j = i + 1; j < colliders.Count; j++)
+                {
+                    Collider a = colliders[i], b = colliders[j];
+                    if ((a.isTrigger || b.isTrigger) && a.Body != b.Body && Physics.Overlap(a.WorldBounds, b.WorldBounds))
+                        touching.Add((a, b));
+                }
+            foreach (var pair in s_Touching.Where(p => !touching.Contains(p)).ToList())
+                SendTrigger(pair, "OnTriggerExit");
+            foreach (var pair in touching)
+                SendTrigger(pair, s_Touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter");
+            s_Touching.Clear();
+            s_Touching.UnionWith(touching);
+        }
+
+        private static void SendTrigger((Collider, Collider) pair, string message)
+        {
+            foreach (var (self, other) in new[] { pair, (pair.Item2, pair.Item1) })
+                if (self.gameObject.activeInHierarchy)
+                    foreach (var behaviour in self.gameObject.m_Components.OfType<MonoBehaviour>().ToList())
+                        if (behaviour.m_Awake && !behaviour.m_Destroyed) Send(behaviour, message, other);
         }
 
         #endregion

@@ -1,4 +1,4 @@
-// Stand-ins for UnityEngine.Mesh, MeshFilter, MeshCollider, Collider, Renderer and LineRenderer (Unity engine,
+// Stand-ins for UnityEngine.Mesh, MeshFilter, Renderer and LineRenderer (Unity engine,
 // not available here): they hold the geometry and settings that scripts give them and draw nothing.
 namespace UnityEngine
 {
@@ -23,13 +23,6 @@ namespace UnityEngine
     }
 
     public class MeshFilter : Component
-    {
-        public Mesh sharedMesh;
-    }
-
-    public class Collider : Component { }
-
-    public class MeshCollider : Collider
     {
         public Mesh sharedMesh;
     }
