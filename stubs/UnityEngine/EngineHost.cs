@@ -102,7 +102,8 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys every object (their OnDisable and OnDestroy run), and resets time, the scene, the
-        /// loaded resources and the PlayerPrefs cache. The registered builders stay.</summary>
+        /// loaded resources, the PlayerPrefs cache and what the host set in Input, Screen and Application.isEditor.
+        /// The registered builders stay.</summary>
         public static void Reset()
         {
             InFrame = false;
@@ -117,6 +118,8 @@ namespace UnityEngine
             SceneManager.Reset();
             Resources.Reset();
             PlayerPrefs.Reset();
+            Input.Reset();
+            Application.isEditor = false;
         }
 
         internal static Object BuildAsset(Func<Object> build)

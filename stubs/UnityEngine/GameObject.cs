@@ -54,7 +54,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         /// <summary>Adds the RequireComponent types first, then the component; Awake and OnEnable run now when
-        /// the object is active.</summary>
+        /// the object is active. A Transform subclass (RectTransform) replaces the object's Transform.</summary>
         public Component AddComponent(Type componentType)
         {
             foreach (RequireComponent require in componentType.GetCustomAttributes(typeof(RequireComponent), true))
@@ -62,6 +62,15 @@ namespace UnityEngine
                     AddComponent(require.m_Type0);
             if (componentType.IsInstanceOfType(m_Transform))
                 return m_Transform;
+            if (typeof(Transform).IsAssignableFrom(componentType))
+            {
+                var replacement = (Transform)Activator.CreateInstance(componentType, true);
+                m_Transform.HandOver(replacement);
+                replacement.m_GameObject = this;
+                m_Components[m_Components.IndexOf(m_Transform)] = replacement;
+                m_Transform.m_Destroyed = true;
+                return m_Transform = replacement;
+            }
             var component = (Component)Activator.CreateInstance(componentType, true);
             Attach(component);
             EngineHost.OnComponentAdded(component);

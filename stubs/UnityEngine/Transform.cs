@@ -125,6 +125,20 @@ namespace UnityEngine
             if (direction.sqrMagnitude > 1E-10f) rotation = Quaternion.LookRotation(direction, worldUp);
         }
 
+        /// <summary>Moves this transform's pose, parent and children onto the one that replaces it.</summary>
+        internal void HandOver(Transform to)
+        {
+            to.m_LocalPosition = m_LocalPosition;
+            to.m_LocalRotation = m_LocalRotation;
+            to.m_LocalScale = m_LocalScale;
+            to.m_Parent = m_Parent;
+            if (m_Parent != null) m_Parent.m_Children[m_Parent.m_Children.IndexOf(this)] = to;
+            foreach (var child in m_Children) child.m_Parent = to;
+            to.m_Children.AddRange(m_Children);
+            m_Children.Clear();
+            m_Parent = null;
+        }
+
         private static float Divide(float value, float by) => by == 0f ? 0f : value / by;
     }
 }

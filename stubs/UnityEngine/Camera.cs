@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine.Camera (Unity engine, not available here).
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+    }
+}

@@ -1,0 +1,36 @@
+// Stand-ins for UnityEngine.EventSystems (Unity UI, not available here): the EventSystem (current is the first
+// enabled one) and its RaycastAll over the enabled GraphicRaycasters, in the order they were found.
+using System.Collections.Generic;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : MonoBehaviour
+    {
+        private static readonly List<EventSystem> s_Systems = new List<EventSystem>();
+
+        public static EventSystem current => s_Systems.Count > 0 ? s_Systems[0] : null;
+
+        private void OnEnable() => s_Systems.Add(this);
+        private void OnDisable() => s_Systems.Remove(this);
+
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            foreach (var raycaster in FindObjectsOfType<GraphicRaycaster>())
+                if (raycaster.enabled) raycaster.Raycast(eventData, raycastResults);
+        }
+    }
+
+    public class PointerEventData
+    {
+        public PointerEventData(EventSystem eventSystem) { }
+
+        public Vector2 position { get; set; }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+    }
+}

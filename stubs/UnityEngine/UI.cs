@@ -1,0 +1,44 @@
+// Stand-ins for UnityEngine.CanvasGroup and the Unity UI (com.unity.ugui) parts that the scripts call: Graphic,
+// Image and GraphicRaycaster (Unity engine, not available here). They hold their settings and draw nothing. A
+// GraphicRaycaster hits the enabled Graphics under its object whose rect holds the point, topmost (last in
+// hierarchy order) first; while it is disabled, pointer input does not reach the controls under it.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+    public sealed class CanvasGroup : Behaviour
+    {
+        [SerializeField] private float m_Alpha = 1f;
+        [SerializeField] private bool m_Interactable = true;
+
+        public float alpha { get => m_Alpha; set => m_Alpha = value; }
+        public bool interactable { get => m_Interactable; set => m_Interactable = value; }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public class Graphic : MonoBehaviour
+    {
+        [SerializeField] private Color m_Color = Color.white;
+
+        public Color color { get => m_Color; set => m_Color = value; }
+    }
+
+    public class Image : Graphic
+    {
+    }
+
+    public class GraphicRaycaster : MonoBehaviour
+    {
+        internal void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
+        {
+            foreach (var graphic in GetComponentsInChildren<Graphic>().Where(g => g.enabled).Reverse())
+                if (RectTransformUtility.RectangleContainsScreenPoint((RectTransform)graphic.transform, eventData.position, null))
+                    resultAppendList.Add(new RaycastResult { gameObject = graphic.gameObject });
+        }
+    }
+}
