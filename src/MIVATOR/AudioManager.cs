@@ -39,7 +39,7 @@ namespace MIVATOR {
 		}
 
 		public static AudioMixerGroup GetAudioMixer (StoryManagerCoreClasses.AudioTargets targetVar) {
-			if (targetVar == StoryManagerCoreClasses.AudioTargets.MUSIC) {
+			if (targetVar == StoryManagerCoreClasses.AudioTargets.music) {
 				return UnitySingleton<AudioManager>.Instance.audioMixerOutputMusic;
 			} else {
 				return UnitySingleton<AudioManager>.Instance.audioMixerOutputSfx;

@@ -2,8 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
-using MIVATOR.StoryManagerCoreClasses;
-using UnityEngine.Playables;
+using static MIVATOR.StoryManagerCoreClasses;
 using UnityEngine.Serialization;
 
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.PlayerLoop;
 using Utilities;
 
 namespace MIVATOR
@@ -689,7 +688,7 @@ namespace MIVATOR
                 crankTransitionFade = Mathf.Clamp(crankTransitionFade - Time.fixedDeltaTime, 0, 1);
             }
 
-            resetCrankAngle.x = (c.ChocolateFoot ? 1 : 0) * 180; // offset chocolate foot
+            resetCrankAngle.x = (c.ChocolateFoot == CharacterLookup.ChocolateFootList.Left ? 1 : 0) * 180; // offset chocolate foot
             crankAngleTracking = WrapAngle(((resetCrankAngle + crankOffsetAngle)).x);
             c.AnimCranks.transform.localEulerAngles = resetCrankAngle + crankOffsetAngle;
             crankPedalHeight = Mathf.Abs(Mathf.Sin(c.AnimCranks.transform.localEulerAngles.x * Mathf.Deg2Rad));

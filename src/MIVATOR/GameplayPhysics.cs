@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using MIVATOR;
-using SplineMesh;
-using RootMotion.FinalIK;
-using BravoniaSpace;
 
 using Random = UnityEngine.Random;
-using VisualDesignCafe.Audio;
 using System.Collections;
 
 

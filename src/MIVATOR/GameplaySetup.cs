@@ -11,14 +11,14 @@ namespace MIVATOR
     public class GameplaySetup: MonoBehaviour
     {
 
-        Dictionary<UserPrefs.ActiveCharacters, string> CharacterPaths = new Dictionary<UserPrefs.ActiveCharacters, string>();
+        Dictionary<StoryManagerCoreClasses.Riders, string> CharacterPaths = new Dictionary<StoryManagerCoreClasses.Riders, string>();
 
         void Awake ()
         {
 
             // Only Ben has a path, so a saved character without an entry makes the indexer below
             // throw KeyNotFoundException and halts the rest of this setup.
-            CharacterPaths.Add (UserPrefs.ActiveCharacters.Ben, "Characters/Max2_CharacterGroup");
+            CharacterPaths.Add (StoryManagerCoreClasses.Riders.Ben, "Characters/Max2_CharacterGroup");
 
             var prefs = UnitySingleton<UserPrefs>.Instance;
             var character = UserPrefs.LoadData ("UserPrefsData").activeCharacter;

@@ -5,9 +5,19 @@ using System.IO;
 
 namespace UnityEngine
 {
+    public enum RuntimePlatform
+    {
+        OSXEditor = 0,
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        WindowsEditor = 7,
+        Android = 11
+    }
+
     public static class Application
     {
         public static string persistentDataPath { get; internal set; } = Path.Combine(Path.GetTempPath(), "unity-persistent");
         public static bool isEditor { get; set; }
+        public static RuntimePlatform platform => isEditor ? RuntimePlatform.WindowsEditor : RuntimePlatform.Android;
     }
 }

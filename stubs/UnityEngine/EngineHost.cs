@@ -104,7 +104,7 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys every object (their OnDisable and OnDestroy run), and resets time, the scene, the
-        /// loaded resources, the PlayerPrefs cache and what the host set in Input, Screen and Application.isEditor.
+        /// loaded resources, the PlayerPrefs cache and what the host set in Input, Screen, Application.isEditor and Debug.isDebugBuild.
         /// The registered builders stay.</summary>
         public static void Reset()
         {
@@ -122,7 +122,7 @@ namespace UnityEngine
             Resources.Reset();
             PlayerPrefs.Reset();
             Input.Reset();
-            Application.isEditor = false;
+            Application.isEditor = Debug.isDebugBuild = false;
         }
 
         internal static Object BuildAsset(Func<Object> build)

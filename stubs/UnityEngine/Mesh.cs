@@ -1,5 +1,9 @@
-// Stand-ins for UnityEngine.Mesh, MeshFilter, Renderer and LineRenderer (Unity engine,
-// not available here): they hold the geometry and settings that scripts give them and draw nothing.
+// Stand-ins for UnityEngine.Mesh, MeshFilter, Renderer, LineRenderer, TrailRenderer and Material (Unity engine,
+// not available here): they hold the geometry and settings that scripts give them and draw nothing. A material
+// has the properties that were set on it (the host sets a shader's properties when it builds a material).
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine
 {
     public sealed class Mesh : Object
@@ -27,7 +31,51 @@ namespace UnityEngine
         public Mesh sharedMesh;
     }
 
-    public class Renderer : Component { }
+    public class Renderer : Component
+    {
+        public bool enabled = true;
+        public Material[] sharedMaterials = new Material[0];
+        private bool m_Instanced;
+
+        /// <summary>This renderer's own copies of its shared materials, made on first use.</summary>
+        public Material[] materials
+        {
+            get
+            {
+                if (!m_Instanced) sharedMaterials = sharedMaterials.Select(m => m != null ? (Material)m.CloneAsset() : null).ToArray();
+                m_Instanced = true;
+                return sharedMaterials;
+            }
+        }
+
+        public Material material
+        {
+            get => materials.FirstOrDefault();
+            set
+            {
+                sharedMaterials = new[] { value };
+                m_Instanced = true;
+            }
+        }
+    }
+
+    public class TrailRenderer : Renderer { }
+
+    public class Material : Object
+    {
+        private Dictionary<string, float> m_Floats = new Dictionary<string, float>();
+
+        public bool HasProperty(string name) => m_Floats.ContainsKey(name);
+        public void SetFloat(string name, float value) => m_Floats[name] = value;
+        public float GetFloat(string name) => m_Floats.TryGetValue(name, out var value) ? value : 0f;
+
+        internal override Object CloneAsset()
+        {
+            var copy = (Material)base.CloneAsset();
+            copy.m_Floats = new Dictionary<string, float>(m_Floats);
+            return copy;
+        }
+    }
 
     public class LineRenderer : Renderer
     {

@@ -68,7 +68,7 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object => EngineHost.FindLive<T>().ToArray();
 
-        internal Object CloneAsset()
+        internal virtual Object CloneAsset()
         {
             var copy = (Object)MemberwiseClone();
             copy.m_InstanceId = ++s_NextInstanceId;

@@ -1,5 +1,5 @@
 // Stand-ins for UnityEngine.CanvasGroup and the Unity UI (com.unity.ugui) parts that the scripts call: Graphic,
-// Image and GraphicRaycaster (Unity engine, not available here). They hold their settings and draw nothing. A
+// Image, Slider and GraphicRaycaster (Unity engine, not available here). They hold their settings and draw nothing. A
 // GraphicRaycaster hits the enabled Graphics under its object whose rect holds the point, topmost (last in
 // hierarchy order) first; while it is disabled, pointer input does not reach the controls under it.
 using System.Collections.Generic;
@@ -40,5 +40,21 @@ namespace UnityEngine.UI
                 if (RectTransformUtility.RectangleContainsScreenPoint((RectTransform)graphic.transform, eventData.position, null))
                     resultAppendList.Add(new RaycastResult { gameObject = graphic.gameObject });
         }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Slider : MonoBehaviour
+    {
+        public float value;
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Text : Graphic
+    {
+        public string text = "";
     }
 }

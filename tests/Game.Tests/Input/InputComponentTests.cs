@@ -12,26 +12,10 @@ namespace Game.Tests.Input
 
     public class InputComponentTests : World
     {
-        /// <summary>Spawns Components/InputComponent as GameplaySetup does: the touch canvas (CanvasGroup,
-        /// GraphicRaycaster) holding the ETC joystick, the go and stop buttons and the swipe bounds (the right half of
-        /// the 1920x1080 screen), the display canvas and the EasyTouch object.</summary>
+        /// <summary>Spawns Components/InputComponent as GameplaySetup does.</summary>
         public static InputComponent Spawn()
         {
-            EngineHost.RegisterResource("Components/InputComponent", () =>
-            {
-                var root = new GameObject("InputComponent");
-                var input = root.AddComponent<InputComponent>();
-                input.MainCanvas = Child(root, "MainCanvas", typeof(CanvasGroup), typeof(GraphicRaycaster));
-                input.displayCanvas = Child(root, "DisplayCanvas", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
-                input.Joystick = Child(input.MainCanvas, "Joystick", typeof(ETCJoystick));
-                input.GoButton = Child(input.MainCanvas, "GoButton", typeof(ETCButton));
-                input.StopButton = Child(input.MainCanvas, "StopButton", typeof(ETCButton));
-                input.ETCSwipeArea = Child(root, "EasyTouch", typeof(EasyTouch));
-                input.SwipeAreaBounds = Child(input.MainCanvas, "SwipeAreaBounds", typeof(RectTransform));
-                input.SwipeAreaBounds.transform.position = new Vector3(1440, 540, 0);
-                input.SwipeAreaBounds.GetComponent<RectTransform>().sizeDelta = new Vector2(960, 1080);
-                return root;
-            });
+            GamePrefabs.Register();
             UnityEngine.Object.Instantiate(Resources.Load("Components/InputComponent") as GameObject);
             return UnityEngine.Object.FindObjectOfType<InputComponent>();
         }

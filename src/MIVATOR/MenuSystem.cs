@@ -1,0 +1,48 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace MIVATOR
+{
+    /// <summary>
+    /// The full-screen panels, switched by name: the one gone to fades in, the others are hidden.
+    /// </summary>
+    public class MenuSystem : UnitySingleton<MenuSystem>
+    {
+        public List<GameObject> panels = new List<GameObject>();
+
+        public void GoToMenuByPanelName(string panelName, float fadeInTime = 0.25f)
+        {
+            foreach (GameObject panel in panels)
+            {
+                panel.SetActive(panel.name == panelName);
+                CanvasGroup group = panel.GetComponent<CanvasGroup>();
+                if (panel.name == panelName && group != null)
+                {
+                    StartCoroutine(fadeIn(group, fadeInTime));
+                }
+            }
+        }
+
+        public void DisablePanelByName(string panelName)
+        {
+            foreach (GameObject panel in panels)
+            {
+                if (panel.name == panelName)
+                {
+                    panel.SetActive(false);
+                }
+            }
+        }
+
+        IEnumerator fadeIn(CanvasGroup group, float fadeInTime)
+        {
+            for (float t = 0; t < fadeInTime; t += Time.unscaledDeltaTime)
+            {
+                group.alpha = t / fadeInTime;
+                yield return null;
+            }
+            group.alpha = 1f;
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace MIVATOR
+{
+    /// <summary>
+    /// The project's prefabs, which Unity loads from the Resources folder: each is built here, in its plainest
+    /// working form, and registered with the engine under its path. The start and the tests call Register once.
+    /// </summary>
+    public static partial class GamePrefabs
+    {
+        public static void Register()
+        {
+            component<PauseReplayManager>("Components/PauseReplayManager");
+            component<StoryManager>("Components/StoryManager", story);
+            component<AudioManager>("Components/AudioManager");
+            component<GameplayPhysics>("Components/PhysicsComponent");
+            component<CrashHandler>("Components/CrashHandler");
+            component<GameplayAnimation>("Components/AnimationComponent");
+            component<PlayerObserver>("Components/PlayerObserver");
+            EngineHost.RegisterResource("Components/InputComponent", inputComponent);
+            registerRider();
+        }
+
+        static partial void registerRider();
+
+        static void component<T>(string path, Action<T> setup = null) where T : Component
+        {
+            EngineHost.RegisterResource(path, () =>
+            {
+                var root = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
+                var component = root.AddComponent<T>();
+                if (setup != null)
+                {
+                    setup(component);
+                }
+                return root;
+            });
+        }
+
+        static GameObject child(GameObject parent, string name, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.transform.SetParent(parent.transform, false);
+            return go;
+        }
+
+        /// <summary>
+        /// The touch canvas holding the joystick, the go and stop buttons and the swipe bounds (the right half of the
+        /// screen), the display canvas and the EasyTouch object.
+        /// </summary>
+        static GameObject inputComponent()
+        {
+            var root = new GameObject("InputComponent");
+            var input = root.AddComponent<InputComponent>();
+            input.MainCanvas = child(root, "MainCanvas", typeof(CanvasGroup), typeof(GraphicRaycaster));
+            input.displayCanvas = child(root, "DisplayCanvas", typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            input.Joystick = child(input.MainCanvas, "Joystick", typeof(ETCJoystick));
+            input.GoButton = child(input.MainCanvas, "GoButton", typeof(ETCButton));
+            input.StopButton = child(input.MainCanvas, "StopButton", typeof(ETCButton));
+            input.ETCSwipeArea = child(root, "EasyTouch", typeof(HedgehogTeam.EasyTouch.EasyTouch));
+            input.SwipeAreaBounds = child(input.MainCanvas, "SwipeAreaBounds", typeof(RectTransform));
+            input.SwipeAreaBounds.transform.position = new Vector3(Screen.width * 0.75f, Screen.height * 0.5f, 0);
+            input.SwipeAreaBounds.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.5f, Screen.height);
+            return root;
+        }
+    }
+}

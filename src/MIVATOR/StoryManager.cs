@@ -1,0 +1,165 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace MIVATOR
+{
+    /// <summary>
+    /// The level flow: the level and reward tables, the active challenge, the gameplay state, and the hooks that
+    /// the checkpoints drive (load, start, checkpoint, end). At the end the run is scored and saved.
+    /// </summary>
+    public class StoryManager : UnitySingleton<StoryManager>
+    {
+        public enum GameplayStates
+        {
+            PreGameplay,
+            Gameplay,
+            Finish
+        }
+
+        public List<StoryManagerCoreClasses.LevelDataListItem> LevelData = new List<StoryManagerCoreClasses.LevelDataListItem>();
+        public List<StoryManagerCoreClasses.RewardData> RewardTable = new List<StoryManagerCoreClasses.RewardData>();
+
+        static bool devMode;
+        StoryManagerCoreClasses.ChallengeParameters activeChallenge;
+        GameplayStates gameplayState = GameplayStates.PreGameplay;
+
+        public delegate void OnTimerEvent(float t);
+        public event OnTimerEvent onStartTimer;
+        public event OnTimerEvent onStopTimer;
+        public event OnTimerEvent onEndSectionImmediate;
+        public delegate void OnClickToPlay();
+        public event OnClickToPlay onClickToPlay;
+        public delegate void OnPauseChange(bool paused);
+        public event OnPauseChange onPauseChange;
+
+        public static bool GetDevMode()
+        {
+            return devMode;
+        }
+
+        /// <summary>
+        /// The challenge being played; story mode (just complete the track) until one is chosen.
+        /// </summary>
+        public StoryManagerCoreClasses.ChallengeParameters getActiveChallenge()
+        {
+            if (activeChallenge == null)
+            {
+                activeChallenge = new StoryManagerCoreClasses.ChallengeParameters();
+                activeChallenge.challengeType = StoryManagerCoreClasses.ChallengeTypes.Complete;
+            }
+            return activeChallenge;
+        }
+
+        public void setActiveChallenge(StoryManagerCoreClasses.ChallengeParameters challenge)
+        {
+            activeChallenge = challenge;
+        }
+
+        public void SetGameplayState(GameplayStates state)
+        {
+            gameplayState = state;
+        }
+
+        public GameplayStates GetGameplayState()
+        {
+            return gameplayState;
+        }
+
+        public void onClickToPlayEvent()
+        {
+            SetGameplayState(GameplayStates.Gameplay);
+            if (onClickToPlay != null)
+            {
+                onClickToPlay();
+            }
+        }
+
+        public void gameplayLoad()
+        {
+            SetGameplayState(GameplayStates.PreGameplay);
+        }
+
+        public void gameplayStart()
+        {
+            if (onStartTimer != null)
+            {
+                onStartTimer(Time.time);
+            }
+        }
+
+        public void gameplayCheckpoint()
+        {
+            Debug.Log("Checkpoint at " + Time.time);
+        }
+
+        public void gameplayEnd()
+        {
+            float t = Time.time;
+            SetGameplayState(GameplayStates.Finish);
+            if (onStopTimer != null)
+            {
+                onStopTimer(t);
+            }
+            if (onEndSectionImmediate != null)
+            {
+                onEndSectionImmediate(t);
+            }
+            StoryManagerUtilities.onFinishTrack();
+        }
+
+        /// <summary>
+        /// Rides the course backwards: entry and finish swap, and the rider starts at the reverse start.
+        /// </summary>
+        public void reverseTrack()
+        {
+            Checkpoints.Instance.ReverseCheckpoints();
+            GameplayPhysics.Instance.snapToReverseStart();
+        }
+
+        public static StoryManagerCoreClasses.LevelDataItem GetLevelDataFromSceneName(string sceneName)
+        {
+            if (Instance != null)
+            {
+                foreach (var location in Instance.LevelData)
+                {
+                    foreach (var level in location.tracks)
+                    {
+                        if (level.scene == sceneName)
+                        {
+                            return level;
+                        }
+                    }
+                }
+            }
+            return new StoryManagerCoreClasses.LevelDataItem();
+        }
+
+        public StoryManagerCoreClasses.LevelDataItem getLevelDataFromActivesScene()
+        {
+            return GetLevelDataFromSceneName(SceneManager.GetActiveScene().name);
+        }
+
+        public static StoryManagerCoreClasses.RewardData GetRewardsForChallenge(StoryManagerCoreClasses.TrackType trackType, StoryManagerCoreClasses.ChallengeTypes challengeType, StoryManagerCoreClasses.ChallengeTypeParameter medal)
+        {
+            if (Instance != null)
+            {
+                foreach (var row in Instance.RewardTable)
+                {
+                    if (row.trackType == trackType && row.challengeType == challengeType && row.challengeTypeParameter == medal)
+                    {
+                        return row;
+                    }
+                }
+            }
+            return new StoryManagerCoreClasses.RewardData();
+        }
+
+        public IEnumerator saveTrackDataInBackground(StoryManagerCoreClasses.LevelDataItem levelData, StoryManagerCoreClasses.ChallengeTrackingItem record)
+        {
+            yield return null;
+            TrackDataManager.Save(levelData, record);
+        }
+    }
+}
