@@ -14,7 +14,7 @@ namespace MIVATOR
         {
             component<PauseReplayManager>("Components/PauseReplayManager");
             component<StoryManager>("Components/StoryManager", story);
-            component<AudioManager>("Components/AudioManager");
+            EngineHost.RegisterResource("Components/AudioManager", audioManager);
             component<GameplayPhysics>("Components/PhysicsComponent");
             component<CrashHandler>("Components/CrashHandler");
             component<GameplayAnimation>("Components/AnimationComponent");
