@@ -1,6 +1,6 @@
-// Stand-ins for UnityEngine.AudioSource, AudioClip and UnityEngine.Audio.AudioMixerGroup (Unity engine, not
-// available here): a source keeps its clip, routing, volume, pitch and playing state, and counts the one-shots
-// it was asked to play; nothing is heard.
+// Stand-ins for UnityEngine.AudioSource, AudioClip and UnityEngine.Audio.AudioMixerGroup and AudioMixer (Unity
+// engine, not available here): a source keeps its clip, routing, volume, pitch and playing state, and counts the
+// one-shots it was asked to play; a mixer keeps the parameter values set on it; nothing is heard.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -27,5 +27,21 @@ namespace UnityEngine
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object { }
+    public class AudioMixerGroup : Object
+    {
+        public AudioMixer audioMixer;
+    }
+
+    public class AudioMixer : Object
+    {
+        private readonly Dictionary<string, float> m_Values = new Dictionary<string, float>();
+
+        public bool SetFloat(string name, float value)
+        {
+            m_Values[name] = value;
+            return true;
+        }
+
+        public bool GetFloat(string name, out float value) => m_Values.TryGetValue(name, out value);
+    }
 }

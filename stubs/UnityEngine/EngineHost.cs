@@ -104,7 +104,8 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys every object (their OnDisable and OnDestroy run), and resets time, the scene, the
-        /// loaded resources, the PlayerPrefs cache and what the host set in Input, Screen, Application.isEditor and Debug.isDebugBuild.
+        /// loaded resources, the PlayerPrefs cache, the quality level and what the host or a test set in Input, Screen,
+        /// Application.isEditor, Debug.isDebugBuild and Advertisement.testViewFinishes.
         /// The registered builders stay.</summary>
         public static void Reset()
         {
@@ -122,7 +123,8 @@ namespace UnityEngine
             Resources.Reset();
             PlayerPrefs.Reset();
             Input.Reset();
-            Application.isEditor = Debug.isDebugBuild = false;
+            QualitySettings.Reset();
+            Application.isEditor = Debug.isDebugBuild = Advertisements.Advertisement.testViewFinishes = false;
         }
 
         internal static Object BuildAsset(Func<Object> build)

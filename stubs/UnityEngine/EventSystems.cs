@@ -1,5 +1,6 @@
 // Stand-ins for UnityEngine.EventSystems (Unity UI, not available here): the EventSystem (current is the first
-// enabled one) and its RaycastAll over the enabled GraphicRaycasters, in the order they were found.
+// enabled one) and its RaycastAll over the enabled GraphicRaycasters, in the order they were found; the drag handler
+// interfaces, which the host calls on a component to drag it.
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -33,4 +34,11 @@ namespace UnityEngine.EventSystems
     {
         public GameObject gameObject { get; set; }
     }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
 }

@@ -1,5 +1,6 @@
 // Stand-ins for UnityEngine.CanvasGroup and the Unity UI (com.unity.ugui) parts that the scripts call: Graphic,
-// Image, Slider and GraphicRaycaster (Unity engine, not available here). They hold their settings and draw nothing. A
+// Image, Slider and GraphicRaycaster (Unity engine, not available here). They hold their settings and draw nothing;
+// setting a Slider's value to a new one fires its onValueChanged, as a drag would. A
 // GraphicRaycaster hits the enabled Graphics under its object whose rect holds the point, topmost (last in
 // hierarchy order) first; while it is disabled, pointer input does not reach the controls under it.
 using System.Collections.Generic;
@@ -30,6 +31,8 @@ namespace UnityEngine.UI
 
     public class Image : Graphic
     {
+        public Sprite sprite;
+        public float fillAmount = 1f;
     }
 
     public class GraphicRaycaster : MonoBehaviour
@@ -47,7 +50,22 @@ namespace UnityEngine.UI
 {
     public class Slider : MonoBehaviour
     {
-        public float value;
+        public class SliderEvent : Events.UnityEvent<float> { }
+
+        [SerializeField] private float m_Value;
+        public RectTransform handleRect;
+        public SliderEvent onValueChanged = new SliderEvent();
+
+        public float value
+        {
+            get => m_Value;
+            set
+            {
+                if (m_Value == value) return;
+                m_Value = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 }
 
