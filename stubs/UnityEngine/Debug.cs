@@ -8,6 +8,7 @@ namespace UnityEngine
     {
         public static bool isDebugBuild { get; set; }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void Log(object message) => Console.WriteLine(message);
         public static void Log(object message, Object context) => Console.WriteLine(message);
         public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);

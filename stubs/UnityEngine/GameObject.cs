@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.GameObject (Unity engine, not available here): active state with the
 // OnEnable/OnDisable messages, tag, layer, components and Find. Objects built while EngineHost builds a
-// registered resource are assets (prefabs): they get no messages until instantiated.
+// registered resource are assets (prefabs): they get no messages until instantiated. CreatePrimitive makes the
+// unit cube: a mesh filter, a renderer and a box collider of size 1.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +9,11 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
+    public enum PrimitiveType
+    {
+        Cube = 3
+    }
+
     public sealed class GameObject : Object
     {
         internal readonly List<Component> m_Components = new List<Component>();
@@ -105,6 +111,9 @@ namespace UnityEngine
             foreach (var child in go.transform.m_Children)
                 Collect(child.gameObject, includeInactive, found);
         }
+
+        public static GameObject CreatePrimitive(PrimitiveType type) =>
+            new GameObject(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer), typeof(BoxCollider));
 
         /// <summary>Finds an active object by name, or by a path of names separated by '/'; a leading '/'
         /// asks for a root.</summary>

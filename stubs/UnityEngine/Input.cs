@@ -5,6 +5,7 @@
 //   Input.SetMouseButton(button, held)  a mouse button
 //   Input.SetButton(name, held)         a virtual (gamepad) button
 //   Input.SetAxis(name, value)          a virtual axis, read raw
+//   Input.acceleration = a              the accelerometer, in g (zero, as on a device without one, until set)
 //   Screen.width, Screen.height         the screen size in pixels (1920x1080 until set)
 // GetButtonDown/Up and GetMouseButtonDown/Up are true during the one frame that follows the change (the current
 // frame when set from inside a frame). EngineHost.Reset clears all of it.
@@ -35,6 +36,7 @@ namespace UnityEngine
         private static Touch[] s_Touches = new Touch[0];
 
         public static Vector3 mousePosition { get; set; }
+        public static Vector3 acceleration { get; set; }
         public static int touchCount => s_Touches.Length;
         public static Touch GetTouch(int index) => s_Touches[index];
 
@@ -66,6 +68,7 @@ namespace UnityEngine
             s_Axes.Clear();
             s_Touches = new Touch[0];
             mousePosition = Vector3.zero;
+            acceleration = Vector3.zero;
             Screen.width = 1920;
             Screen.height = 1080;
         }

@@ -1,6 +1,7 @@
-// Stand-ins for UnityEngine.Mesh, MeshFilter, Renderer, LineRenderer, TrailRenderer and Material (Unity engine,
-// not available here): they hold the geometry and settings that scripts give them and draw nothing. A material
-// has the properties that were set on it (the host sets a shader's properties when it builds a material).
+// Stand-ins for UnityEngine.Mesh, MeshFilter, Renderer, MeshRenderer, LineRenderer, TrailRenderer, Material and
+// Shader (Unity engine, not available here): they hold the geometry and settings that scripts give them and draw
+// nothing. A material has the properties that were set on it (the host sets a shader's properties when it builds a
+// material); Shader.Find names a shader and compiles nothing.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -61,18 +62,31 @@ namespace UnityEngine
 
     public class TrailRenderer : Renderer { }
 
+    public class MeshRenderer : Renderer { }
+
+    public class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
+    }
+
     public class Material : Object
     {
         private Dictionary<string, float> m_Floats = new Dictionary<string, float>();
+        private Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 
-        public bool HasProperty(string name) => m_Floats.ContainsKey(name);
+        public Material() { }
+        public Material(Shader shader) { }
+
+        public bool HasProperty(string name) => m_Floats.ContainsKey(name) || m_Textures.ContainsKey(name);
         public void SetFloat(string name, float value) => m_Floats[name] = value;
         public float GetFloat(string name) => m_Floats.TryGetValue(name, out var value) ? value : 0f;
+        public void SetTexture(string name, Texture value) => m_Textures[name] = value;
 
         internal override Object CloneAsset()
         {
             var copy = (Material)base.CloneAsset();
             copy.m_Floats = new Dictionary<string, float>(m_Floats);
+            copy.m_Textures = new Dictionary<string, Texture>(m_Textures);
             return copy;
         }
     }

@@ -1,5 +1,5 @@
 // Stand-ins for UnityEngine.CanvasGroup and the Unity UI (com.unity.ugui) parts that the scripts call: Graphic,
-// Image, Slider and GraphicRaycaster (Unity engine, not available here). They hold their settings and draw nothing. A
+// Image, RawImage, Button, Slider and GraphicRaycaster (Unity engine, not available here). They hold their settings and draw nothing. A
 // GraphicRaycaster hits the enabled Graphics under its object whose rect holds the point, topmost (last in
 // hierarchy order) first; while it is disabled, pointer input does not reach the controls under it.
 using System.Collections.Generic;
@@ -24,12 +24,28 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
+        [SerializeField] private Material m_Material;
 
         public Color color { get => m_Color; set => m_Color = value; }
+        public virtual Material material { get => m_Material; set => m_Material = value; }
     }
 
     public class Image : Graphic
     {
+        [SerializeField] private Sprite m_Sprite;
+
+        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
+    }
+
+    public class RawImage : Graphic
+    {
+    }
+
+    public class Button : MonoBehaviour
+    {
+        public class ButtonClickedEvent : Events.UnityEvent { }
+
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public class GraphicRaycaster : MonoBehaviour
