@@ -68,6 +68,7 @@ namespace UnityEngine
                 Time.unscaledTime = (float)s_UnscaledTime;
                 var scaledDelta = deltaTime * Time.timeScale;
                 s_Time += scaledDelta;
+                Time.deltaTime = scaledDelta;
 
                 RunStarts();
                 while (Time.fixedDeltaTime > 0f && s_FixedTime + Time.fixedDeltaTime <= s_Time + 1e-6)
