@@ -21,9 +21,11 @@ namespace MIVATOR
             component<PlayerObserver>("Components/PlayerObserver");
             EngineHost.RegisterResource("Components/InputComponent", inputComponent);
             registerRider();
+            registerCamera();
         }
 
         static partial void registerRider();
+        static partial void registerCamera();
 
         static void component<T>(string path, Action<T> setup = null) where T : Component
         {
