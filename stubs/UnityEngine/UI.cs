@@ -1,6 +1,6 @@
 // Stand-ins for UnityEngine.CanvasGroup and the Unity UI (com.unity.ugui) parts that the scripts call: Graphic,
-// Image, Slider and GraphicRaycaster (Unity engine, not available here). They hold their settings and draw nothing;
-// setting a Slider's value to a new one fires its onValueChanged, as a drag would. A
+// Image, RawImage, Slider and GraphicRaycaster (Unity engine, not available here). They hold their settings and draw
+// nothing; setting a Slider's value to a new one fires its onValueChanged, as a drag would. A
 // GraphicRaycaster hits the enabled Graphics under its object whose rect holds the point, topmost (last in
 // hierarchy order) first; while it is disabled, pointer input does not reach the controls under it.
 using System.Collections.Generic;
@@ -25,14 +25,20 @@ namespace UnityEngine.UI
     public class Graphic : MonoBehaviour
     {
         [SerializeField] private Color m_Color = Color.white;
+        [SerializeField] private Material m_Material;
 
         public Color color { get => m_Color; set => m_Color = value; }
+        public virtual Material material { get => m_Material; set => m_Material = value; }
     }
 
     public class Image : Graphic
     {
         public Sprite sprite;
         public float fillAmount = 1f;
+    }
+
+    public class RawImage : Graphic
+    {
     }
 
     public class GraphicRaycaster : MonoBehaviour
