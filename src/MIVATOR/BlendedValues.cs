@@ -27,11 +27,11 @@ namespace MIVATOR
             }
 
             /// <summary>
-            /// The blended value as a share of max.
+            /// The blended value for a normalized input: the callers scale it by the stick (-1..1).
             /// </summary>
             public float valueNormalized()
             {
-                return max != 0f ? value() / max : 0f;
+                return value();
             }
         }
 

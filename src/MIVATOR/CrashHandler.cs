@@ -4,7 +4,7 @@ namespace MIVATOR
 {
     /// <summary>
     /// Crashes the rider and resets the crash. While crashed the physics parks the rider; on reset it respawns
-    /// at the last checkpoint.
+    /// at the last checkpoint. A crash while crashed, or a reset while not, is ignored.
     /// </summary>
     public class CrashHandler : UnitySingleton<CrashHandler>
     {
@@ -60,6 +60,13 @@ namespace MIVATOR
                 return;
             }
             CharacterLookup.Instance.SetCrashState(false);
+            // The gameplay rig comes back upright and at rest.
+            foreach (Rigidbody body in CharacterLookup.Instance.GamePlayRigGroup.GetComponentsInChildren<Rigidbody>())
+            {
+                body.velocity = Vector3.zero;
+                body.angularVelocity = Vector3.zero;
+            }
+            CharacterLookup.Instance.LeanCenter.transform.localRotation = Quaternion.identity;
             if (CharacterLookup.Instance.RagDollRigGroup != null)
             {
                 CharacterLookup.Instance.RagDollRigGroup.SetActive(false);

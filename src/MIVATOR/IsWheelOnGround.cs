@@ -20,6 +20,7 @@ namespace MIVATOR
         float angularVelocityDelta;
         float timeOfChange;
         float timeLeftGround = -1f;
+        Vector3 velocityBefore;
         Rigidbody body;
 
         void Start()
@@ -40,7 +41,9 @@ namespace MIVATOR
 
             Vector3 velocity = body != null ? body.velocity : Vector3.zero;
             isLanding = state && !onGround;
-            landing = isLanding ? Mathf.Max(0f, -velocity.y) : 0f;
+            // The impact is the fall speed of the step before: by the touchdown step the ground has stopped it.
+            landing = isLanding ? Mathf.Max(0f, -velocityBefore.y) : 0f;
+            velocityBefore = velocity;
             if (state != onGround)
             {
                 timeOfChange = Time.time;

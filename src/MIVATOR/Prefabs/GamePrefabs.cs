@@ -17,7 +17,7 @@ namespace MIVATOR
             component<AudioManager>("Components/AudioManager");
             component<GameplayPhysics>("Components/PhysicsComponent");
             component<CrashHandler>("Components/CrashHandler");
-            component<GameplayAnimation>("Components/AnimationComponent");
+            component<GameplayAnimation>("Components/AnimationComponent", animation => animation.joystickProxy = new GameplayAnimation.JoystickProxy());
             component<PlayerObserver>("Components/PlayerObserver");
             EngineHost.RegisterResource("Components/InputComponent", inputComponent);
             registerRider();

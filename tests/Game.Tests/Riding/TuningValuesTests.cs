@@ -12,7 +12,6 @@ namespace Game.Tests.Riding
             var blended = new BlendedValues.BlendFloat { min = 2f, max = 6f };
             blended.setBlend(0.25f);
             Assert.Equal(3f, blended.value());
-            Assert.Equal(0.5f, blended.valueNormalized());
 
             var dithered = new BlendedValues.DitherBlendFloat { min = 0f, max = 1f };
             dithered.setBlend(0.25f);
