@@ -366,15 +366,15 @@ namespace MIVATOR
 
 
 
-            flipTrackingLeanAngle = c.LeanCenter.transform.localEulerAngles.x;
+            flipTrackingLeanAngle = Vector3.SignedAngle(Vector3.forward, c.LeanCenter.transform.localRotation * Vector3.forward, Vector3.right);
 
             // Tracking needs both this step and the previous one to be airborne. That way the
             // takeoff and landing frames add no angle.
             if (anyOnGroundState == false && previousAnyOnGroundState == false)
             {
                 // This adds up the signed pitch change each airborne step. DeltaAngle handles the
-                // 0/360 wrap of localEulerAngles, so a rotation that crosses the wrap doesn't
-                // register as a near-full turn.
+                // ±180 wrap of the pitch, so a rotation that crosses the wrap doesn't register as
+                // a near-full turn.
                 flipTrackingAngleDiff += Mathf.DeltaAngle(flipTrackingLeanAnglePrevious, flipTrackingLeanAngle);
             }
 

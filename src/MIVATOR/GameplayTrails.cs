@@ -8,7 +8,7 @@ namespace MIVATOR {
     public class GameplayTrails : MonoBehaviour {
 
         CharacterLookup c;
-        Transform previousTransform;
+        Vector3 previousPosition;
 
         private float delta;
         private TrailRenderer trail; 
@@ -29,17 +29,12 @@ namespace MIVATOR {
             // A timeScale of zero means paused, and the trail is hidden then.
             if(Mathf.Approximately(0,Time.timeScale)){
                 trail.enabled = false;
-            } else {
-                trail.enabled = true;
             }
         }
 
         void FixedUpdate () {
             if (c != null) {
-                if (previousTransform == null) {
-                    previousTransform = this.transform;
-                }
-                delta = (transform.position - previousTransform.position).magnitude;
+                delta = (transform.position - previousPosition).magnitude;
                 // Off by default each physics step; on only when rear wheel, front wheel and bash
                 // guard all report no ground contact and the move is under one unit.
                 trail.enabled = false;
@@ -51,7 +46,7 @@ namespace MIVATOR {
                     // Moves the trail object onto the rear wheel so it draws from there.
                     transform.position = c.RearWheel.transform.position; 
                 }
-                previousTransform = this.transform;
+                previousPosition = this.transform.position;
             }
         }
     }
