@@ -125,7 +125,7 @@ namespace Game.Tests.Riding
             var material = slot.partObject.GetComponentInChildren<Renderer>().materials[0];
             Assert.Contains(material, c.geometryMaterialGroups);
 
-            var camera = new GameObject("Camera", typeof(Camera)) { tag = "MainCamera" };
+            var camera = new GameObject("Camera", typeof(UnityEngine.Camera)) { tag = "MainCamera" };
             camera.transform.position = new Vector3(0f, 1.25f, 10f);
             var wall = Ride.Box("Wall", new Vector3(0f, 1f, 5f), new Vector3(4f, 4f, 1f));
             Ride.For(0.4f);
