@@ -8,7 +8,8 @@ namespace MIVATOR
     public static partial class GamePrefabs
     {
         /// <summary>
-        /// The AudioManager's sounds, routed to the music and sfx groups. The clips are blank placeholders.
+        /// The AudioManager's sounds, routed to the music and sfx groups; a looping sound's volume follows its level.
+        /// The clips are blank placeholders.
         /// </summary>
         static GameObject audioManager()
         {
@@ -48,6 +49,10 @@ namespace MIVATOR
             single.enabled = true;
             single.loop = loop;
             single.playOnAwake = loop;
+            if (loop)
+            {
+                single.animCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+            }
             single.audioTarget = StoryManagerCoreClasses.AudioTargets.sfx;
             return single;
         }

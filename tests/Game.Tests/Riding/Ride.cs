@@ -94,7 +94,7 @@ namespace Game.Tests.Riding
     /// The rig under PathCenter moves as one frame: its bodies share their momentum (the joints), gravity pulls,
     /// and the track holds it on its line (no sideways speed). A grounded wheel rolls with the frame: its spin
     /// (unit inertia) and the frame's forward speed share momentum; a wheel with its rotation frozen (a locked
-    /// brake) skids instead, taking up to μ·g/2 of the speed per second. LeanCenter turns by its angular velocity.
+    /// brake) stops turning and skids instead, taking up to μ·g/2 of the speed per second. LeanCenter turns by its angular velocity.
     /// A wheel that sinks below the top of a "Ground" collider is lifted onto it: with both wheels down the frame is
     /// laid on the ground and stops turning; on one wheel it turns about that wheel and gravity tips it toward the
     /// other. A contact stops the fall. Nothing moves while crashed.
@@ -131,6 +131,7 @@ namespace Game.Tests.Riding
                 if ((body.constraints & RigidbodyConstraints.FreezeRotationX) != 0)
                 {
                     along -= Mathf.Sign(along) * Mathf.Min(Mathf.Abs(along), Friction * 9.81f * dt / 2f);
+                    body.angularVelocity -= frame.right * Vector3.Dot(body.angularVelocity, frame.right);
                     continue;
                 }
                 spin += Vector3.Dot(body.angularVelocity, frame.right) / r;
