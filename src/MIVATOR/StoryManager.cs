@@ -7,7 +7,8 @@ namespace MIVATOR
 {
     /// <summary>
     /// The level flow: the level and reward tables, the active challenge, the gameplay state, and the hooks that
-    /// the checkpoints drive (load, start, checkpoint, end). At the end the run is scored and saved.
+    /// the checkpoints drive (load, start, checkpoint, end). At the end the run is scored and saved, the controls go
+    /// off and the finish screen shows.
     /// </summary>
     public class StoryManager : UnitySingleton<StoryManager>
     {
@@ -21,7 +22,7 @@ namespace MIVATOR
         public List<StoryManagerCoreClasses.LevelDataListItem> LevelData = new List<StoryManagerCoreClasses.LevelDataListItem>();
         public List<StoryManagerCoreClasses.RewardData> RewardTable = new List<StoryManagerCoreClasses.RewardData>();
 
-        static bool devMode;
+        bool devMode;
         StoryManagerCoreClasses.ChallengeParameters activeChallenge;
         GameplayStates gameplayState = GameplayStates.PreGameplay;
 
@@ -36,7 +37,15 @@ namespace MIVATOR
 
         public static bool GetDevMode()
         {
-            return devMode;
+            return Instance != null && Instance.devMode;
+        }
+
+        public static void SetDevMode(bool state)
+        {
+            if (Instance != null)
+            {
+                Instance.devMode = state;
+            }
         }
 
         /// <summary>
@@ -107,6 +116,8 @@ namespace MIVATOR
                 onEndSectionImmediate(t);
             }
             StoryManagerUtilities.onFinishTrack();
+            StoryManagerUtilities.enableGameplayControls(false);
+            StoryManagerUtilities.enableFinishScreen();
         }
 
         /// <summary>
@@ -115,7 +126,10 @@ namespace MIVATOR
         public void reverseTrack()
         {
             Checkpoints.Instance.ReverseCheckpoints();
-            GameplayPhysics.Instance.snapToReverseStart();
+            if (GameplayPhysics.Instance != null)
+            {
+                GameplayPhysics.Instance.snapToReverseStart();
+            }
         }
 
         public static StoryManagerCoreClasses.LevelDataItem GetLevelDataFromSceneName(string sceneName)

@@ -38,8 +38,10 @@ namespace MIVATOR
 
         public static void Save(StoryManagerCoreClasses.LevelDataItem levelData, StoryManagerCoreClasses.ChallengeTrackingItem record)
         {
-            var challengeType = levelData.challengeTrackingData.data.First(pair => pair.Value == record).Key;
-            BinaryDataIO.SaveData(record, key(levelData.track, challengeType));
+            foreach (var pair in levelData.challengeTrackingData.data.Where(pair => pair.Value == record))
+            {
+                BinaryDataIO.SaveData(record, key(levelData.track, pair.Key));
+            }
         }
 
         static string key(StoryManagerCoreClasses.TrackItem track, StoryManagerCoreClasses.ChallengeTypes challengeType)
