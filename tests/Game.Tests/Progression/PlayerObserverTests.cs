@@ -22,6 +22,7 @@ namespace Game.Tests.Progression
             var rider = new GameObject("Rider").AddComponent<CharacterLookup>();
             rider.enabled = false;
             rider.animPhysicsRigLookup = new List<CharacterLookup.AnimPhysicsRigLookup>();
+            rider.GamePlayRigGroup = rider.LeanCenter = new GameObject("Rig");
             var observer = Spawn<PlayerObserver>("Components/PlayerObserver");
             story.setActiveChallenge(new ChallengeParameters { challengeType = ChallengeTypes.Xtreme });
             int resets = 0;
