@@ -18,16 +18,7 @@ namespace Example
         public static void Build()
         {
             new GameObject("Level", typeof(GameplaySetup));
-            var path = new GameObject("Track").AddComponent<PathComponent>();
-            var spline = Child(path.gameObject, "Spline").AddComponent<Spline>();
-            foreach (var z in new[] { -10f, 40f, 90f })
-            {
-                var node = Child(spline.gameObject, "Node").AddComponent<SplineNode>();
-                node.transform.position = new Vector3(0f, 0f, z);
-                spline.Nodes.Add(node);
-            }
-            path.splines.Add(spline);
-            spline.gameObject.AddComponent<CameraDirector>().CameraVarsCollection = new List<CameraMan.CameraDirectorCollection>
+            Track(-10f, 40f, 90f).gameObject.AddComponent<CameraDirector>().CameraVarsCollection = new List<CameraMan.CameraDirectorCollection>
             {
                 Range(0f, 0.5f, 60f, 0f),
                 Range(0.5f, 1f, 45f, 1f)
@@ -36,10 +27,7 @@ namespace Example
             ground.layer = LayerMask.NameToLayer("Ground");
             ground.AddComponent<MeshRenderer>();
 
-            var checkpoints = new GameObject("Checkpoints");
-            checkpoints.SetActive(false);
-            checkpoints.AddComponent<Checkpoints>().checkpointsConfig = new List<Checkpoints.CheckpointsConfig>();
-            checkpoints.SetActive(true);
+            CheckpointLogic();
             Gate(Checkpoints.CheckpointTypes.Start, 0f);
             Gate(Checkpoints.CheckpointTypes.Entry, EntryZ);
             Gate(Checkpoints.CheckpointTypes.Checkpoint, CheckpointZ);
@@ -48,6 +36,30 @@ namespace Example
 
             GamePrefabs.BuildCamera();
             new GameObject("Physics", typeof(RiderPhysics));
+        }
+
+        /// <summary>The level's checkpoint logic, with no gate overrides: each gate keeps its own type.</summary>
+        public static void CheckpointLogic()
+        {
+            var checkpoints = new GameObject("Checkpoints");
+            checkpoints.SetActive(false);
+            checkpoints.AddComponent<Checkpoints>().checkpointsConfig = new List<Checkpoints.CheckpointsConfig>();
+            checkpoints.SetActive(true);
+        }
+
+        /// <summary>The track: a PathComponent with one straight spline along +z through the given points.</summary>
+        public static Spline Track(params float[] zs)
+        {
+            var path = new GameObject("Track").AddComponent<PathComponent>();
+            var spline = Child(path.gameObject, "Spline").AddComponent<Spline>();
+            foreach (var z in zs)
+            {
+                var node = Child(spline.gameObject, "Node").AddComponent<SplineNode>();
+                node.transform.position = new Vector3(0f, 0f, z);
+                spline.Nodes.Add(node);
+            }
+            path.splines.Add(spline);
+            return spline;
         }
 
         static CameraMan.CameraDirectorCollection Range(float from, float to, float fieldOfView, float transitionTime)

@@ -19,20 +19,9 @@ namespace Game.Tests.Riding
         {
             GamePrefabs.Register();
             new GameObject("Level", typeof(GameplaySetup));
-            var path = new GameObject("Track").AddComponent<PathComponent>();
-            var spline = Child(path.gameObject, "Spline").AddComponent<Spline>();
-            foreach (var z in new[] { -10f, 50f, 100f })
-            {
-                var node = Child(spline.gameObject, "Node").AddComponent<SplineNode>();
-                node.transform.position = new Vector3(0f, 0f, z);
-                spline.Nodes.Add(node);
-            }
-            path.splines.Add(spline);
+            Example.Level.Track(-10f, 50f, 100f);
             Box("Ground", new Vector3(0f, -0.5f, 45f), new Vector3(4f, 1f, 110f)).layer = LayerMask.NameToLayer("Ground");
-            var checkpoints = new GameObject("Checkpoints");
-            checkpoints.SetActive(false);
-            checkpoints.AddComponent<Checkpoints>().checkpointsConfig = new List<Checkpoints.CheckpointsConfig>();
-            checkpoints.SetActive(true);
+            Example.Level.CheckpointLogic();
             Gate(Checkpoints.CheckpointTypes.Start, 0f);
             new GameObject("Physics", typeof(RiderPhysics));
             EngineHost.Step();
