@@ -105,8 +105,9 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys every object (their OnDisable and OnDestroy run), and resets time, the scene, the
-        /// loaded resources, the PlayerPrefs cache, the quality level and what the host or a test set in Input, Screen,
-        /// Application.isEditor, Debug.isDebugBuild and Advertisement.testViewFinishes.
+        /// loaded resources, the PlayerPrefs cache, the quality level, the count of sign-in requests and what the host
+        /// or a test set in Input, Screen, Application.isEditor, Debug.isDebugBuild, Advertisement.testViewFinishes
+        /// and Store.testPaymentsSucceed.
         /// The registered builders stay.</summary>
         public static void Reset()
         {
@@ -125,6 +126,8 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Input.Reset();
             QualitySettings.Reset();
+            Social.Reset();
+            Purchasing.Store.testPaymentsSucceed = false;
             Application.isEditor = Debug.isDebugBuild = Advertisements.Advertisement.testViewFinishes = false;
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.PlayerPrefs (Unity engine, not available here): int and float values by
-// key, written through to PlayerPrefs.json under Application.persistentDataPath.
+// key, written through to PlayerPrefs.json under Application.persistentDataPath; DeleteAll empties them.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -34,6 +34,13 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Remove(key); Current.Ints[key] = value; Save(); }
         public static void SetFloat(string key, float value) { Remove(key); Current.Floats[key] = value; Save(); }
+
+        public static void DeleteAll()
+        {
+            Current.Ints.Clear();
+            Current.Floats.Clear();
+            Save();
+        }
 
         private static void Remove(string key)
         {
