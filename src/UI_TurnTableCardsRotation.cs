@@ -1,7 +1,6 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using InstanceCards;
 
 /// <summary>
 /// Cards are sorted by descending z, and each one in turn is moved to last sibling. The lowest-z

@@ -1,10 +1,12 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace MIVATOR
 {
     /// <summary>
     /// The bike parts that the rider's customization slots spawn: the part of each type is the prefab under
-    /// "Customization/&lt;type&gt;".
+    /// "Customization/&lt;type&gt;"; and the packages the customization panel lists, each a named group of items of
+    /// their types.
     /// </summary>
     public class CustomizationManager : UnitySingleton<CustomizationManager>
     {
@@ -13,6 +15,22 @@ namespace MIVATOR
             None,
             Frame
         }
+
+        [System.Serializable]
+        public class CustomizeItem
+        {
+            public string name;
+            public CustomizationType customizationType;
+        }
+
+        [System.Serializable]
+        public class CustomizeItemGroupSimple
+        {
+            public string name;
+            public List<CustomizeItem> itemsList = new List<CustomizeItem>();
+        }
+
+        public List<CustomizeItemGroupSimple> packages = new List<CustomizeItemGroupSimple>();
 
         public static GameObject GetCustomizationPrefab(CustomizationType type)
         {

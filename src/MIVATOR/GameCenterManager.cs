@@ -3,7 +3,7 @@ using UnityEngine;
 namespace MIVATOR
 {
     /// <summary>
-    /// Signs the player in to the platform's leaderboards.
+    /// Signs the player in to the platform's leaderboards and opens them.
     /// </summary>
     public static class GameCenterManager
     {
@@ -14,6 +14,18 @@ namespace MIVATOR
             if (!Social.localUser.authenticated)
             {
                 Social.localUser.Authenticate(success => signedIn = success);
+            }
+        }
+
+        /// <summary>
+        /// Opens the leaderboard (null: all of them) once the player is signed in; until then asks to sign in.
+        /// </summary>
+        public static void ShowLeaderboard(string leaderboardID)
+        {
+            InitHandler();
+            if (signedIn)
+            {
+                Social.ShowLeaderboardUI(leaderboardID);
             }
         }
     }

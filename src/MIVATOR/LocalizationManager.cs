@@ -1,20 +1,25 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using UnityEngine;
 
 namespace MIVATOR
 {
     /// <summary>
     /// The texts of the game in each language offered, shipped as Localization/Texts.tsv (a group, a key and one
-    /// column per language), grouped as text packs.
+    /// column per language, in the order of AvailableLanguages), grouped as text packs. The active language is kept
+    /// in the PlayerPrefs across runs.
     /// </summary>
     public class LocalizationManager : UnitySingleton<LocalizationManager>
     {
         public enum AvailableLanguages
         {
             None,
-            English
+            English,
+            Spanish
         }
+
+        public List<AvailableLanguages> displayLanguages = new List<AvailableLanguages> { AvailableLanguages.English, AvailableLanguages.Spanish };
 
         [System.Serializable]
         public class TextPack
@@ -38,7 +43,6 @@ namespace MIVATOR
         }
 
         static TextPacksContainer texts;
-        static AvailableLanguages activeLanguage = AvailableLanguages.English;
 
         public TextPacksContainer textPacksContainer
         {
@@ -52,7 +56,7 @@ namespace MIVATOR
         {
             if (lang == AvailableLanguages.None)
             {
-                lang = activeLanguage;
+                lang = GetActiveLanguage();
             }
             TextPack pack = packs().textGroups.SelectMany(g => g.textPacks).FirstOrDefault(p => p.key == key);
             if (pack == null)
@@ -65,6 +69,16 @@ namespace MIVATOR
                 text = pack.texts[0];
             }
             return text.Length > 0 ? text : key;
+        }
+
+        public static AvailableLanguages GetActiveLanguage()
+        {
+            return (AvailableLanguages)PlayerPrefs.GetInt("ActiveLanguage", (int)AvailableLanguages.English);
+        }
+
+        public static void SetActiveLanguage(AvailableLanguages lang)
+        {
+            PlayerPrefs.SetInt("ActiveLanguage", (int)lang);
         }
 
         static TextPacksContainer packs()

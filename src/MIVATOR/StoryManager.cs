@@ -175,5 +175,37 @@ namespace MIVATOR
             yield return null;
             TrackDataManager.Save(levelData, record);
         }
+
+        public UnityEngine.Audio.AudioMixer audioMixer;
+        public delegate void OnLocalizationChange();
+        public event OnLocalizationChange onLocalizationChange;
+
+        /// <summary>
+        /// Sets the target's volume on the mixer (level 0..1 as -80..0 dB in the exposed "{target}Vol") and keeps
+        /// the level in the PlayerPrefs under the same name.
+        /// </summary>
+        public void SetAudioMixer(StoryManagerCoreClasses.AudioTargets target, float level)
+        {
+            string key = target + "Vol";
+            audioMixer.SetFloat(key, Mathf.Lerp(-80f, 0f, level));
+            PlayerPrefs.SetFloat(key, level);
+        }
+
+        public void OnLocalizationChangeEvent()
+        {
+            if (onLocalizationChange != null)
+            {
+                onLocalizationChange();
+            }
+        }
+
+        /// <summary>
+        /// Forgets all that the PlayerPrefs keep (volumes, language, dev mode, the last track of each location); the
+        /// saved progress and the wallet stay.
+        /// </summary>
+        public static void clearPlayerPrefs()
+        {
+            PlayerPrefs.DeleteAll();
+        }
     }
 }

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using CaldeRio.Localization;
 
 namespace MIVATOR
 {

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using PlayerPrefsCoreClasses;
+using PlayerPrefs = PlayerPrefsCoreClasses.PlayerPrefs;
 using TMPro;
 using UnityEngine;
 

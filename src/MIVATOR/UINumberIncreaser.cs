@@ -1,5 +1,4 @@
 using System.Text;
-using DigitalRuby.Tween;
 using UnityEngine;
 
 namespace MIVATOR {

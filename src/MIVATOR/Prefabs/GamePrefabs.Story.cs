@@ -8,10 +8,11 @@ namespace MIVATOR
         /// <summary>
         /// The StoryManager's level table (the tracks per location, each with its scene and platinum time) and
         /// reward table (per track type, challenge and medal: XP and credits rising with the medal, double on a boss
-        /// track).
+        /// track), and the audio mixer whose music and sfx volumes the options set.
         /// </summary>
         static void story(StoryManager storyManager)
         {
+            storyManager.audioMixer = new UnityEngine.Audio.AudioMixer { name = "Mixer" };
             storyManager.LevelData = new List<LevelDataListItem>
             {
                 new LevelDataListItem
