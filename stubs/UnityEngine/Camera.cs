@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Camera (Unity engine, not available here): it keeps its settings and renders nothing
-// (Render leaves the screen and the textures blank). Camera.main is the first enabled camera tagged "MainCamera".
+// (Render leaves the screen blank and clears its target texture to its background colour). Camera.main is the first enabled camera tagged "MainCamera".
+using System;
 using System.Linq;
 
 namespace UnityEngine
@@ -17,8 +18,14 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public DepthTextureMode depthTextureMode;
+        public Color backgroundColor = Color.black;
+        public RenderTexture targetTexture;
 
-        public void Render() { }
+        public void Render()
+        {
+            if (targetTexture != null)
+                Array.Fill(targetTexture.m_Pixels, backgroundColor);
+        }
     }
 
     /// <summary>The scene's render settings; the host reads what scripts set.</summary>

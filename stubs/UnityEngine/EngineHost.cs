@@ -106,7 +106,8 @@ namespace UnityEngine
 
         /// <summary>Destroys every object (their OnDisable and OnDestroy run), and resets time, the scene, the
         /// loaded resources, the PlayerPrefs cache, the quality level and what the host or a test set in Input, Screen,
-        /// Application.isEditor, Debug.isDebugBuild and Advertisement.testViewFinishes.
+        /// Application.isEditor, Debug.isDebugBuild and Advertisement.testViewFinishes, and what the share and screen
+        /// recording stand-ins recorded.
         /// The registered builders stay.</summary>
         public static void Reset()
         {
@@ -126,6 +127,8 @@ namespace UnityEngine
             Input.Reset();
             QualitySettings.Reset();
             Application.isEditor = Debug.isDebugBuild = Advertisements.Advertisement.testViewFinishes = false;
+            NativeShare.shared.Clear();
+            Everyplay.Reset();
         }
 
         internal static Object BuildAsset(Func<Object> build)
