@@ -44,5 +44,18 @@ namespace MIVATOR
             }
             group.alpha = 1f;
         }
+
+        public void enableGameplayControls(bool state)
+        {
+            StoryManagerUtilities.enableGameplayControls(state);
+        }
+
+        /// <summary>
+        /// Paused means time stands still (time scale 0); unpaused runs it at normal speed.
+        /// </summary>
+        public void pauseGame(bool state)
+        {
+            Time.timeScale = state ? 0f : 1f;
+        }
     }
 }

@@ -1,7 +1,5 @@
 using UnityEngine;
 using TMPro;
-using Assets.Scripts.Gameplay;
-using Helper;
 
 namespace MIVATOR
 {

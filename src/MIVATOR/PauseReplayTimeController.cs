@@ -1,8 +1,5 @@
 using UnityEngine;
 using TMPro;
-using Assets.Scripts.Gameplay;
-using Helper;
-using Context;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -214,9 +211,9 @@ namespace MIVATOR
             if (tmpDuration < playbackDuration)
             {
                 float tmp = playbackDuration - tmpDuration;
-                // The Min of end and end plus a non-negative shortfall always returns end, so the
-                // window is never extended forward here.
-                playbackEnd = Mathf.Min(playbackEnd, playbackEnd + tmp);
+                // Shortfall at the start moves the end forward, up to the max time. At current time
+                // 1 the end goes from 3.5 to 5.
+                playbackEnd = Mathf.Min(PlayerObserver.Instance.getMaxTime(), playbackEnd + tmp);
                 tmpDuration = playbackEnd - playbackStart;
                 tmp = playbackDuration - tmpDuration;
 

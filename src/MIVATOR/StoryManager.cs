@@ -175,5 +175,25 @@ namespace MIVATOR
             yield return null;
             TrackDataManager.Save(levelData, record);
         }
+
+        /// <summary>
+        /// Pauses (true) or resumes (false) through whoever listens: the gameplay menus swap the cameras and set
+        /// the time scale, the observer and the replay follow.
+        /// </summary>
+        public void PauseChangeEvent(bool paused)
+        {
+            if (onPauseChange != null)
+            {
+                onPauseChange(paused);
+            }
+        }
+
+        /// <summary>
+        /// Restarts the current track: its scene is loaded again.
+        /// </summary>
+        public void resetTrack()
+        {
+            SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+        }
     }
 }

@@ -75,6 +75,8 @@ namespace MIVATOR
                 ragdoll("Rider", c.Root, c.RagdollRootRider)
             };
             c.RagDollRigGroup.SetActive(false);
+            // The gameplay rig records its bodies to replay them while paused.
+            c.GamePlayRigGroup.AddComponent<PauseReplayRigidBodyHandler>().rigidBodyList = new List<Rigidbody>(c.GamePlayRigGroup.GetComponentsInChildren<Rigidbody>(true));
 
             c.Anim = new CharacterLookup.AnimData
             {
