@@ -8,7 +8,8 @@ namespace Example
     /// <summary>
     /// The level scene "TrialsPark_001" as Unity would load it: the level bootstrap, a straight track along +z (one
     /// spline with its camera ranges) over flat ground, the checkpoint gates (start, entry, checkpoint, finish), a
-    /// hazard across the track, the camera, and the physics engine that moves the rider.
+    /// hazard across the track, the camera, the menus with the pause replay, and the physics engine that moves the
+    /// rider.
     /// </summary>
     public static class Level
     {
@@ -35,6 +36,7 @@ namespace Example
             Box("Hazard", new Vector3(0f, 0.25f, HazardZ), new Vector3(4f, 0.5f, 0.5f), true).AddComponent<crashOnTrigger>();
 
             GamePrefabs.BuildCamera();
+            GamePrefabs.BuildGameplayMenus();
             new GameObject("Physics", typeof(RiderPhysics));
         }
 

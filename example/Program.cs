@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using HedgehogTeam.EasyTouch;
 using MIVATOR;
 using UnityEngine;
@@ -54,6 +55,7 @@ namespace Example
             Swipe();
             RideUntil(() => c.GetIsWheelOnGround(c.RearWheel).GetState(), 3f);
             Console.WriteLine($"jumped the hazard with a spin: heading {c.PathCenter.transform.eulerAngles.y:F0}, trick points {PlayerObserver.Instance.getTrickPoints()}");
+            Pause(c);
             RideUntil(() => StoryManager.Instance.GetGameplayState() == StoryManager.GameplayStates.Finish, 30f);
             go.Release();
             Frames(2f);
@@ -72,6 +74,48 @@ namespace Example
             record = TrackDataManager.GetChallengeDataFromTrack(StoryManager.Instance.getLevelDataFromActivesScene().track, ChallengeTypes.Time);
             Console.WriteLine($"best: medal {record.achievement.challengeResult}, time {record.achievement.finishTime:F2} s, rank {record.achievement.rank:F0}, runs {record.achievementRecent.Count}");
             Console.WriteLine($"wallet: {UserPrefs.LoadPlayerPrefs("PlayerPrefs").rewards.credit} credits");
+        }
+
+        /// <summary>
+        /// Pauses, drags the replay back on the time bar (the bike takes its recorded pose), takes a GIF of the five
+        /// seconds around that time, and resumes.
+        /// </summary>
+        static void Pause(CharacterLookup c)
+        {
+            var observer = PlayerObserver.Instance;
+            var live = c.PathCenter.transform.position;
+            Click("Menus/Gameplay/PauseButton");
+            Frames(0.1f);
+            Console.WriteLine($"pause at race time {observer.getAltTime():F2} s: time scale {Time.timeScale}, bike at z {live.z:F1}");
+            Drag(new Vector2(1500f, 100f), new Vector2(700f, 100f));
+            Frames(1f);
+            Console.WriteLine($"scrubbed back to {observer.getAltTime():F2} s: the recorded bike at z {c.PathCenter.transform.position.z:F1}, height {c.PathCenter.transform.position.y:F2}");
+            Click("Menus/Pause/TakeGif");
+            for (var i = 0; i < 1000 && CaptureManager.Instance.gifPath == null; i++)
+            {
+                Frames(0.02f);
+                Thread.Sleep(1);
+            }
+            var gif = CaptureManager.Instance.gifPath;
+            Console.WriteLine($"GIF of the window: {gif}, {new FileInfo(gif).Length} bytes");
+            Click("Menus/Pause/ResumeButton");
+            Frames(0.3f);
+            Console.WriteLine($"resumed: time scale {Time.timeScale}, bike back at z {c.PathCenter.transform.position.z:F1}");
+        }
+
+        static void Click(string path) => GameObject.Find(path).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+
+        /// <summary>A one-finger drag over half a second.</summary>
+        static void Drag(Vector2 from, Vector2 to)
+        {
+            Input.SetTouches(new Touch { position = from, phase = TouchPhase.Began });
+            Frames(0.02f);
+            for (var k = 0.04f; k < 1.01f; k += 0.04f)
+            {
+                Input.SetTouches(new Touch { position = from + (to - from) * k, phase = TouchPhase.Moved });
+                Frames(0.02f);
+            }
+            Input.SetTouches();
         }
 
         /// <summary>A fast swipe to the right across the swipe area (the right half of the screen).</summary>
