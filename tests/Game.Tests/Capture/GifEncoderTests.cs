@@ -9,7 +9,7 @@ namespace Game.Tests.Capture
     {
         /// <summary>Each image's pixels as RGB of the global colour table, top row first, and each
         /// frame's delay.</summary>
-        private static (List<Color32[]> frames, List<int> delays) Decode(byte[] gif)
+        internal static (List<Color32[]> frames, List<int> delays) Decode(byte[] gif)
         {
             var frames = new List<Color32[]>();
             var delays = new List<int>();
