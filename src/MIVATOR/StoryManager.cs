@@ -200,12 +200,32 @@ namespace MIVATOR
         }
 
         /// <summary>
+        /// Pauses (true) or resumes (false) through whoever listens: the gameplay menus swap the cameras and set
+        /// the time scale, the observer and the replay follow.
+        /// </summary>
+        public void PauseChangeEvent(bool paused)
+        {
+            if (onPauseChange != null)
+            {
+                onPauseChange(paused);
+            }
+        }
+
+        /// <summary>
         /// Forgets all that the PlayerPrefs keep (volumes, language, dev mode, the last track of each location); the
         /// saved progress and the wallet stay.
         /// </summary>
         public static void clearPlayerPrefs()
         {
             PlayerPrefs.DeleteAll();
+        }
+
+        /// <summary>
+        /// Restarts the current track: its scene is loaded again.
+        /// </summary>
+        public void resetTrack()
+        {
+            SceneManager.LoadScene(SceneManager.GetActiveScene().name);
         }
     }
 }

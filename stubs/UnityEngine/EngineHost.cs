@@ -105,9 +105,9 @@ namespace UnityEngine
         }
 
         /// <summary>Destroys every object (their OnDisable and OnDestroy run), and resets time, the scene, the
-        /// loaded resources, the PlayerPrefs cache, the quality level, the count of sign-in requests and what the host
+        /// loaded resources, the PlayerPrefs cache, the quality level, the count of sign-in requests, what the host
         /// or a test set in Input, Screen, Application.isEditor, Debug.isDebugBuild, Advertisement.testViewFinishes
-        /// and Store.testPaymentsSucceed.
+        /// and Store.testPaymentsSucceed, and what the share and screen recording stand-ins recorded.
         /// The registered builders stay.</summary>
         public static void Reset()
         {
@@ -129,6 +129,8 @@ namespace UnityEngine
             Social.Reset();
             Purchasing.Store.testPaymentsSucceed = false;
             Application.isEditor = Debug.isDebugBuild = Advertisements.Advertisement.testViewFinishes = false;
+            NativeShare.shared.Clear();
+            Everyplay.Reset();
         }
 
         internal static Object BuildAsset(Func<Object> build)
