@@ -1,6 +1,6 @@
 // Stand-ins for UnityEngine.EventSystems (Unity UI, not available here): the EventSystem (current is the first
-// enabled one) and its RaycastAll over the enabled GraphicRaycasters, in the order they were found; the drag handler
-// interfaces, which the host calls on a component to drag it.
+// enabled one) and its RaycastAll over the enabled GraphicRaycasters, in the order they were found; the drag and
+// pointer handler interfaces, which the host calls on a component to drag it or to press and release it.
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -41,4 +41,6 @@ namespace UnityEngine.EventSystems
     public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
     public interface IDragHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler { void OnEndDrag(PointerEventData eventData); }
+    public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
 }
