@@ -1,3 +1,4 @@
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace MIVATOR
@@ -15,6 +16,15 @@ namespace MIVATOR
         public static string GetCurrentLeaderBoardID()
         {
             return SceneManager.GetActiveScene().name;
+        }
+
+        /// <summary>
+        /// Whether the player likes the track in this challenge: kept in the PlayerPrefs as
+        /// "Like_&lt;scene&gt;_&lt;challenge&gt;" = 1; not liked until stored.
+        /// </summary>
+        public static bool getLikeStateForTrack(StoryManagerCoreClasses.LevelDataItem level, StoryManagerCoreClasses.ChallengeTypes challengeType)
+        {
+            return PlayerPrefs.GetInt("Like_" + level.scene + "_" + challengeType, 0) == 1;
         }
 
         public static void FinishLevel(float finishTime, float score)

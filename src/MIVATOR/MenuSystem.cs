@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace MIVATOR
 {
@@ -43,6 +44,15 @@ namespace MIVATOR
                 yield return null;
             }
             group.alpha = 1f;
+        }
+
+        /// <summary>
+        /// Plays the level with the given challenge: its scene is loaded.
+        /// </summary>
+        public void loadTrack(StoryManagerCoreClasses.LevelDataItem level, StoryManagerCoreClasses.ChallengeParameters challenge)
+        {
+            StoryManager.Instance.setActiveChallenge(challenge);
+            SceneManager.LoadScene(level.scene);
         }
 
         public void enableGameplayControls(bool state)

@@ -6,9 +6,10 @@ using UnityEngine.SceneManagement;
 namespace MIVATOR
 {
     /// <summary>
-    /// The level flow: the level and reward tables, the active challenge, the gameplay state, and the hooks that
-    /// the checkpoints drive (load, start, checkpoint, end). At the end the run is scored and saved, the controls go
-    /// off and the finish screen shows.
+    /// The level flow: the level and reward tables, the active challenge, the gameplay state, loading a level for a
+    /// challenge and going back to the menu scene, and the hooks that the checkpoints drive (load, start, checkpoint,
+    /// end). On load the tap-to-start panel shows; at the end the run is scored and saved, the controls go off and the
+    /// finish screen shows the run.
     /// </summary>
     public class StoryManager : UnitySingleton<StoryManager>
     {
@@ -21,6 +22,7 @@ namespace MIVATOR
 
         public List<StoryManagerCoreClasses.LevelDataListItem> LevelData = new List<StoryManagerCoreClasses.LevelDataListItem>();
         public List<StoryManagerCoreClasses.RewardData> RewardTable = new List<StoryManagerCoreClasses.RewardData>();
+        public string mainMenuScene = "MainMenu";
 
         bool devMode;
         StoryManagerCoreClasses.ChallengeParameters activeChallenge;
@@ -85,9 +87,22 @@ namespace MIVATOR
             }
         }
 
+        /// <summary>
+        /// The level is loaded: the loading popup closes and the tap-to-start panel shows this level.
+        /// </summary>
         public void gameplayLoad()
         {
             SetGameplayState(GameplayStates.PreGameplay);
+            MainPopup.Close();
+            if (MenuSystem.Instance != null)
+            {
+                MenuSystem.Instance.GoToMenuByPanelName("TapToStart");
+                TapToStartHandler tapToStart = MenuSystem.Instance.GetComponentInChildren<TapToStartHandler>();
+                if (tapToStart != null)
+                {
+                    tapToStart.SetDisplay();
+                }
+            }
         }
 
         public void gameplayStart()
@@ -117,7 +132,36 @@ namespace MIVATOR
             }
             StoryManagerUtilities.onFinishTrack();
             StoryManagerUtilities.enableGameplayControls(false);
+            setFinishScreenData();
             StoryManagerUtilities.enableFinishScreen();
+        }
+
+        /// <summary>
+        /// Fills the finish screen's highlights and stats with the run just scored (the newest of the challenge's runs).
+        /// </summary>
+        void setFinishScreenData()
+        {
+            if (MenuSystem.Instance == null)
+            {
+                return;
+            }
+            StoryManagerCoreClasses.ChallengeParameters run = TrackDataManager.GetChallengeDataFromTrack(getLevelDataFromActivesScene().track, getActiveChallenge().challengeType).getRecentAchievement();
+            foreach (UIFinishLevelPlayerHighlights highlights in MenuSystem.Instance.GetComponentsInChildren<UIFinishLevelPlayerHighlights>(true))
+            {
+                highlights.setData(new UIFinishLevelPlayerHighlights.SummaryData
+                {
+                    challengeType = run.challengeType, challengeTypeParams = run.challengeResult,
+                    isPersonalBest = run.isPersonalBest, isBrakeless = run.isBrakeless
+                });
+            }
+            foreach (UIFinishLevelStatsSummary stats in MenuSystem.Instance.GetComponentsInChildren<UIFinishLevelStatsSummary>(true))
+            {
+                stats.setData(UIFinishLevelStatsSummary.StatsDisplayType.Player, new UIFinishLevelStatsSummary.SummaryData
+                {
+                    challengeType = run.challengeType, time = run.finishTime, crashCount = run.penalties, trickCount = run.tricks,
+                    rank = (int)run.rank, resultComment = LocalizationManager.LookUpString(run.challengeResult.ToString().ToLower())
+                });
+            }
         }
 
         /// <summary>
@@ -218,6 +262,29 @@ namespace MIVATOR
         public static void clearPlayerPrefs()
         {
             PlayerPrefs.DeleteAll();
+        }
+
+        /// <summary>
+        /// Plays the level in the given challenge: its scene is loaded.
+        /// </summary>
+        public void onClickLoadTrack(StoryManagerCoreClasses.LevelDataItem level, StoryManagerCoreClasses.ChallengeTypes challengeType)
+        {
+            StoryManagerCoreClasses.ChallengeParameters challenge = new StoryManagerCoreClasses.ChallengeParameters();
+            challenge.challengeType = challengeType;
+            challenge.challengeTypeParameter = StoryManagerCoreClasses.ChallengeTypeParameter.Complete;
+            setActiveChallenge(challenge);
+            SceneManager.LoadScene(level.scene);
+        }
+
+        /// <summary>
+        /// Leaves the level for the menu scene, the loading panel showing meanwhile, and shows the start menu there.
+        /// </summary>
+        public IEnumerator returnToMainMenu()
+        {
+            MenuSystem.Instance.GoToMenuByPanelName("Loading");
+            SceneManager.LoadScene(mainMenuScene);
+            yield return null;
+            MenuSystem.Instance.GoToMenuByPanelName("StartMenu");
         }
 
         /// <summary>

@@ -6,12 +6,11 @@ using UnityEngine.UI;
 
 using TMPro;
 
-using StoryManagerCoreClasses;
+using static MIVATOR.StoryManagerCoreClasses;
 
-using CaldeRio.Localization;
 
-using ChallengeTypes = StoryManagerCoreClasses.ChallengeTypes;
-using ChallengeTypeParameter = StoryManagerCoreClasses.ChallengeTypeParameter;
+using ChallengeTypes = MIVATOR.StoryManagerCoreClasses.ChallengeTypes;
+using ChallengeTypeParameter = MIVATOR.StoryManagerCoreClasses.ChallengeTypeParameter;
 
 namespace MIVATOR
 {

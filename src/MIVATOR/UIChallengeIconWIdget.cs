@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using StoryManagerCoreClasses;
+using static MIVATOR.StoryManagerCoreClasses;
 
 namespace MIVATOR
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using StoryManagerCoreClasses;
+using static MIVATOR.StoryManagerCoreClasses;
 
 namespace MIVATOR
 {

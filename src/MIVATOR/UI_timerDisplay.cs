@@ -2,8 +2,7 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using InstanceCards;
-using StoryManagerCoreClasses;
+using static MIVATOR.StoryManagerCoreClasses;
 using UnityEngine.UI;
 using System.Text;
 
