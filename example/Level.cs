@@ -8,8 +8,8 @@ namespace Example
     /// <summary>
     /// The level scene "TrialsPark_001" as Unity would load it: the level bootstrap, a straight track along +z (one
     /// spline with its camera ranges) over flat ground, the checkpoint gates (start, entry, checkpoint, finish), a
-    /// hazard across the track, the camera, the menus with the pause replay, and the physics engine that moves the
-    /// rider.
+    /// hazard across the track, the camera, the gameplay menu manager with the pause camera (the menus came along
+    /// from the menu scene), and the physics engine that moves the rider.
     /// </summary>
     public static class Level
     {

@@ -4,14 +4,19 @@ using System.Linq;
 using System.Threading;
 using HedgehogTeam.EasyTouch;
 using MIVATOR;
+using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using static MIVATOR.StoryManagerCoreClasses;
+using Object = UnityEngine.Object;
 
 namespace Example
 {
     /// <summary>
-    /// The start: does what Unity would do for one play-through of the level, and prints what the game reports.
+    /// The start: does what Unity would do for one play-through of the level from the menus, and prints what the game
+    /// reports.
     /// </summary>
     public static class Program
     {
@@ -23,29 +28,37 @@ namespace Example
             if (Directory.Exists(data)) Directory.Delete(data, true);
             EngineHost.PersistentDataPath = data;
             GamePrefabs.Register();
+            EngineHost.RegisterScene(Menu.Scene, Menu.Build);
             EngineHost.RegisterScene(Level.Scene, Level.Build);
 
             Console.WriteLine("== Run 1: " + Level.Scene + ", Time challenge");
-            SceneManager.LoadScene(Level.Scene);
-            Frames(0.02f);
-            StoryManager.Instance.setActiveChallenge(new ChallengeParameters { challengeType = ChallengeTypes.Time, challengeTypeParameter = ChallengeTypeParameter.Complete });
-            StoryManagerUtilities.enableGameplayControls(true);
-            StoryManager.Instance.onClickToPlayEvent();
+            TrackList();
+            Click("Menus/StartMenu/TrackPage/Tracks/" + Level.Scene + "/Time");
+            Console.WriteLine($"clicked its Time button: loading popup {(MainPopup.Instance.contents.activeSelf ? "open" : "closed")}, scene {SceneManager.GetActiveScene().name}");
+            Frames(0.1f);
+            TapToStart("Trick");
             var c = CharacterLookup.Instance;
             var go = InputComponent.Instance.GoButton.GetComponent<ETCButton>();
-            var stick = InputComponent.Instance.Joystick.GetComponent<ETCJoystick>();
-
             go.Press();
             RideUntil(() => c.GetCrashState(), 20f);
             Console.WriteLine($"crash at z {c.PathCenter.transform.position.z:F1}, crashes {PlayerObserver.Instance.getCrashCount()}");
             Frames(1f);
             go.Release();
-            CrashHandler.Instance.ResetCrash();
+            Hud();
+            Console.WriteLine($"reset button: {GameObject.Find("Menus/Gameplay/ResetButton/Count").GetComponent<TextMeshProUGUI>().text}");
+            Press("Menus/Gameplay/ResetButton", 0.1f);
             Frames(0.1f);
-            Console.WriteLine($"reset: respawned at z {c.PathCenter.transform.position.z:F1}");
+            Console.WriteLine($"tapped the reset button: respawned at z {c.PathCenter.transform.position.z:F1}");
+            Press("Menus/Gameplay/ResetButton", 1.2f);
+            Console.WriteLine($"held the reset button: {SceneManager.GetActiveScene().name} loaded again");
+            TapToStart("Time");
 
+
+            c = CharacterLookup.Instance;
+            go = InputComponent.Instance.GoButton.GetComponent<ETCButton>();
+            var stick = InputComponent.Instance.Joystick.GetComponent<ETCJoystick>();
             go.Press();
-            RideUntil(() => c.PathCenter.transform.position.z > Level.HazardZ - 4f, 10f);
+            RideUntil(() => c.PathCenter.transform.position.z > Level.HazardZ - 6f, 10f);
             stick.Move(new Vector2(0f, -1f));
             Frames(0.2f);
             stick.Release();
@@ -55,25 +68,74 @@ namespace Example
             Swipe();
             RideUntil(() => c.GetIsWheelOnGround(c.RearWheel).GetState(), 3f);
             Console.WriteLine($"jumped the hazard with a spin: heading {c.PathCenter.transform.eulerAngles.y:F0}, trick points {PlayerObserver.Instance.getTrickPoints()}");
+            Hud();
             Pause(c);
             RideUntil(() => StoryManager.Instance.GetGameplayState() == StoryManager.GameplayStates.Finish, 30f);
             go.Release();
             Frames(2f);
 
-            var level = StoryManager.Instance.getLevelDataFromActivesScene();
-            var record = TrackDataManager.GetChallengeDataFromTrack(level.track, ChallengeTypes.Time);
-            var observer = PlayerObserver.Instance;
-            Console.WriteLine($"finish: time {observer.getRaceTime():F2} s, trick points {observer.getTrickPoints()}, crashes {observer.getCrashCount()}");
+            var highlights = Object.FindObjectOfType<UIFinishLevelPlayerHighlights>();
+            var stats = Object.FindObjectOfType<UIFinishLevelStatsSummary>();
+            Console.WriteLine($"finish screen: icon {highlights.challengeWidget.GetComponent<Image>().sprite.name}, personal best {highlights.personalBestStamp.activeSelf}, brakeless {highlights.brakelessStamp.activeSelf}");
+            Console.WriteLine($"  {stats.challengeTypeTextObject.text} {stats.timeTextObject.text}, crashes {stats.crashTextObject.text}, tricks {stats.trickTextObject.text}, rank {stats.rankTextObject.text}, {stats.resultTextObject.text}");
+            var record = TrackDataManager.GetChallengeDataFromTrack(StoryManager.Instance.getLevelDataFromActivesScene().track, ChallengeTypes.Time);
             Console.WriteLine($"result: medal {record.achievement.challengeResult}, rank {record.achievement.rank:F0}, personal best {record.achievement.isPersonalBest}, reward {record.recentPayout.credit} credits {record.recentPayout.xp} xp");
             Console.WriteLine($"wallet: {UserPrefs.LoadPlayerPrefs("PlayerPrefs").rewards.credit} credits, {UserPrefs.LoadPlayerPrefs("PlayerPrefs").rewards.xp} xp");
 
             Console.WriteLine("== Run 2: the saved record loaded back");
             EngineHost.Reset();
-            SceneManager.LoadScene(Level.Scene);
-            Frames(0.02f);
-            record = TrackDataManager.GetChallengeDataFromTrack(StoryManager.Instance.getLevelDataFromActivesScene().track, ChallengeTypes.Time);
+            TrackList();
+            record = TrackDataManager.GetChallengeDataFromTrack(StoryManager.GetLevelDataFromSceneName(Level.Scene).track, ChallengeTypes.Time);
             Console.WriteLine($"best: medal {record.achievement.challengeResult}, time {record.achievement.finishTime:F2} s, rank {record.achievement.rank:F0}, runs {record.achievementRecent.Count}");
             Console.WriteLine($"wallet: {UserPrefs.LoadPlayerPrefs("PlayerPrefs").rewards.credit} credits");
+        }
+
+        /// <summary>
+        /// Loads the menu scene, taps to ride on the title, opens Trials Park on the map and prints its tracks: the
+        /// medal of each challenge and which are locked.
+        /// </summary>
+        static void TrackList()
+        {
+            SceneManager.LoadScene(Menu.Scene);
+            Frames(0.1f);
+            Click("Menus/Title/TapToRide");
+            Frames(0.1f);
+            Click("Menus/StartMenu/TrialsPark");
+            Frames(0.1f);
+            Console.WriteLine($"title, tap to ride, map: {GameObject.Find("Menus/StartMenu/TrackPage/Title").GetComponent<Text>().text}");
+            foreach (var entry in Object.FindObjectsOfType<UIButtonLoadTrack>())
+            {
+                string locked(GameObject lockObject) => lockObject.activeSelf ? " (locked)" : "";
+                Console.WriteLine($"  {entry.trackDescriptionText.text} {entry.trackIndexText.text}: Time {entry.image_medal.sprite.name}, Trick {entry.image_style.sprite.name}{locked(entry.TrickLock)}, " +
+                    $"Reverse {entry.image_reverse.sprite.name}{locked(entry.ReverseLock)}, Xtreme {entry.image_xtreme.sprite.name}{locked(entry.XtremeLock)}");
+            }
+        }
+
+        /// <summary>
+        /// Prints the tap-to-start panel, clicks a challenge and taps to start.
+        /// </summary>
+        static void TapToStart(string challenge)
+        {
+            var tap = Object.FindObjectOfType<TapToStartHandler>();
+            Console.WriteLine($"tap to start: {tap.locationTextObject.text}, \"{(tap.encouragementText.text + " " + tap.encouragementValueText.text).Trim()}\", locked: Trick {tap.StyleLock.activeSelf}, Reverse {tap.ReverseLock.activeSelf}, Xtreme {tap.XtremeLock.activeSelf}");
+            Click("Menus/TapToStart/Options/" + challenge);
+            Console.WriteLine($"clicked {challenge}: playing {StoryManager.Instance.getActiveChallenge().challengeType}, then tapped to start");
+            Press("Menus/TapToStart/TapArea", 0.1f);
+            Frames(0.02f);
+        }
+
+        static void Hud()
+        {
+            Console.WriteLine($"HUD: timer {GameObject.Find("Menus/Gameplay/Readouts/Timer/Text").GetComponent<TextMeshProUGUI>().text.Trim()}, progress {GameObject.Find("Menus/Gameplay/Progress").GetComponent<Text>().text}");
+        }
+
+        /// <summary>Presses a button that tells a tap from a hold, and lets go after the given seconds.</summary>
+        static void Press(string path, float seconds)
+        {
+            var button = GameObject.Find(path).GetComponent<UILongShortButtonHandler>();
+            button.OnPointerDown(new PointerEventData(EventSystem.current));
+            Frames(seconds);
+            button.OnPointerUp(new PointerEventData(EventSystem.current));
         }
 
         /// <summary>
@@ -103,7 +165,7 @@ namespace Example
             Console.WriteLine($"resumed: time scale {Time.timeScale}, bike back at z {c.PathCenter.transform.position.z:F1}");
         }
 
-        static void Click(string path) => GameObject.Find(path).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        static void Click(string path) => GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
 
         /// <summary>A one-finger drag over half a second.</summary>
         static void Drag(Vector2 from, Vector2 to)

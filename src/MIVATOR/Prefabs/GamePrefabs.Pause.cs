@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace MIVATOR
@@ -8,21 +6,34 @@ namespace MIVATOR
     public static partial class GamePrefabs
     {
         /// <summary>
-        /// The level scene's menus, built after the camera: the MenuSystem with its panels (Gameplay with the pause
-        /// button; Pause with the resume button, the replay time scrub bar at the bottom and the field-of-view bar
-        /// at the top of the screen, the slow-motion toggle, the GIF button, the share button with its progress bar
-        /// and the screenshot and video buttons; FinishLevel), and the GameplayMenuManager with the pause camera (a
-        /// sky-blue background), its handler and the CaptureManager; and the EventSystem.
+        /// The level scene's part of the menus, built after the camera: the GameplayMenuManager over the Gameplay
+        /// panel of the menus that came along from the menu scene (BuildMenus), with the pause camera (a sky-blue
+        /// background), its handler and the CaptureManager.
         /// </summary>
         public static GameplayMenuManager BuildGameplayMenus()
         {
-            new GameObject("EventSystem", typeof(EventSystem));
-            var menus = new GameObject("Menus");
-            menus.SetActive(false);
-            var gameplay = child(menus, "Gameplay", typeof(CanvasGroup));
-            button(gameplay, "PauseButton").AddComponent<UIPauseButton>().setPauseState = true;
-            var pause = child(menus, "Pause", typeof(CanvasGroup));
-            pause.SetActive(false);
+            var root = new GameObject("GameplayMenuManager");
+            root.SetActive(false);
+            var manager = root.AddComponent<GameplayMenuManager>();
+            manager.gameplayCanvas = MenuSystem.Instance.panels.Find(p => p.name == "Gameplay").GetComponent<CanvasGroup>();
+            manager.pauseMenuCamera = child(root, "PauseCamera", typeof(Camera)).GetComponent<Camera>();
+            manager.pauseMenuCamera.backgroundColor = new Color(0.4f, 0.6f, 0.8f);
+            manager.pauseMenuCamera.enabled = false;
+            manager.pauseMenuCamera.gameObject.SetActive(false);
+            manager.pauseCameraHandler = child(root, "PauseCameraHandler", typeof(CaptureManager)).AddComponent<PauseCameraHandler>();
+            manager.pauseCameraHandler.pauseCamera = manager.pauseMenuCamera;
+            root.SetActive(true);
+            return manager;
+        }
+
+        /// <summary>
+        /// The Pause panel: the resume button, the replay time scrub bar at the bottom and the field-of-view bar at
+        /// the top of the screen, the slow-motion toggle, the GIF button, the share button with its progress bar and
+        /// the screenshot and video buttons.
+        /// </summary>
+        static GameObject pausePanel(GameObject menus)
+        {
+            var pause = panel(menus, "Pause");
             button(pause, "ResumeButton").AddComponent<UIPauseButton>();
             var scrub = bar(pause, "ReplayScrub", 100f);
             scrub.AddComponent<PauseReplayScrubArea>().markerControl = marker(scrub);
@@ -41,23 +52,7 @@ namespace MIVATOR
             var capture = child(pause, "Capture").AddComponent<UICaptureButtons>();
             capture.captureImage = button(capture.gameObject, "Screenshot").GetComponent<Button>();
             capture.captureVideo = button(capture.gameObject, "Video").GetComponent<Button>();
-            var finish = child(menus, "FinishLevel", typeof(CanvasGroup));
-            finish.SetActive(false);
-            menus.AddComponent<MenuSystem>().panels = new List<GameObject> { gameplay, pause, finish };
-
-            var root = new GameObject("GameplayMenuManager");
-            root.SetActive(false);
-            var manager = root.AddComponent<GameplayMenuManager>();
-            manager.gameplayCanvas = gameplay.GetComponent<CanvasGroup>();
-            manager.pauseMenuCamera = child(root, "PauseCamera", typeof(Camera)).GetComponent<Camera>();
-            manager.pauseMenuCamera.backgroundColor = new Color(0.4f, 0.6f, 0.8f);
-            manager.pauseMenuCamera.enabled = false;
-            manager.pauseMenuCamera.gameObject.SetActive(false);
-            manager.pauseCameraHandler = child(root, "PauseCameraHandler", typeof(CaptureManager)).AddComponent<PauseCameraHandler>();
-            manager.pauseCameraHandler.pauseCamera = manager.pauseMenuCamera;
-            root.SetActive(true);
-            menus.SetActive(true);
-            return manager;
+            return pause;
         }
 
         static GameObject button(GameObject parent, string name)

@@ -9,8 +9,9 @@ namespace Game.Tests.Pause
     using Input = UnityEngine.Input;
 
     /// <summary>
-    /// The ride level with a main camera and the gameplay menus, the run started and the rider pedalling through
-    /// the entry gate at 3 m; the pause menu's controls clicked and dragged as a finger would.
+    /// The ride level with a main camera, the menus on the Gameplay panel and the gameplay menu manager, the run
+    /// started and the rider pedalling through the entry gate at 3 m; the pause menu's controls clicked and dragged as
+    /// a finger would.
     /// </summary>
     public static class PauseLevel
     {
@@ -19,6 +20,7 @@ namespace Game.Tests.Pause
             var c = Riding.Ride.Level();
             Riding.Ride.Gate(Checkpoints.CheckpointTypes.Entry, 3f);
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
+            GamePrefabs.BuildMenus().GoToMenuByPanelName("Gameplay");
             GamePrefabs.BuildGameplayMenus();
             StoryManager.Instance.onClickToPlayEvent();
             Riding.Ride.Go.Press();

@@ -1,0 +1,26 @@
+using MIVATOR;
+using UnityEngine;
+
+namespace Example
+{
+    /// <summary>
+    /// The menu scene "MainMenu" as Unity would load it: the story manager and the menus, each only when none came
+    /// along from an earlier scene.
+    /// </summary>
+    public static class Menu
+    {
+        public const string Scene = "MainMenu";
+
+        public static void Build()
+        {
+            if (StoryManager.Instance == null)
+            {
+                Object.Instantiate(Resources.Load("Components/StoryManager") as GameObject);
+            }
+            if (MenuSystem.Instance == null)
+            {
+                GamePrefabs.BuildMenus();
+            }
+        }
+    }
+}
