@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
-using UnityEngine.Video;
 
 namespace MIVATOR
 {
