@@ -4,8 +4,8 @@ using UnityEngine;
 namespace Example
 {
     /// <summary>
-    /// The menu scene "MainMenu" as Unity would load it: the story manager and the menus, each only when none came
-    /// along from an earlier scene.
+    /// The menu scene "MainMenu" as Unity would load it: the story manager (unless one came along from an earlier scene)
+    /// and the menus.
     /// </summary>
     public static class Menu
     {
@@ -17,10 +17,7 @@ namespace Example
             {
                 Object.Instantiate(Resources.Load("Components/StoryManager") as GameObject);
             }
-            if (MenuSystem.Instance == null)
-            {
-                GamePrefabs.BuildMenus();
-            }
+            GamePrefabs.BuildMainMenus();
         }
     }
 }

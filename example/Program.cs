@@ -34,7 +34,7 @@ namespace Example
             Console.WriteLine("== Run 1: " + Level.Scene + ", Time challenge");
             TrackList();
             Click("Menus/StartMenu/TrackPage/Tracks/" + Level.Scene + "/Time");
-            Console.WriteLine($"clicked its Time button: loading popup {(MainPopup.Instance.contents.activeSelf ? "open" : "closed")}, scene {SceneManager.GetActiveScene().name}");
+            Console.WriteLine($"clicked its Time button: scene {SceneManager.GetActiveScene().name} loaded");
             Frames(0.1f);
             TapToStart("Trick");
             var c = CharacterLookup.Instance;

@@ -11,6 +11,12 @@ namespace MIVATOR
     /// </summary>
     public class InfoManager : UnitySingleton<InfoManager>
     {
+        protected override void Init()
+        {
+            // Each scene has its own menus, which go with it.
+            Persist = false;
+        }
+
         public class Message
         {
             public bool hasOkayButton;

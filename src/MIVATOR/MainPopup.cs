@@ -8,6 +8,12 @@ namespace MIVATOR
     /// </summary>
     public class MainPopup : UnitySingleton<MainPopup>
     {
+        protected override void Init()
+        {
+            // Each scene has its own menus, which go with it.
+            Persist = false;
+        }
+
         public enum PanelTypes
         {
             Loading,

@@ -6,10 +6,16 @@ using UnityEngine.SceneManagement;
 namespace MIVATOR
 {
     /// <summary>
-    /// The full-screen panels, switched by name: the one gone to fades in, the others are hidden.
+    /// A scene's full-screen panels, switched by name: the one gone to fades in, the others are hidden.
     /// </summary>
     public class MenuSystem : UnitySingleton<MenuSystem>
     {
+        protected override void Init()
+        {
+            // Each scene has its own menus, which go with it.
+            Persist = false;
+        }
+
         public List<GameObject> panels = new List<GameObject>();
 
         public void GoToMenuByPanelName(string panelName, float fadeInTime = 0.25f)

@@ -93,15 +93,9 @@ namespace MIVATOR
         public void gameplayLoad()
         {
             SetGameplayState(GameplayStates.PreGameplay);
-            MainPopup.Close();
             if (MenuSystem.Instance != null)
             {
                 MenuSystem.Instance.GoToMenuByPanelName("TapToStart");
-                TapToStartHandler tapToStart = MenuSystem.Instance.GetComponentInChildren<TapToStartHandler>();
-                if (tapToStart != null)
-                {
-                    tapToStart.SetDisplay();
-                }
             }
         }
 

@@ -10,29 +10,49 @@ namespace MIVATOR
     public static partial class GamePrefabs
     {
         /// <summary>
-        /// The menu scene's menus, which stay across scene loads: the MenuSystem with its full-screen panels (Title
-        /// with the tap-to-ride button, shown first; StartMenu with the Trials Park map button and its track page;
-        /// Loading; TapToStart; Gameplay with the pause and reset buttons and the readouts; Pause; FinishLevel with
-        /// the highlights and stats), the main popup with its Loading panel, and the EventSystem.
+        /// The menu scene's menus: the MenuSystem with its full-screen panels (Title with the tap-to-ride button,
+        /// shown first; StartMenu with the Trials Park map button and its track page; Loading), the main popup with its
+        /// Loading panel, and the EventSystem.
         /// </summary>
-        public static MenuSystem BuildMenus()
+        public static MenuSystem BuildMainMenus()
         {
-            var menus = new GameObject("Menus");
-            menus.SetActive(false);
-            child(menus, "EventSystem", typeof(EventSystem));
+            var menus = menuRoot();
             var title = panel(menus, "Title");
             title.AddComponent<UITitleScreenHandler>().tapToRideButton = button(title, "TapToRide").GetComponent<Button>();
             title.SetActive(true);
-            var gameplay = panel(menus, "Gameplay");
-            button(gameplay, "PauseButton").AddComponent<UIPauseButton>().setPauseState = true;
-            resetButton(gameplay);
-            readouts(gameplay);
-            var menuSystem = menus.AddComponent<MenuSystem>();
-            menuSystem.panels = new List<GameObject> { title, startMenu(menus), panel(menus, "Loading"), tapToStart(menus), gameplay, pausePanel(menus), finishLevel(menus) };
             var popup = child(menus, "MainPopup").AddComponent<MainPopup>();
             popup.contents = child(popup.gameObject, "Contents");
             popup.contents.SetActive(false);
             popup.panels.Add(child(popup.contents, "Loading").AddComponent<MainPopupPanelBase>());
+            return menuSystem(menus, title, startMenu(menus), panel(menus, "Loading"));
+        }
+
+        /// <summary>
+        /// A level scene's menus: the MenuSystem with Loading, TapToStart, Gameplay (the pause and reset buttons and the
+        /// readouts), Pause and FinishLevel (the highlights and stats), and the EventSystem.
+        /// </summary>
+        public static MenuSystem BuildLevelMenus()
+        {
+            var menus = menuRoot();
+            var gameplay = panel(menus, "Gameplay");
+            button(gameplay, "PauseButton").AddComponent<UIPauseButton>().setPauseState = true;
+            resetButton(gameplay);
+            readouts(gameplay);
+            return menuSystem(menus, panel(menus, "Loading"), tapToStart(menus), gameplay, pausePanel(menus), finishLevel(menus));
+        }
+
+        static GameObject menuRoot()
+        {
+            var menus = new GameObject("Menus");
+            menus.SetActive(false);
+            child(menus, "EventSystem", typeof(EventSystem));
+            return menus;
+        }
+
+        static MenuSystem menuSystem(GameObject menus, params GameObject[] panels)
+        {
+            var menuSystem = menus.AddComponent<MenuSystem>();
+            menuSystem.panels = new List<GameObject>(panels);
             menus.SetActive(true);
             return menuSystem;
         }

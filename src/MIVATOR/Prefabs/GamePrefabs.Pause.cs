@@ -6,16 +6,16 @@ namespace MIVATOR
     public static partial class GamePrefabs
     {
         /// <summary>
-        /// The level scene's part of the menus, built after the camera: the GameplayMenuManager over the Gameplay
-        /// panel of the menus that came along from the menu scene (BuildMenus), with the pause camera (a sky-blue
-        /// background), its handler and the CaptureManager.
+        /// The level scene's menus (BuildLevelMenus), built after the camera, and the GameplayMenuManager over their
+        /// Gameplay panel, with the pause camera (a sky-blue background), its handler and the CaptureManager.
         /// </summary>
         public static GameplayMenuManager BuildGameplayMenus()
         {
+            var menus = BuildLevelMenus();
             var root = new GameObject("GameplayMenuManager");
             root.SetActive(false);
             var manager = root.AddComponent<GameplayMenuManager>();
-            manager.gameplayCanvas = MenuSystem.Instance.panels.Find(p => p.name == "Gameplay").GetComponent<CanvasGroup>();
+            manager.gameplayCanvas = menus.panels.Find(p => p.name == "Gameplay").GetComponent<CanvasGroup>();
             manager.pauseMenuCamera = child(root, "PauseCamera", typeof(Camera)).GetComponent<Camera>();
             manager.pauseMenuCamera.backgroundColor = new Color(0.4f, 0.6f, 0.8f);
             manager.pauseMenuCamera.enabled = false;

@@ -20,8 +20,8 @@ namespace Game.Tests.Pause
             var c = Riding.Ride.Level();
             Riding.Ride.Gate(Checkpoints.CheckpointTypes.Entry, 3f);
             new GameObject("Main Camera", typeof(Camera)).tag = "MainCamera";
-            GamePrefabs.BuildMenus().GoToMenuByPanelName("Gameplay");
             GamePrefabs.BuildGameplayMenus();
+            MenuSystem.Instance.GoToMenuByPanelName("Gameplay");
             StoryManager.Instance.onClickToPlayEvent();
             Riding.Ride.Go.Press();
             Riding.Ride.For(seconds);

@@ -53,12 +53,10 @@ namespace Game.Tests.Screens
             Assert.False(tracks[0].TimeLike.activeSelf);
 
             Click("StartMenu/TrackPage/Tracks/TrialsPark_001/Xtreme");
-            Assert.True(MainPopup.Instance.contents.activeSelf);
             Assert.Equal("TrialsPark_001", SceneManager.GetActiveScene().name);
             Assert.Equal(ChallengeTypes.Trick, StoryManager.Instance.getActiveChallenge().challengeType);
             Assert.Equal(1, PlayerPrefs.GetInt("TrialsPark_Regular", 0));
             EngineHost.Step();
-            Assert.False(MainPopup.Instance.contents.activeSelf);
             Assert.True(Shown("TapToStart"));
         }
 
@@ -77,7 +75,6 @@ namespace Game.Tests.Screens
             Assert.Equal("TrialsPark #1-Reverse", popup.trackInfoText.text);
 
             popup.OnButtonClick();
-            Assert.True(Shown("Loading"));
             Assert.Equal("TrialsPark_001", SceneManager.GetActiveScene().name);
             Assert.Equal(ChallengeTypes.Reverse, StoryManager.Instance.getActiveChallenge().challengeType);
         }
@@ -113,7 +110,6 @@ namespace Game.Tests.Screens
             var story = StoryManager.Instance;
             Play(ChallengeTypes.Time);
             Click("TapToStart/Exit");
-            Assert.True(Shown("Loading"));
             EngineHost.Step();
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
             Assert.True(Shown("StartMenu"));
@@ -125,7 +121,7 @@ namespace Game.Tests.Screens
         public void InATimeRunTheTimerCountsUpAndTurnsAmberNearAndRedPastTheBronzeTime()
         {
             var story = FinishTrackTests.LoadLevel();
-            GamePrefabs.BuildMenus().GoToMenuByPanelName("Gameplay");
+            GamePrefabs.BuildLevelMenus().GoToMenuByPanelName("Gameplay");
             EngineHost.Step();
             Assert.Equal(new[] { true, false, false }, new[] { "Timer", "Tricks", "Xtreme" }.Select(r => Shown("Gameplay/Readouts/" + r)));
             story.onClickToPlayEvent();
@@ -145,7 +141,7 @@ namespace Game.Tests.Screens
         {
             var story = FinishTrackTests.LoadLevel();
             story.setActiveChallenge(new ChallengeParameters { challengeType = ChallengeTypes.Xtreme });
-            var menus = GamePrefabs.BuildMenus();
+            var menus = GamePrefabs.BuildLevelMenus();
             var hud = Child(menus.gameObject, "Hud");
             hud.SetActive(false);
             var modes = new[] { ChallengeTypes.Time, ChallengeTypes.Trick, ChallengeTypes.Xtreme }.Select(type =>
@@ -178,7 +174,7 @@ namespace Game.Tests.Screens
         public void TheFinishScreenShowsTheRunsMedalStampsAndStats()
         {
             var story = FinishTrackTests.LoadLevel();
-            GamePrefabs.BuildMenus();
+            GamePrefabs.BuildLevelMenus();
             FinishTrackTests.Ride(story, 25f);
             Assert.True(Shown("FinishLevel"));
             Assert.Equal("Gold", Get<Image>("FinishLevel/Highlights/ChallengeIcon").sprite.name);
