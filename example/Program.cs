@@ -165,7 +165,8 @@ namespace Example
             Console.WriteLine($"resumed: time scale {Time.timeScale}, bike back at z {c.PathCenter.transform.position.z:F1}");
         }
 
-        static void Click(string path) => GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
+        /// <summary>Clicks the button at the path, as a tap on it would.</summary>
+        public static void Click(string path) => GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
 
         /// <summary>A one-finger drag over half a second.</summary>
         static void Drag(Vector2 from, Vector2 to)

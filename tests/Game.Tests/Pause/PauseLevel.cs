@@ -28,7 +28,7 @@ namespace Game.Tests.Pause
             return c;
         }
 
-        public static void Click(string path) => GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
+        public static void Click(string path) => Example.Program.Click(path);
 
         /// <summary>A one-finger drag in ten frames of 0.02 s.</summary>
         public static void Drag(Vector2 from, Vector2 to)

@@ -59,7 +59,7 @@ namespace Game.Tests.Screens
         public static T Get<T>(string path) => GameObject.Find("Menus/" + path).GetComponent<T>();
         public static string Text(string path) => Get<TextMeshProUGUI>(path).text;
         public static bool Shown(string path) => GameObject.Find("Menus/" + path) != null;
-        public static void Click(string path) => Get<Button>(path).onClick.Invoke();
+        public static void Click(string path) => Example.Program.Click("Menus/" + path);
 
         /// <summary>Presses a tap-or-hold button and lets go after the given seconds (frames of 0.02 s).</summary>
         public static void Press(string path, float seconds)
