@@ -21,6 +21,7 @@ namespace Example
     public static class Program
     {
         static CameraMan_BaseClass rig;
+        static bool trickShown;
 
         public static void Main()
         {
@@ -202,10 +203,14 @@ namespace Example
             }
         }
 
-        /// <summary>Runs frames of 0.02 s, and prints the camera whenever its newest rig changes.</summary>
+        /// <summary>Runs frames of 0.02 s, and prints the trick popup as it shows and the camera whenever its newest rig
+        /// changes.</summary>
         static void Frames(float seconds)
         {
             EngineHost.Run(seconds, 0.02f);
+            var popup = Object.FindObjectOfType<TrickPopup>();
+            if (popup != null && popup.popup.activeSelf && !trickShown) Console.WriteLine($"trick popup: {popup.label.text}");
+            trickShown = popup != null && popup.popup.activeSelf;
             var cam = CameraMan.Instance;
             if (cam == null || cam.CameraRigStack.Count == 0) return;
             var newest = cam.CameraRigStack.Last();

@@ -673,7 +673,7 @@ namespace MIVATOR
             
             LayerMask mask = (LayerMask) (1 << 3);
             //if there are any collisions, character is obscurred
-            if (Physics.RaycastAll(Camera.main.transform.position, dirToCharacter.normalized, distToCharacter).Length>0)
+            if (Physics.RaycastAll(Camera.main.transform.position, dirToCharacter.normalized, distToCharacter, mask).Length>0)
             {
                 return false;
             }

@@ -126,7 +126,6 @@ namespace MIVATOR
             Vector3 level = new Vector3(forward.x, 0f, forward.z);
             float curvature = level.sqrMagnitude > 1e-6f ? Vector3.Cross(forward, spline.GetCurvature(parameter)).y / Mathf.Pow(level.magnitude, 3f) : 0f;
             leanRadius = Mathf.Abs(curvature) > 1e-4f ? 1f / curvature : 0f;
-            leanRadiusCenter = pathPoint + Vector3.Cross(Vector3.up, level.normalized) * leanRadius;
 
             specialPathAlignModePrevious = specialPathAlignMode;
             specialPathAlignMode = false;
@@ -140,6 +139,9 @@ namespace MIVATOR
 
             rotation = pathRotation * Quaternion.Euler(0f, yawOffsetDeg, 0f);
             eulerRotation = rotation.eulerAngles;
+            // The centre a bicycle turns about: on the line of its rear axle, at the lean radius.
+            float rearAxle = target.transform.InverseTransformPoint(CharacterLookup.Instance.RearWheel.transform.position).z;
+            leanRadiusCenter = pathPoint + rotation * Vector3.forward * rearAxle + Vector3.Cross(Vector3.up, level.normalized) * leanRadius;
         }
 
         public void SetPathRotationOffset(Vector3 offset)

@@ -8,8 +8,8 @@ using System.Linq;
 
 namespace MIVATOR {
 /// <summary>
-/// Records its rigidbodies' local transforms while the game runs at normal speed, and replays them
-/// as animation when paused.
+/// Records its rigidbodies' local transforms while the game runs, slowed or not, and replays them
+/// as animation when paused (time scale 0).
 /// </summary>
 public class PauseReplayRigidBodyHandler : MonoBehaviour {
 	#region storage for halting rigidbody
@@ -224,8 +224,8 @@ public class PauseReplayRigidBodyHandler : MonoBehaviour {
 	
 	public void Update () {
 
-		// Set the playback and recording states
-		if( Time.timeScale == 1f ){
+		// Set the playback and recording states: record while time runs, slowed or not; play back only while paused
+		if( Time.timeScale != 0f ){
 			handlerState = HandlerStates.Recording;
 			}
 		else{

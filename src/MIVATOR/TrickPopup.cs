@@ -36,6 +36,11 @@ namespace MIVATOR
             StartCoroutine(hideAfterDelay());
         }
 
+        void OnDisable()
+        {
+            popup.SetActive(false);
+        }
+
         IEnumerator hideAfterDelay()
         {
             popup.SetActive(true);

@@ -1,7 +1,8 @@
 // Stand-ins for UnityEngine.Animator, StateMachineBehaviour and AnimatorStateInfo (Unity engine, not available
 // here). There is no controller asset: the Animator keeps the parameters that scripts set, and Play(state) calls
 // the StateMachineBehaviours that the host attached to the state left and the state entered
-// (EngineHost.AttachStateBehaviour). Nothing is animated.
+// (EngineHost.AttachStateBehaviour); the first state attached is the default one, entered afresh each time the
+// Animator becomes active. Nothing is animated.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -30,6 +31,13 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => m_Bools[name] = value;
 
         public bool GetBool(string name) => m_Bools.TryGetValue(name, out var value) && value;
+
+        /// <summary>Enters the default (first) state afresh, as the engine does when the Animator becomes active.</summary>
+        internal void EnterDefaultState()
+        {
+            m_State = null;
+            if (enabled && m_StateBehaviours.Count > 0) Play(m_StateBehaviours[0].Key);
+        }
 
         public void Play(string stateName)
         {

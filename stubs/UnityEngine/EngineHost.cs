@@ -51,7 +51,8 @@ namespace UnityEngine
         }
 
         /// <summary>Attaches a StateMachineBehaviour to a state of the animator's controller: Animator.Play calls
-        /// its OnStateExit and OnStateEnter as the state is left and entered.</summary>
+        /// its OnStateExit and OnStateEnter as the state is left and entered. The first state attached is the
+        /// default one, entered each time the Animator becomes active.</summary>
         public static void AttachStateBehaviour(Animator animator, string state, StateMachineBehaviour behaviour) =>
             animator.m_StateBehaviours.Add(new KeyValuePair<string, StateMachineBehaviour>(state, behaviour));
 
@@ -221,6 +222,8 @@ namespace UnityEngine
         {
             foreach (var behaviour in go.m_Components.OfType<MonoBehaviour>().ToList())
                 if (!behaviour.m_Destroyed && go.activeInHierarchy) Wake(behaviour);
+            foreach (var animator in go.m_Components.OfType<Animator>().ToList())
+                if (go.activeInHierarchy) animator.EnterDefaultState();
             foreach (var child in go.transform.m_Children.ToList())
                 if (child.gameObject.m_ActiveSelf) Activate(child.gameObject);
         }

@@ -28,13 +28,14 @@ namespace MIVATOR
         }
 
         /// <summary>
-        /// A level scene's menus: the MenuSystem with Loading, TapToStart, Gameplay (the pause and reset buttons and the
-        /// readouts), Pause and FinishLevel (the highlights and stats), and the EventSystem.
+        /// A level scene's menus: the MenuSystem with Loading, TapToStart, Gameplay (its Animator state hook, the pause
+        /// and reset buttons and the readouts), Pause and FinishLevel (the highlights and stats), and the EventSystem.
         /// </summary>
         public static MenuSystem BuildLevelMenus()
         {
             var menus = menuRoot();
             var gameplay = panel(menus, "Gameplay");
+            EngineHost.AttachStateBehaviour(gameplay.AddComponent<Animator>(), "Gameplay", new InGameStates_Gameplay());
             button(gameplay, "PauseButton").AddComponent<UIPauseButton>().setPauseState = true;
             resetButton(gameplay);
             readouts(gameplay);
@@ -147,12 +148,14 @@ namespace MIVATOR
         }
 
         /// <summary>
-        /// The tap-to-start panel: the location and track number, the encouragement, the challenge options (a button
-        /// with its medal per challenge, the locks, the red ring), the exit button and the tap-to-start area.
+        /// The tap-to-start panel (its Animator state hook): the location and track number, the encouragement, the
+        /// challenge options (a button with its medal per challenge, the locks, the red ring), the exit button and the
+        /// tap-to-start area.
         /// </summary>
         static GameObject tapToStart(GameObject menus)
         {
             var go = panel(menus, "TapToStart");
+            EngineHost.AttachStateBehaviour(go.AddComponent<Animator>(), "TapToStart", new InGameStates_TapToStart());
             var tap = go.AddComponent<TapToStartHandler>();
             tap.tapSoStartButtonHandler = child(go, "TapArea", typeof(RectTransform), typeof(Image), typeof(UILongShortButtonHandler)).GetComponent<UILongShortButtonHandler>();
             tap.exitButton = button(go, "Exit").GetComponent<Button>();
@@ -198,7 +201,7 @@ namespace MIVATOR
 
         /// <summary>
         /// The readouts during a ride: the timer (amber near, red past the bronze time), the trick points and the
-        /// Xtreme crash icon, switched by challenge; and the progress along the track.
+        /// Xtreme crash icon, switched by challenge; the progress along the track; and the hidden trick popup.
         /// </summary>
         static void readouts(GameObject gameplay)
         {
@@ -217,6 +220,10 @@ namespace MIVATOR
             toggles.TricksObj = tricks.gameObject;
             toggles.XtremeObj = xtreme.gameObject;
             child(gameplay, "Progress", typeof(Text), typeof(UIProgressDisplay));
+            var trickPopup = child(gameplay, "TrickPopup").AddComponent<TrickPopup>();
+            trickPopup.popup = child(trickPopup.gameObject, "Popup");
+            trickPopup.label = child(trickPopup.popup, "Label", typeof(Text)).GetComponent<Text>();
+            trickPopup.popup.SetActive(false);
         }
 
         /// <summary>

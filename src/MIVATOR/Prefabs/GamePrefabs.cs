@@ -50,7 +50,7 @@ namespace MIVATOR
 
         /// <summary>
         /// The touch canvas holding the joystick, the go and stop buttons and the swipe bounds (the right half of the
-        /// screen), the display canvas and the EasyTouch object.
+        /// screen), the display canvas with the joystick ring over its pad and thumb, and the EasyTouch object.
         /// </summary>
         static GameObject inputComponent()
         {
@@ -65,6 +65,16 @@ namespace MIVATOR
             input.SwipeAreaBounds = child(input.MainCanvas, "SwipeAreaBounds", typeof(RectTransform));
             input.SwipeAreaBounds.transform.position = new Vector3(Screen.width * 0.75f, Screen.height * 0.5f, 0);
             input.SwipeAreaBounds.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width * 0.5f, Screen.height);
+            var pad = child(input.displayCanvas.gameObject, "Pad", typeof(Image));
+            pad.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
+            var ring = child(input.displayCanvas.gameObject, "Ring", typeof(Image)).AddComponent<InputCircleScale>();
+            ring.thumbRT = child(pad, "Thumb", typeof(RectTransform)).GetComponent<RectTransform>();
+            ring.OverlayImage = pad.GetComponent<Image>();
+            ring.goColor = Color.green;
+            ring.stopColor = Color.red;
+            ring.inactiveColor = new Color(1f, 1f, 1f, 0.5f);
+            ring.recoilAnim = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0.5f));
+            ring.fadeAnim = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
             return root;
         }
     }

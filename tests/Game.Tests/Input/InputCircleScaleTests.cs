@@ -11,21 +11,12 @@ namespace Game.Tests.Input
         private InputCircleScale circle;
         private Image ring;
 
-        /// <summary>The ring (an Image) on the display canvas, with the thumb on a 200x200 pad.</summary>
+        /// <summary>The InputComponent prefab with its ring (an Image) on the display canvas, the thumb on a 200x200 pad.</summary>
         private void Build()
         {
             input = InputComponentTests.Spawn();
-            var pad = InputComponentTests.Child(input.displayCanvas.gameObject, "Pad", typeof(Image));
-            pad.GetComponent<RectTransform>().sizeDelta = new Vector2(200, 200);
-            ring = InputComponentTests.Child(input.displayCanvas.gameObject, "Ring", typeof(Image)).GetComponent<Image>();
-            circle = ring.gameObject.AddComponent<InputCircleScale>();
-            circle.thumbRT = InputComponentTests.Child(pad, "Thumb", typeof(RectTransform)).GetComponent<RectTransform>();
-            circle.OverlayImage = pad.GetComponent<Image>();
-            circle.goColor = Color.green;
-            circle.stopColor = Color.red;
-            circle.inactiveColor = new Color(1f, 1f, 1f, 0.5f);
-            circle.recoilAnim = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0.5f));
-            circle.fadeAnim = new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0f));
+            circle = input.displayCanvas.GetComponentInChildren<InputCircleScale>();
+            ring = circle.GetComponent<Image>();
             EngineHost.Step();
             input.EnableGameplayControls(true);
         }

@@ -33,6 +33,18 @@ namespace Game.Tests.Riding
 
         private static Vector3 V(float x, float y, float z) => new Vector3(x, y, z);
 
+        /// <summary>The rider's path centre with its rear wheel 0.5 m behind; the rider's lookup is idle.</summary>
+        private static GameObject Rider()
+        {
+            var rider = new GameObject("PathCenter");
+            var lookup = rider.AddComponent<CharacterLookup>();
+            lookup.enabled = false;
+            lookup.RearWheel = new GameObject("RearWheel");
+            lookup.RearWheel.transform.SetParent(rider.transform, false);
+            lookup.RearWheel.transform.localPosition = V(0f, 0f, -0.5f);
+            return rider;
+        }
+
         private static Vector3 Snap(PathComponent path, GameObject target, float searchDiameter, float yaw = 0f)
         {
             path.GetNearestTransformOnPath(searchDiameter, target, yaw, out var position, out var rotation, out _);
@@ -49,7 +61,7 @@ namespace Game.Tests.Riding
                 new[] { V(0, 4, 20), V(5, 4, 25), V(10, 4, 20), V(10, 4, 0) });
             var second = path.splines[1];
             path.specialAlignSections.Add(new PathComponent.AlignSection { spline = second, start = 0f, end = 1f });
-            var rider = new GameObject("PathCenter");
+            var rider = Rider();
 
             // Only the sideways offset is removed; facing back down the climb with the yaw offset.
             rider.transform.position = V(0.5f, 3f, 5f);
@@ -80,7 +92,7 @@ namespace Game.Tests.Riding
         public void SpeedsComeFromTheTargetsMotionSinceTheLastStep()
         {
             var path = Track(new[] { V(0, 0, 0), V(0, 0, 10), V(0, 0, 20) });
-            var rider = new GameObject("PathCenter");
+            var rider = Rider();
             rider.transform.position = V(0f, 1f, 5f);
             Snap(path, rider, 0f);
             EngineHost.Step();
@@ -93,6 +105,14 @@ namespace Game.Tests.Riding
             Assert.Equal(Mathf.Sqrt(0.05f) / dt, path.GetHorizontalSpeed(), 3);
             Assert.Equal(-0.1f / dt, path.GetVerticalSpeed(), 3);
             Assert.True(path.getTimeSinceFirstRun() > 0f);
+        }
+
+        /// <summary>The turn's centre is square to the rear axle, at the lean radius to the right (left if negative).</summary>
+        private static void AssertCenterOnTheRearAxleLine(PathComponent path, GameObject rider)
+        {
+            var toCenter = path.GetLeanRadiusCenter() - rider.GetComponent<CharacterLookup>().RearWheel.transform.position;
+            Assert.Equal(0f, Vector3.Dot(toCenter, rider.transform.forward), 3);
+            Assert.Equal(path.GetLeanRadius(), Vector3.Dot(toCenter, rider.transform.right), 3);
         }
 
         [Fact]
@@ -108,17 +128,17 @@ namespace Game.Tests.Riding
                 left[i] = V(10f + 10f * Mathf.Sin(a), 0f, 20f - 10f * Mathf.Cos(a));
             }
             var path = Track(right, left);
-            var rider = new GameObject("PathCenter");
+            var rider = Rider();
 
             rider.transform.position = V(10f - 7.07f, 1f, 7.07f);
             Snap(path, rider, 0f);
             Assert.InRange(path.GetLeanRadius(), 9.5f, 10.5f);
-            Assert.True((path.GetLeanRadiusCenter() - V(10f, 0f, 0f)).magnitude < 0.5f);
+            AssertCenterOnTheRearAxleLine(path, rider);
 
             rider.transform.position = V(17.07f, 1f, 12.93f);
             Snap(path, rider, 0f);
             Assert.InRange(path.GetLeanRadius(), -10.5f, -9.5f);
-            Assert.True((path.GetLeanRadiusCenter() - V(10f, 0f, 20f)).magnitude < 0.5f);
+            AssertCenterOnTheRearAxleLine(path, rider);
         }
     }
 }

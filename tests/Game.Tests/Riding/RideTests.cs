@@ -1,6 +1,7 @@
 using System.Linq;
 using HedgehogTeam.EasyTouch;
 using MIVATOR;
+using Teldalix.SuperSplines;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -61,9 +62,11 @@ namespace Game.Tests.Riding
         }
 
         [Fact]
-        public void ABackflipScoresAFlipOnceTheRunHasStarted()
+        public void ABackflipScoresAFlipOnceTheRunHasStartedAndShowsItsPopup()
         {
             var c = Ride.Level();
+            GamePrefabs.BuildLevelMenus().GoToMenuByPanelName("Gameplay");
+            var popup = Object.FindObjectOfType<TrickPopup>();
             Ride.Gate(Checkpoints.CheckpointTypes.Entry, 3f);
             var flips = 0;
             GameplayPhysics.Instance.onTrickFlip += times => flips = times;
@@ -78,12 +81,19 @@ namespace Game.Tests.Riding
             Assert.Equal(1, flips);
             Assert.Equal(1, PlayerObserver.Instance.flipCount);
             Assert.True(PlayerObserver.Instance.getTrickPoints() > 0);
+            Assert.True(popup.popup.activeSelf);
+            Assert.Contains("Flip", popup.label.text);
+            Ride.Stop.Press();
+            Ride.For(3f);
+            Assert.False(popup.popup.activeSelf);
         }
 
         [Fact]
-        public void TheStickPosesTheRiderAndPedalLeaningWaitsForTheGameplayState()
+        public void TheStickPosesTheRiderAndLeaningWaitsForTheGameplayPanel()
         {
             var c = Ride.Level();
+            var menus = GamePrefabs.BuildLevelMenus();
+            menus.GoToMenuByPanelName("TapToStart");
             Ride.Stick.Move(new Vector2(1f, 0f));
             Ride.For(0.3f);
             Assert.Equal(0.3f, c.AnimTorso.transform.localPosition.z, 2);
@@ -93,13 +103,35 @@ namespace Game.Tests.Riding
             Ride.Go.Press();
             Ride.For(0.5f);
             Assert.Equal(Vector3.zero, c.AnimBikeSideLean.transform.localEulerAngles);
-            var animator = new GameObject("States").AddComponent<Animator>();
-            EngineHost.AttachStateBehaviour(animator, "Gameplay", new InGameStates_Gameplay());
-            animator.Play("Gameplay");
+            menus.GoToMenuByPanelName("Gameplay");
             Assert.Equal(CharacterLookup.GameplayStates.Gameplay, c.GameplayState);
             Ride.For(0.1f);
             Assert.NotEqual(Vector3.zero, c.AnimBikeSideLean.transform.localEulerAngles);
             Assert.NotEqual(Vector3.zero, c.AnimCranks.transform.localEulerAngles);
+            Assert.Equal(0f, c.AnimForks.transform.localEulerAngles.y);
+        }
+
+        [Fact]
+        public void InABendTheForkTurnsInsideTheMoreTheTighterTheBend()
+        {
+            var angles = new[] { 40f, 20f }.Select(radius =>
+            {
+                EngineHost.Reset();
+                var c = Ride.Level();
+                // The track bends right about a centre at the radius from the start gate.
+                var nodes = Object.FindObjectOfType<Spline>().Nodes;
+                for (var i = 0; i < nodes.Count; i++)
+                {
+                    var angle = (i * 20f - 10f) / radius;
+                    nodes[i].transform.position = new Vector3(radius - radius * Mathf.Cos(angle), 0f, radius * Mathf.Sin(angle));
+                }
+                PathComponent.Instance.SetParameterRanges();
+                GamePrefabs.BuildLevelMenus().GoToMenuByPanelName("Gameplay");
+                Ride.Go.Press();
+                Ride.For(1f);
+                return c.AnimForks.transform.localEulerAngles.y;
+            }).ToList();
+            Assert.InRange(angles[0], 0.1f, angles[1] - 0.1f);
         }
 
         [Fact]
@@ -126,8 +158,9 @@ namespace Game.Tests.Riding
             Assert.Contains(material, c.geometryMaterialGroups);
 
             var camera = new GameObject("Camera", typeof(UnityEngine.Camera)) { tag = "MainCamera" };
-            camera.transform.position = new Vector3(0f, 1.25f, 10f);
-            var wall = Ride.Box("Wall", new Vector3(0f, 1f, 5f), new Vector3(4f, 4f, 1f));
+            camera.transform.position = new Vector3(-4f, 1.25f, 0f);
+            var wall = Ride.Box("Wall", new Vector3(-3f, 1f, 0f), new Vector3(1f, 4f, 4f));
+            wall.layer = LayerMask.NameToLayer("Ground");
             Ride.For(0.4f);
             Assert.Equal(0f, material.GetFloat("_xrayOpacity"));
             Ride.For(0.4f);

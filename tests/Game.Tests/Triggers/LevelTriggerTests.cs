@@ -56,25 +56,26 @@ namespace Game.Tests.Triggers
         }
 
         [Fact]
-        public void FirstBikeEntrySlowsTimeForAboutFiveRealSecondsOnce()
+        public void FirstBikeEntrySlowsTimeForAboutFiveRealSecondsOnceAndTheRiderRidesOnSlowed()
         {
-            Trigger(new Vector3(2f, 2f, 2f)).AddComponent<TrailerSlowMotionTrigger>();
-            var bike = Body("Bike", new Vector3(-3f, 0f, 0f));
-            EngineHost.Step();
-
-            bike.transform.position = Vector3.zero;
-            EngineHost.Step(0.02f);
+            var c = Riding.Ride.Level();
+            Riding.Ride.Gate(Checkpoints.CheckpointTypes.Entry, 1f);
+            Trigger(new Vector3(4f, 4f, 1f)).AddComponent<TrailerSlowMotionTrigger>().transform.position = new Vector3(0f, 1f, 3f);
+            Riding.Ride.Go.Press();
+            for (var i = 0; i < 200 && Time.timeScale == 1f; i++) Riding.Ride.For(0.02f);
             Assert.Equal(0.2f, Time.timeScale);
             Assert.Equal(0.004f, Time.fixedDeltaTime, 6);
-            EngineHost.Run(4.9f);
+            var z = c.PathCenter.transform.position.z;
+            EngineHost.Run(4.8f, 0.02f);
             Assert.Equal(0.2f, Time.timeScale);
-            EngineHost.Run(0.2f);
+            Assert.True(c.PathCenter.transform.position.z > z + 1f);
+            EngineHost.Run(0.3f, 0.02f);
             Assert.Equal(1f, Time.timeScale);
             Assert.Equal(0.02f, Time.fixedDeltaTime, 6);
 
-            bike.transform.position = new Vector3(-3f, 0f, 0f);
+            var bike = Body("Bike", new Vector3(0f, 1f, 0f));
             EngineHost.Step(0.02f);
-            bike.transform.position = Vector3.zero;
+            bike.transform.position = new Vector3(0f, 1f, 3f);
             EngineHost.Step(0.02f);
             Assert.Equal(1f, Time.timeScale);
         }
