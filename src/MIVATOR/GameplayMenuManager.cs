@@ -97,6 +97,8 @@ namespace MIVATOR{
             mainGameplayCamera.gameObject.SetActive(false);
             pauseMenuCamera.enabled = true;
             pauseMenuCamera.gameObject.SetActive(true);
+            // The Pause panel's FOV bar reads the pause camera's FOV when it opens, before enablePauseCam runs.
+            pauseMenuCamera.fieldOfView = mainGameplayCamera.fieldOfView;
 
             StartCoroutine(enablePauseCam());
 

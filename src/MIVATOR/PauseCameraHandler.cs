@@ -29,7 +29,10 @@ namespace MIVATOR
         public void OnStartPauseCamera(Transform gameplayCam)
         {
             gameplayCamera = gameplayCam;
-            target = CharacterLookup.Instance.PathCenter.transform;
+            // The rider as CameraMan follows him: the path centre while riding, the ragdoll while crashed (the path
+            // centre is parked far below then).
+            CharacterLookup c = CharacterLookup.Instance;
+            target = c.GetCrashState() ? c.RagdollRootRider.transform : c.PathCenter.transform;
             offset = gameplayCam.position - target.position;
             pauseCamera.transform.position = gameplayCam.position;
             pauseCamera.transform.rotation = gameplayCam.rotation;

@@ -130,7 +130,7 @@ namespace MIVATOR
                         playbackEnd += tmpFloat;
                         validateTimes();
 
-                        PlayerObserver.Instance.addAltTimeOffset(tmpFloat);
+                        PlayerObserver.Instance.addAltTimeOffset(-tmpFloat);
                         setDisplayText(playbackCurrentTime);
                     }
                 }

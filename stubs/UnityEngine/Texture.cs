@@ -112,6 +112,9 @@ namespace UnityEngine
     /// <summary>Stand-in for UnityEngine.Sprite: an image asset (a rect of a texture), drawn by nothing here.</summary>
     public class Sprite : Object
     {
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite();
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => new Sprite { texture = texture, rect = rect };
     }
 }

@@ -22,7 +22,8 @@ namespace Game.Tests.Camera
 
             EngineHost.Step();
             var grab = thumbnail.buttonImage.sprite;
-            Assert.NotNull(grab);
+            Assert.Equal(new Rect(0f, 0f, Screen.width, Screen.height), grab.rect);
+            Assert.Equal(Color.black, grab.texture.GetPixels()[0]);
             Assert.NotNull(look.rImage.material);
             thumbnail.updateButton();
             EngineHost.Step();

@@ -44,12 +44,30 @@ namespace Game.Tests.Pause
             Assert.True(main.enabled && !pause.gameObject.activeSelf && InputComponent.Instance.isControlEnabled());
             Assert.Equal(main.transform.position, pause.transform.position);
             Assert.Equal(50f, pause.fieldOfView);
+
+            // Paused while crashed (the path centre parked far below), the pause camera starts at the gameplay
+            // camera and stays by the rider as the view goes back to before the crash and forward again.
+            var crash = PlayerObserver.Instance.currentRaceTime;
+            CrashHandler.Instance.onCrash(true);
+            Ride.For(0.5f);
+            main.transform.position = c.RagdollRootRider.transform.position + new Vector3(-3f, 1f, 0f);
+            Click("Menus/Gameplay/PauseButton");
+            Ride.For(0.1f);
+            var paused = PlayerObserver.Instance.getAltTime();
+            Assert.Equal(main.transform.position, pause.transform.position);
+            PlayerObserver.Instance.setAltTimeManually(crash - 0.3f);
+            Ride.For(0.1f);
+            Assert.True(Vector3.Distance(pause.transform.position, c.PathCenter.transform.position) < 5f);
+            PlayerObserver.Instance.setAltTimeManually(paused);
+            Ride.For(0.1f);
+            Assert.True(Vector3.Distance(pause.transform.position, c.RagdollRootRider.transform.position) < 5f);
         }
 
         [Fact]
         public void DragsScrubTheViewedTimeAndTheFieldOfViewWithMomentumWhilePaused()
         {
             Build(3f);
+            Camera.main.fieldOfView = 50f;
             var observer = PlayerObserver.Instance;
             Click("Menus/Gameplay/PauseButton");
             Ride.For(0.1f);
@@ -64,9 +82,9 @@ namespace Game.Tests.Pause
             var marker = GameObject.Find("Menus/Pause/ReplayScrub/Marker").transform;
             Assert.Equal((observer.getAltTime() / observer.getMaxTime() - 0.5f) * 1536f, marker.localPosition.x, 2);
 
-            // Rightward on the top bar widens the pause camera's view, up to 130 degrees.
+            // Rightward on the top bar widens the pause camera's view from the gameplay camera's, up to 130 degrees.
             Drag(new Vector2(300f, 980f), new Vector2(1700f, 980f));
-            Assert.InRange(GameplayMenuManager.Instance.pauseMenuCamera.fieldOfView, 61f, 129f);
+            Assert.Equal(95.57f, GameplayMenuManager.Instance.pauseMenuCamera.fieldOfView, 2);
             Ride.For(1f);
             Assert.Equal(130f, GameplayMenuManager.Instance.pauseMenuCamera.fieldOfView);
 
@@ -93,6 +111,15 @@ namespace Game.Tests.Pause
             clip.syncWithPlayerObserver();
             Assert.Equal(5f, PauseReplayTimeController.playbackStart, 3);
             Assert.Equal(10f, PauseReplayTimeController.playbackEnd, 3);
+
+            // Dragged right across the Scrub control, the window and the viewed time move 1 s later.
+            clip.controlType = PauseReplayTimeController.ControlType.Scrub;
+            clip.multiplier = 0.05f;
+            observer.setAltTimeManually(5f);
+            clip.syncWithPlayerObserver();
+            Drag(Vector2.zero, new Vector2(40f, 0f));
+            Assert.Equal(3.5f, PauseReplayTimeController.playbackStart, 3);
+            Assert.Equal(6f, observer.getAltTime(), 3);
         }
 
         [Fact]
