@@ -30,27 +30,39 @@ namespace MIVATOR
 			}
 		}
 		/// <summary>
+		/// Keeps the five blends under "PhysicsPrefs", where the rider loads them from.
+		/// </summary>
+		void save()
+		{
+			UserPrefs.Save( "PhysicsPrefs", new PhysicsPrefs.PhysicsPrefsData { stop = c.Phys.Stop.blend, go = c.Phys.Go.blend, lean = c.Phys.Lean.blend, spin = c.Phys.Spin.blend, jump = c.Phys.Jump.blend } );
+		}
+		/// <summary>
 		/// These handlers rely on Update having filled c first.
 		/// </summary>
 		public void OnChangeStop( Slider slider )
 		{
 			c.Phys.Stop.setBlend( slider.value );
+			save();
 		}
 		public void OnChangeGo( Slider slider )
 		{
 			c.Phys.Go.setBlend( slider.value );
+			save();
 		}
 		public void OnChangeLean( Slider slider )
 		{
 			c.Phys.Lean.setBlend( slider.value );
+			save();
 		}
 		public void OnChangeSpin( Slider slider )
 		{
 			c.Phys.Spin.setBlend( slider.value );
+			save();
 		}
 		public void OnChangeJump( Slider slider )
 		{
 			c.Phys.Jump.setBlend( slider.value );
+			save();
 		}
 	}
 }

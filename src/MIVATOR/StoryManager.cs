@@ -48,6 +48,7 @@ namespace MIVATOR
             {
                 Instance.devMode = state;
             }
+            PlayerPrefs.SetInt("DevMode", state ? 1 : 0);
         }
 
         /// <summary>
@@ -229,6 +230,16 @@ namespace MIVATOR
             PlayerPrefs.SetFloat(key, level);
         }
 
+        /// <summary>
+        /// Puts the saved quality and music and sfx volumes in effect, the defaults where none are saved.
+        /// </summary>
+        void Start()
+        {
+            QualitySettings.SetQualityLevel(UserPrefs.LoadData("UserPrefsData").quality);
+            SetAudioMixer(StoryManagerCoreClasses.AudioTargets.music, PlayerPrefs.GetFloat("musicVol", 1f));
+            SetAudioMixer(StoryManagerCoreClasses.AudioTargets.sfx, PlayerPrefs.GetFloat("sfxVol", 1f));
+        }
+
         public void OnLocalizationChangeEvent()
         {
             if (onLocalizationChange != null)
@@ -250,12 +261,16 @@ namespace MIVATOR
         }
 
         /// <summary>
-        /// Forgets all that the PlayerPrefs keep (volumes, language, dev mode, the last track of each location); the
-        /// saved progress and the wallet stay.
+        /// Forgets all that the PlayerPrefs keep (volumes, language, dev mode, the last track of each location) and puts
+        /// the saved quality and the default volumes in effect; the saved progress and the wallet stay.
         /// </summary>
         public static void clearPlayerPrefs()
         {
             PlayerPrefs.DeleteAll();
+            if (Instance != null)
+            {
+                Instance.Start();
+            }
         }
 
         /// <summary>

@@ -27,8 +27,7 @@ public class UIDevModeToggle : MonoBehaviour
     public void setState(bool stateVar)
     {
         state = stateVar;
-        // Toggling changes only the state in memory and StoryManager. The preference is read here
-        // but never written.
+        // StoryManager keeps the state and stores it in the preference.
         textMesh.SetTextID(!state ? "off" : "on");
         MIVATOR.StoryManager.SetDevMode(state);
     }

@@ -8,16 +8,17 @@ namespace MIVATOR
     public static partial class GamePrefabs
     {
         /// <summary>
-        /// The AudioManager's sounds, routed to the music and sfx groups; a looping sound's volume follows its level.
-        /// The clips are blank placeholders.
+        /// The AudioManager's sounds, routed to the music and sfx groups of the StoryManager's mixer, whose volumes the
+        /// options set; a looping sound's volume follows its level. The clips are blank placeholders.
         /// </summary>
         static GameObject audioManager()
         {
             var root = new GameObject("AudioManager");
             var audio = root.AddComponent<AudioManager>();
-            audio.audioMixerOutputMusic = new AudioMixerGroup { name = "Music" };
-            audio.audioMixerOutputSfx = new AudioMixerGroup { name = "SFX" };
-            audio.soundSourceGroup = new AudioManager.SoundSourceGroup { sounds = new List<AudioManager.SoundSource> { sound(AudioManager.AudioEvents.LevelEnd), sound(AudioManager.AudioEvents.Crash) } };
+            var mixer = (Resources.Load("Components/StoryManager") as GameObject).GetComponent<StoryManager>().audioMixer;
+            audio.audioMixerOutputMusic = new AudioMixerGroup { name = "Music", audioMixer = mixer };
+            audio.audioMixerOutputSfx = new AudioMixerGroup { name = "SFX", audioMixer = mixer };
+            audio.soundSourceGroup = new AudioManager.SoundSourceGroup { sounds = new List<AudioManager.SoundSource> { sound(AudioManager.AudioEvents.LevelEnd, StoryManagerCoreClasses.AudioTargets.music), sound(AudioManager.AudioEvents.Crash, StoryManagerCoreClasses.AudioTargets.sfx) } };
             audio.singleBrakeSound = single("brake", false);
             audio.singleSkidSound = single("skid", false);
             audio.CoastingSourceA = single("coastingA", true);
@@ -31,11 +32,12 @@ namespace MIVATOR
             return root;
         }
 
-        static AudioManager.SoundSource sound(AudioManager.AudioEvents audioEvent)
+        static AudioManager.SoundSource sound(AudioManager.AudioEvents audioEvent, StoryManagerCoreClasses.AudioTargets audioTarget)
         {
             var sound = create<AudioManager.SoundSource>();
             sound.description = audioEvent.ToString();
             sound.audioEvent = audioEvent;
+            sound.audioTarget = audioTarget;
             var clip = create<AudioManager.SoundClip>();
             clip.audioClip = new AudioClip { name = audioEvent.ToString() };
             sound.soundClips = new List<AudioManager.SoundClip> { clip };

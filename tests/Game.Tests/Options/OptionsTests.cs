@@ -17,7 +17,7 @@ namespace Game.Tests.Options
             return go.GetComponent<T>() ?? go.AddComponent<T>();
         }
 
-        static StoryManager Story()
+        internal static StoryManager Story()
         {
             GamePrefabs.Register();
             return CheckpointTests.Spawn<StoryManager>("Components/StoryManager");
@@ -35,7 +35,7 @@ namespace Game.Tests.Options
         static void Click(Component c) => c.GetComponent<Button>().onClick.Invoke();
 
         [Fact]
-        public void TheMusicToggleStartsFromTheStoredVolumeAndSetsTheMixerAndTheStoredVolume()
+        public void TheMusicToggleStartsFromTheStoredVolumeAndSetsTheMixerAndTheStoredVolumeInEffectAfterARestart()
         {
             var story = Story();
             PlayerPrefs.SetFloat("musicVol", 0f);
@@ -50,6 +50,15 @@ namespace Game.Tests.Options
             Assert.True(story.audioMixer.GetFloat("musicVol", out db) && db == 0f);
             EngineHost.Reset();
             Assert.Equal(1f, PlayerPrefs.GetFloat("musicVol", 0f));
+
+            // Music off, restart: the sounds' mixer has the music off from the start, and the crash plays on sfx.
+            PlayerPrefs.SetFloat("musicVol", 0f);
+            EngineHost.Reset();
+            Story();
+            var audio = CheckpointTests.Spawn<AudioManager>("Components/AudioManager");
+            EngineHost.Step();
+            Assert.True(audio.audioMixerOutputMusic.audioMixer.GetFloat("musicVol", out db) && db == -80f);
+            Assert.Same(audio.audioMixerOutputSfx, audio.GetComponents<AudioSource>().First(s => s.clip.name == "Crash").outputAudioMixerGroup);
         }
 
         [Fact]
@@ -66,21 +75,30 @@ namespace Game.Tests.Options
             Assert.Equal("Low", Text(label));
             Assert.Equal(1, QualitySettings.GetQualityLevel());
             Assert.Equal(1, UserPrefs.LoadData("UserPrefsData").quality);
+            EngineHost.Reset();
+            Story();
+            EngineHost.Step();
+            Assert.Equal(1, QualitySettings.GetQualityLevel());
         }
 
         [Fact]
-        public void TheDevModeToggleStartsFromThePreferenceAndChangesOnlyTheStoryManager()
+        public void TheDevModeToggleIsKeptAcrossRunsAndOpensEveryChallengeInADebugBuild()
         {
             Story();
-            PlayerPrefs.SetInt("DevMode", 1);
             var toggle = Toggle<UIDevModeToggle>(out var label);
             EngineHost.Step();
-            Assert.True(StoryManager.GetDevMode());
-
-            Click(toggle);
             Assert.Equal("Off", Text(label));
             Assert.False(StoryManager.GetDevMode());
-            Assert.Equal(1, PlayerPrefs.GetInt("DevMode", 0));
+
+            Click(toggle);
+            Assert.True(StoryManager.GetDevMode());
+            EngineHost.Reset();
+            Story();
+            Toggle<UIDevModeToggle>(out label);
+            Debug.isDebugBuild = true;
+            EngineHost.Step();
+            Assert.Equal("On", Text(label));
+            Assert.False(StoryManagerUtilities.GetLockStatusForChallengeBG(new StoryManagerCoreClasses.TrackItem(), StoryManagerCoreClasses.ChallengeTypes.Xtreme));
         }
 
         [Fact]

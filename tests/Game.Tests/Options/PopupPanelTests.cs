@@ -27,12 +27,14 @@ namespace Game.Tests.Options
             Object.FindObjectsOfType<T>().Select(c => label(c).text).ToArray();
 
         [Fact]
-        public void ResetPreferencesAsksFirstAndOnOkClearsThePrefsAndSettingsButKeepsTheWallet()
+        public void ResetPreferencesAsksFirstAndOnOkClearsThePrefsAndSettingsAndPutsTheDefaultsInEffectButKeepsTheWallet()
         {
+            var story = Story();
             var info = Screens.Screens.InfoBox();
             Popup<MainPopupPanelBase>(MainPopup.PanelTypes.Options, _ => { });
             MainPopup.Display(MainPopup.PanelTypes.Options);
             PlayerPrefs.SetInt("DevMode", 1);
+            story.SetAudioMixer(StoryManagerCoreClasses.AudioTargets.music, 0f);
             QualityManager.setQuality(2);
             UserPrefs.Save("PlayerPrefs", new PlayerPrefsCoreClasses.PlayerPrefs { rewards = { credit = 50 } });
             var go = new GameObject("Options");
@@ -52,6 +54,8 @@ namespace Game.Tests.Options
             Assert.False(MainPopup.Instance.contents.activeSelf);
             Assert.Equal(0, PlayerPrefs.GetInt("DevMode", 0));
             Assert.Equal(0, UserPrefs.LoadData("UserPrefsData").quality);
+            Assert.Equal(0, QualitySettings.GetQualityLevel());
+            Assert.True(story.audioMixer.GetFloat("musicVol", out var db) && db == 0f);
             Assert.Equal(50, UserPrefs.LoadPlayerPrefs("PlayerPrefs").rewards.credit);
         }
 

@@ -140,7 +140,7 @@ namespace Game.Tests.Riding
         }
 
         [Fact]
-        public void TheTuningSlidersShowAndSetTheBlends()
+        public void TheTuningSlidersShowAndSetTheBlendsKeptForTheNextRide()
         {
             var c = Ride.Level();
             var editor = new GameObject("Tuning").AddComponent<DEBUGPrefsEditor>();
@@ -155,6 +155,9 @@ namespace Game.Tests.Riding
             editor.OnChangeJump(editor.jump);
             Assert.Equal(12f, c.Phys.Go.TopSpeed.value());
             Assert.Equal(300f, c.Phys.Jump.JumpPowerRolling.value());
+            EngineHost.Reset();
+            c = Ride.Level();
+            Assert.Equal(12f, c.Phys.Go.TopSpeed.value());
         }
 
         [Fact]
