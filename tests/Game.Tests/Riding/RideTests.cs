@@ -173,7 +173,7 @@ namespace Game.Tests.Riding
         }
 
         [Fact]
-        public void TheTuningSlidersShowAndSetTheBlends()
+        public void TheTuningSlidersShowAndSetTheBlendsKeptForTheNextRide()
         {
             var c = Ride.Level();
             var editor = new GameObject("Tuning").AddComponent<DEBUGPrefsEditor>();
@@ -188,6 +188,9 @@ namespace Game.Tests.Riding
             editor.OnChangeJump(editor.jump);
             Assert.Equal(12f, c.Phys.Go.TopSpeed.value());
             Assert.Equal(300f, c.Phys.Jump.JumpPowerRolling.value());
+            EngineHost.Reset();
+            c = Ride.Level();
+            Assert.Equal(12f, c.Phys.Go.TopSpeed.value());
         }
 
         [Fact]
