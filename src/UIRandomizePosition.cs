@@ -4,14 +4,12 @@ public class UIRandomizePosition : UnityEngine.MonoBehaviour {
     public float rotationOffset = 10f;
 
 
+    void Awake(){
+      startPosition = GetComponent<UnityEngine.RectTransform>().pivot;
+    }
+
     public void OnEnable(){
       UnityEngine.RectTransform trs = GetComponent<UnityEngine.RectTransform>();
-      startPosition = trs.pivot;
-
-      System.DateTime dTime = System.DateTime.Now;
-      // Reseeds the shared UnityEngine.Random from the current millisecond, which also affects
-      // every other user of it.
-      UnityEngine.Random.InitState(dTime.Millisecond);
 
       float wRandom = UnityEngine.Random.Range(-1f, 1f) * positionOffset;
       float hRandom = UnityEngine.Random.Range(-1f, 1f) * positionOffset;

@@ -313,7 +313,7 @@ namespace MIVATOR
 		public class RecentLevelDataItem
 		{
 			public LevelDataItem levelDataItem;
-			public float timeStamp;		// most recentlty played level for given LocationMap
+			public double timeStamp;		// most recentlty played level for given LocationMap
 			public RecentLevelDataItem()
 			{
 				levelDataItem = new LevelDataItem();

@@ -564,7 +564,7 @@ namespace MIVATOR
 
         /// <summary>
         /// Returns true when the button is locked. Time is always open, Trick needs Bronze or
-        /// better in Time, Reverse needs it in Time and Trick, and Xtreme needs it in Reverse. This
+        /// better in Time, Reverse needs it in Time and a finished Trick run, and Xtreme needs it in Reverse. This
         /// relies on the ChallengeTypeParameter order.
         /// </summary>
         static public bool GetLockStatusForChallengeBG(StoryManagerCoreClasses.TrackItem trackItemVar, StoryManagerCoreClasses.ChallengeTypes challengeTypeVar)
@@ -592,7 +592,7 @@ namespace MIVATOR
 			}
 			else if (challengeTypeVar==StoryManagerCoreClasses.ChallengeTypes.Reverse) {
 
-				if (lockStatus_Time >= StoryManagerCoreClasses.ChallengeTypeParameter.Bronze && lockStatus_Trick >= StoryManagerCoreClasses.ChallengeTypeParameter.Bronze ) {
+				if (lockStatus_Time >= StoryManagerCoreClasses.ChallengeTypeParameter.Bronze && lockStatus_Trick >= StoryManagerCoreClasses.ChallengeTypeParameter.Complete ) {
 
 					lockStatus_Button = false;
 				}

@@ -55,7 +55,7 @@ namespace MIVATOR
 					recentlyPlayedTrackInfo = new Dictionary<StoryManagerCoreClasses.LocationMap, StoryManagerCoreClasses.RecentLevelDataItem>();
 				}
 
-				float mostRecent = 0;
+				double mostRecent = 0;
 				StoryManagerCoreClasses.LevelDataItem lastLevelDataPlayed = null;
 				bool validData = false;
 
@@ -110,12 +110,12 @@ namespace MIVATOR
 				return defaultItem;
 			}
 			/// <summary>
-			/// Seconds since the Unix epoch in UTC, stored as float.
+			/// Seconds since the Unix epoch in UTC, stored as double.
 			/// </summary>
-			public static float GetCurrentTimeStamp()
+			public static double GetCurrentTimeStamp()
 			{
 				var d0 = new System.DateTime(1970, 01, 01, 0, 0, 0, System.DateTimeKind.Utc);
-				float timeStamp = (float)(System.DateTime.UtcNow - d0).TotalSeconds;
+				double timeStamp = (System.DateTime.UtcNow - d0).TotalSeconds;
 				return timeStamp;
 			}
 		}

@@ -35,7 +35,7 @@ namespace Game.Tests.Progression
         }
 
         [Fact]
-        public void ReverseNeedsBronzeInTimeAndTrickAndXtremeNeedsBronzeInReverseOnTheSameTrack()
+        public void ReverseNeedsBronzeInTimeAndAFinishedTrickRunAndXtremeNeedsBronzeInReverseOnTheSameTrack()
         {
             LoadLevel();
             var park2 = new TrackItem { locationMap = LocationMap.TrialsPark, trackType = TrackType.Regular, trackID = IndexID._002 };
@@ -43,9 +43,8 @@ namespace Game.Tests.Progression
                 TrackDataManager.GetChallengeDataFromTrack(track, type).achievement.challengeResult = medal;
 
             Medal(Park1, ChallengeTypes.Time, ChallengeTypeParameter.Platinum);
-            Medal(Park1, ChallengeTypes.Trick, ChallengeTypeParameter.Complete);
             Assert.True(Locked(Park1, ChallengeTypes.Reverse));
-            Medal(Park1, ChallengeTypes.Trick, ChallengeTypeParameter.Bronze);
+            Medal(Park1, ChallengeTypes.Trick, ChallengeTypeParameter.Complete);
             Assert.False(Locked(Park1, ChallengeTypes.Reverse));
             Assert.True(Locked(Park1, ChallengeTypes.Xtreme));
             Medal(Park1, ChallengeTypes.Reverse, ChallengeTypeParameter.Bronze);

@@ -277,6 +277,9 @@ namespace Game.Tests.Screens
             prefs.SetRecentlyPlayedScene(StoryManager.GetLevelDataFromSceneName("TrialsPark_002"));
             Assert.Equal("TrialsPark_002", prefs.GetRecentlyPlayedLevelData().scene);
             Assert.Equal("Poland_Boss_001", prefs.GetRecentlyPlayedLevelDataForMap(LocationMap.Poland).scene);
+            prefs.recentlyPlayedTrackInfo[LocationMap.TrialsPark].timeStamp -= 60;    // played a minute ago
+            prefs.SetRecentlyPlayedScene(StoryManager.GetLevelDataFromSceneName("Poland_Boss_001"));
+            Assert.Equal("Poland_Boss_001", prefs.GetRecentlyPlayedLevelData().scene);
         }
     }
 }

@@ -153,6 +153,14 @@ namespace Game.Tests.Widgets
             Assert.InRange(pivot.x, 0.4f, 0.6f);
             Assert.InRange(pivot.y, 0.4f, 0.6f);
             Assert.InRange(Mathf.Abs(Mathf.DeltaAngle(0, item.transform.localEulerAngles.z)), 0f, 10f);
+            var other = UI<UIRandomizePosition>("Other", item.gameObject);
+            for (var i = 0; i < 30; i++)
+            {
+                item.gameObject.SetActive(false);
+                item.gameObject.SetActive(true);    // the two enabled together
+                Assert.NotEqual(item.GetComponent<RectTransform>().pivot, other.GetComponent<RectTransform>().pivot);
+                Assert.InRange(item.GetComponent<RectTransform>().pivot.x, 0.4f, 0.6f);
+            }
         }
 
         [Fact]
