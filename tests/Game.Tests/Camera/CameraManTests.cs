@@ -71,7 +71,7 @@ namespace Game.Tests.Camera
         public void TheFinishOrbitsTheRiderAtANarrowFieldOfViewAndEndsTheRangeChanges()
         {
             var level = new CameraLevel(CameraLevel.Range(0f, 0.5f, 60f, 0f), CameraLevel.Range(0.5f, 1f, 40f, 0.5f));
-            new GameObject("StoryManager").AddComponent<StoryManager>();
+            Level.CheckpointTests.Spawn<StoryManager>("Components/StoryManager");
             new GameObject("PlayerObserver").AddComponent<PlayerObserver>();
             var camera = level.CameraMan;
             level.Ride(80, 10f);
@@ -93,7 +93,7 @@ namespace Game.Tests.Camera
         public void ACrashShakesTheCameraForOneAndAHalfSeconds()
         {
             var level = new CameraLevel();
-            new GameObject("StoryManager").AddComponent<StoryManager>();
+            Level.CheckpointTests.Spawn<StoryManager>("Components/StoryManager");
             var observer = new GameObject("PlayerObserver").AddComponent<PlayerObserver>();
             level.Ride(100, 0f);
             var rest = level.View.position;

@@ -96,6 +96,7 @@ namespace Game.Tests.Pause
         public void TheClipWindowIsFiveSecondsAndMovesItsShortfallToTheOtherSide()
         {
             var observer = new GameObject("Observer").AddComponent<PlayerObserver>();
+            new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem));
             EngineHost.Step();
             observer.onStartTimer(Time.time);
             EngineHost.Run(10f);
