@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 public static class BinaryDataIO {
@@ -18,7 +20,7 @@ public static class BinaryDataIO {
 	public static SaveData LoadDataFromBytes (byte[] bytes) {
 
 		try {
-			BinaryFormatter bf = new BinaryFormatter ();
+			BinaryFormatter bf = new BinaryFormatter { Binder = new SaveDataBinder () };
 
 			SaveData loadedSaveData;
 			using (MemoryStream ms = new MemoryStream (bytes)) {
@@ -35,13 +37,15 @@ public static class BinaryDataIO {
 	public static string SaveData (SaveData saveData, string name) {
 		BinaryFormatter bf = new BinaryFormatter ();
 		string path = GetDataPath (name);
-		using (FileStream file = new FileStream (path, FileMode.Create)) {
+		// Written whole once serialized, so a failure leaves the previous save in place.
+		using (MemoryStream file = new MemoryStream ()) {
 			try {
 				bf.Serialize (file, saveData);
 			} catch (Exception e) {
 				Debug.Log (e);
 				return string.Empty;
 			}
+			File.WriteAllBytes (path, file.ToArray ());
 		}
 		return path;
 	}
@@ -51,7 +55,7 @@ public static class BinaryDataIO {
 		if (!DoesDataExist (name)) {
 			return null;
 		}
-		BinaryFormatter bf = new BinaryFormatter ();
+		BinaryFormatter bf = new BinaryFormatter { Binder = new SaveDataBinder () };
 
 		string path = GetDataPath (name);
 		using (FileStream file = new FileStream (path, FileMode.Open)) {
@@ -78,5 +82,35 @@ public static class BinaryDataIO {
 
 	private static string GetDataPath (string name) {
 		return Path.Combine (Application.persistentDataPath, name + ".gameData");
+	}
+
+	/// <summary>
+	/// Lets a save file name only the game's own types, plain values and the collections that hold them.
+	/// </summary>
+	class SaveDataBinder : SerializationBinder {
+		public override Type BindToType (string assemblyName, string typeName) {
+			Type type = Type.GetType (typeName + ", " + assemblyName);
+			if (type == null || !IsSaveType (type)) {
+				throw new SerializationException ("Not a save data type: " + typeName);
+			}
+			return type;
+		}
+
+		static bool IsSaveType (Type type) {
+			if (type.IsArray) {
+				return IsSaveType (type.GetElementType ());
+			}
+			if (type.IsGenericType) {
+				foreach (Type argument in type.GetGenericArguments ()) {
+					if (!IsSaveType (argument)) {
+						return false;
+					}
+				}
+				type = type.GetGenericTypeDefinition ();
+			}
+			return type.Assembly == typeof (SaveData).Assembly || type.IsPrimitive || type == typeof (string)
+				|| type == typeof (List<>) || type == typeof (KeyValuePair<,>)
+				|| (type.Namespace == "System.Collections.Generic" && type.Name.EndsWith ("EqualityComparer`1"));
+		}
 	}
 }

@@ -26,7 +26,7 @@ public class disappearOnTrigger:MonoBehaviour
 			// current position.
 			if( rb.isKinematic )
 			{
-				transform.Translate( translatePos );
+				transform.Translate( translatePos, Space.World );
 			}
 			else
 			{

@@ -6,6 +6,14 @@ namespace Game.Tests
 {
     public class BinaryDataIOTests : World
     {
+        /// <summary>A record of a type that is not the game's own.</summary>
+        [System.Serializable]
+        private class ForeignData : SaveData { }
+
+        /// <summary>A record holding a value that cannot be serialized.</summary>
+        [System.Serializable]
+        private class UnsaveableData : SaveData { public object value = new System.IO.MemoryStream(); }
+
         private static GamePrefs.GamePrefsData Prefs() =>
             new GamePrefs.GamePrefsData { isDemoMode = true, useEveryPlay = false, uiVisibility = 0.25f };
 
@@ -44,6 +52,26 @@ namespace Game.Tests
 
             Assert.Null(BinaryDataIO.LoadData("Broken"));
             Assert.Null(BinaryDataIO.LoadDataFromBytes(new byte[] { 1, 2, 3 }));
+        }
+
+        [Fact]
+        public void ARecordOfAnotherTypeLoadsAsNull()
+        {
+            var bytes = BinaryDataIO.SaveDataToBytes(new ForeignData());
+            File.WriteAllBytes(Path.Combine(DataPath, "Foreign.gameData"), bytes);
+
+            Assert.Null(BinaryDataIO.LoadDataFromBytes(bytes));
+            Assert.Null(BinaryDataIO.LoadData("Foreign"));
+        }
+
+        [Fact]
+        public void AFailedSaveKeepsThePreviousOne()
+        {
+            BinaryDataIO.SaveData(Prefs(), "GamePrefsData");
+
+            Assert.Equal(string.Empty, BinaryDataIO.SaveData(new UnsaveableData(), "GamePrefsData"));
+            var loaded = Assert.IsType<GamePrefs.GamePrefsData>(BinaryDataIO.LoadData("GamePrefsData"));
+            Assert.Equal(0.25f, loaded.uiVisibility);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Teldalix.SuperSplines
 
             for (var i = 0; i <= SegmentCount; i++)
             {
-                var param = Mathf.Clamp01((float)i/SegmentCount);
+                var param = Mathf.Clamp01((float)i/Mathf.Max(SegmentCount, 1));
                 var position = Curve.transform.InverseTransformPoint(Curve.GetPosition(param));
                 LineRenderer.SetPosition(i, position);
             }

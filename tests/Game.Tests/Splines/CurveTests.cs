@@ -33,6 +33,10 @@ namespace Game.Tests.Splines
             Near(new Vector3(0f, 0f, 1f), frame.GetColumn(1));
             Near(new Vector3(0f, 1f, 0f), frame.GetColumn(2));
             Assert.Equal(new Vector4(3f, 0f, 0f, 1f), frame.GetColumn(3));
+
+            circle.NormalMode = CircleNormalMode.TowardsPoint;
+            circle.NormalPoint = new Vector3(1f, 0f, 0f);
+            Near(new Vector3(-1f, 0f, 0f), circle.GetNormal(0f));
         }
 
         [Fact]

@@ -48,12 +48,14 @@ namespace Game.Tests.Splines
         {
             var circle = CurveTests.MakeCircle(1f, Vector3.zero);
             var part = new GameObject("Part").AddComponent<MeshFilter>();
+            var tail = new GameObject("Tail").AddComponent<MeshFilter>();
             var surface = Build<SplineSurface>(circle, s =>
             {
                 s.SurfaceMode = SurfaceMode.Centric;
                 s.SegmentCount = 8;
                 s.MeshTargets.Add(new MeshTarget { MeshFilter = s.GetComponent<MeshFilter>() });
                 s.MeshTargets.Add(new MeshTarget { MeshFilter = part, Mode = MeshTarget.SegmentMode.Fixed, SegmentStart = 2, SegmentEnd = 4 });
+                s.MeshTargets.Add(new MeshTarget { MeshFilter = tail, Mode = MeshTarget.SegmentMode.Fixed, SegmentStart = 6, SegmentEnd = 12 });
                 s.gameObject.AddComponent<LiftModifier>();
             });
 
@@ -65,6 +67,9 @@ namespace Game.Tests.Splines
             CurveTests.Near(new Vector3(0f, 1f, 1f), part.sharedMesh.vertices[0]);
             CurveTests.Near(new Vector3(0.2f, 0f, 0f), part.sharedMesh.vertices[1]);
             Assert.Equal(new[] { 2, 1, 0, 2, 3, 1 }, part.sharedMesh.triangles[..6]);
+            // An end past the last segment: segments 6 and 7 only, rows 6 to 8.
+            Assert.Equal(6, tail.sharedMesh.vertices.Length);
+            Assert.Equal(12, tail.sharedMesh.triangles.Length);
         }
 
         [Fact]

@@ -85,6 +85,7 @@ namespace Game.Tests.Triggers
         {
             var platform = Trigger(new Vector3(4f, 1f, 4f));
             platform.AddComponent<Rigidbody>().isKinematic = true;
+            platform.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
             var teleport = platform.AddComponent<disappearOnTrigger>();
             teleport.disappear = new GameObject("Ghost");
             teleport.reappear = new GameObject("Next");

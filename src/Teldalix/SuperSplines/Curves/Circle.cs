@@ -127,18 +127,18 @@ namespace Teldalix.SuperSplines.Curves {
         public override Vector3 GetNormal(float parameter) {
             var normal = Vector3.zero;
             var u = parameter * 2 * Mathf.PI;
-            // This is the position on a unit circle in local space before Radius is applied, so
-            // the point modes compare NormalPoint against a radius 1 circle.
-            var pos = new Vector3(Mathf.Cos(u), Mathf.Sin(u));
+            // The point modes compare NormalPoint with the world position on the circle, in the
+            // circle's local axes so that the rotation below gives the world direction back.
+            var pos = GetPosition(parameter);
             switch (NormalMode) {
                 case CircleNormalMode.Uniform:
                     normal = NormalUniform;
                     break;
                 case CircleNormalMode.TowardsPoint:
-                    normal = NormalPoint - pos;
+                    normal = transform.InverseTransformDirection(NormalPoint - pos);
                     break;
                 case CircleNormalMode.AwayFromPoint:
-                    normal = pos - NormalPoint;
+                    normal = transform.InverseTransformDirection(pos - NormalPoint);
                     break;
                 case CircleNormalMode.Parameterized:
                     // The normal turns NormalRotationFrequency times per lap, offset by

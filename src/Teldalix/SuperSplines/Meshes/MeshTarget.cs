@@ -73,7 +73,7 @@ namespace Teldalix.SuperSplines.Meshes
                 case SegmentMode.FixedEnd:
                     return Mathf.Min(maxSegments, SegmentEnd);
                 case SegmentMode.Fixed:
-                    return Mathf.Min(maxSegments, Mathf.Abs(SegmentEnd - SegmentStart));
+                    return Mathf.Max(Mathf.Min(maxSegments, SegmentEnd) - SegmentStart, 0);
                 default:
                     return maxSegments;
             }

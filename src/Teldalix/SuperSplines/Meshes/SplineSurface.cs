@@ -158,7 +158,7 @@ namespace Teldalix.SuperSplines.Meshes
                     var t3 = Vector3.Cross(cross, v3);
                     var n3 = t3.normalized;
 
-                    var v4 = SecondaryCurve.transform.InverseTransformDirection(SecondaryCurve.GetTangent(innerParam));
+                    var v4 = Curve.transform.InverseTransformDirection(SecondaryCurve.GetTangent(innerParam));
 
                     var t4 = Vector3.Cross(cross, v4);
                     var n4 = t4.normalized;
