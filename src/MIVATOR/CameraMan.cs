@@ -337,7 +337,7 @@ namespace MIVATOR
             if(!verifySetup)
             {
                 SetupLinks();
-                SetupStates(); 
+                if (verifySetup) SetupStates(); 
             }
         }
 
@@ -371,6 +371,9 @@ namespace MIVATOR
                     verifySetup = false;
                 }
             }
+
+            // A lookup that finds no instance fails too.
+            if (p == null || c == null) verifySetup = false;
         }
 
         private void Start()
@@ -380,7 +383,7 @@ namespace MIVATOR
                 StoryManager.Instance.onEndSectionImmediate += crossFinishLine;
             }
 
-            if (StoryManager.Instance != null)
+            if (PlayerObserver.Instance != null)
             {
                 PlayerObserver.Instance.onCameraShake += onCameraShakeEvent;
             }
@@ -391,7 +394,7 @@ namespace MIVATOR
             shared.reset = true;
 
             SetupLinks();
-            SetupStates();
+            if (verifySetup) SetupStates();
         }
 
         public void OnDisable()

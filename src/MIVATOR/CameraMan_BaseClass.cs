@@ -214,8 +214,8 @@ namespace MIVATOR
 		{
 			if (reset)
 			{
-				// Includes the smoothed ground lift, so a reset starts at the lifted spot.
-				nodes.cameraRootSmooth.transform.position = nodes.cameraRoot.transform.position + vars.cameraCollisionOffsetSmooth.getValue();
+				// cameraRoot already carries the smoothed ground lift, so a reset starts at the lifted spot.
+				nodes.cameraRootSmooth.transform.position = nodes.cameraRoot.transform.position;
 				vars.rotation = Quaternion.Euler(0f,0f,0f);
 				
 				// LookRotation needs a non-zero vector. Identity is kept when the root sits on the
@@ -231,7 +231,7 @@ namespace MIVATOR
 			{
 				vars.refVelocity = Vector3.zero;
 				nodes.cameraRootSmooth.transform.position = Vector3.SmoothDamp( nodes.cameraRootSmooth.transform.position, 
-					nodes.cameraRoot.transform.position + vars.cameraCollisionOffsetSmooth.getValue(), 
+					nodes.cameraRoot.transform.position, 
 					ref vars.refVelocity, settings.positionDampening * Time.deltaTime );
 				
 				vars.rotation = Quaternion.Euler(0f,0f,0f);
@@ -274,7 +274,7 @@ namespace MIVATOR
 			{
 				nodes.swingRoot.transform.localRotation    = Quaternion.Euler(
 					new Vector3(0f, Mathf.Lerp(	180 + (settings.swing * 0.5f) * flipFactor, 
-					            180 + vars.centerGroupRotationOffsetY * -flipFactor, shared.cameraVelocityNormalized), 0f));
+					            180 + vars.centerGroupRotationOffsetY * flipFactor, shared.cameraVelocityNormalized), 0f));
 			}
 		}
 		

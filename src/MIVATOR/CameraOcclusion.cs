@@ -59,9 +59,9 @@ namespace MIVATOR
 			{
 				GameObject overlappedGameObject = hit.transform.gameObject;
 				
-				// Objects carrying CameraOcclusionIgnore are skipped. Repeat hits on one object
-				// count once.
-				if (overlappedGameObject.GetComponent<CameraOcclusionIgnore>() == null && ! hitsGameObjects.Contains (overlappedGameObject))
+				// Objects carrying CameraOcclusionIgnore or no Renderer are skipped. Repeat hits on
+				// one object count once.
+				if (overlappedGameObject.GetComponent<CameraOcclusionIgnore>() == null && overlappedGameObject.GetComponent<Renderer>() != null && ! hitsGameObjects.Contains (overlappedGameObject))
 				{
 					hitsGameObjects .Add (overlappedGameObject);
 				}
@@ -71,15 +71,15 @@ namespace MIVATOR
 			{
 				Material swapMaterial;
 				rendererLookup  = hitGameObject.GetComponent<Renderer>();  
-				swapMaterial    = rendererLookup.material;
-				rendererLookup.material = swapInMaterial;
 				
-				// The original is stored only on the first hit. Later steps read swapInMaterial
-				// and must not overwrite it.
+				// The original is read and stored only on the first hit. Later steps would read
+				// swapInMaterial, and reading a renderer's material makes a copy of it.
 				if ( ! materialLookup.ContainsKey (hitGameObject))
 				{
+					swapMaterial    = rendererLookup.material;
 					materialLookup.Add(hitGameObject, swapMaterial);
 				}
+				rendererLookup.material = swapInMaterial;
 			}
 
 			// Iterates a copy of the keys because entries are removed inside the loop.
@@ -113,6 +113,9 @@ namespace MIVATOR
 				try {c = UnitySingleton<CharacterLookup>.Instance;}
 				catch (System.Exception e) {Debug.Log(e); verifySetup = false;}
 			}
+
+			// A lookup that finds no instance fails too.
+			if (pathComponent == null || c == null) verifySetup = false;
 		}
 	}
 }

@@ -148,7 +148,10 @@ namespace MIVATOR
             xCharge = 0f;
             SetupLinks();
             SetupStates();
-            
+        }
+
+        void OnEnable()
+        {
             if (CrashHandler.Instance != null)
             {
                 CrashHandler.Instance.onCrashResetEvent += onCrashReset;
@@ -292,7 +295,7 @@ namespace MIVATOR
             Gizmos.DrawSphere(leanRadiusCenter, 0.5f);
 
             Gizmos.color = new Color(237f / 255f, 149f / 255f, 100f / 255f, 0.75f);
-            Gizmos.DrawSphere(pathComponent.GetLeanRadiusCenter(), 0.5f);
+            if (pathComponent != null) Gizmos.DrawSphere(pathComponent.GetLeanRadiusCenter(), 0.5f);
         }
 
         public float SineEase(float s)
@@ -534,7 +537,7 @@ namespace MIVATOR
                 bodyPositionJumpMin.z = bodyPositionJumpMin.z + c.Anim.bodyPositionNeutral.x;
             }
 
-            if (c.GetJumpState() == true && leftJoystick.x + leftJoystick.y == 0f)
+            if (c.GetJumpState() == true && leftJoystick.magnitude == 0f)
             {
                 jumpBodyTimer = jumpBodyTimer + Time.fixedDeltaTime;
                 jumpAnimBlend = 0.4f;
@@ -553,7 +556,7 @@ namespace MIVATOR
                 }
                 else if (jumpBodyTimer < 0.35f)
                 {
-                    jumpLerpBlend = Mathf.Clamp((jumpBodyTimer - 0.15f) / 0.25f, 0f, 1f);
+                    jumpLerpBlend = Mathf.Clamp((jumpBodyTimer - 0.15f) / 0.2f, 0f, 1f);
                     jumpLerpBlend = Utilities.Easing.EaseInOut(jumpLerpBlend, EasingType.Quadratic);
 
                     bodyPositionJump = Vector3.Lerp(bodyPositionJumpMaxProportional, bodyPositionJumpMin, jumpLerpBlend);
@@ -563,7 +566,7 @@ namespace MIVATOR
                 }
                 else if (jumpBodyTimer < (0.15f + 0.75f))
                 {
-                    jumpLerpBlend = Mathf.Clamp((jumpBodyTimer - 0.35f) / (0.75f - 0.1f), 0f, 1f);
+                    jumpLerpBlend = Mathf.Clamp((jumpBodyTimer - 0.35f) / (0.75f - 0.2f), 0f, 1f);
                     jumpLerpBlend = Utilities.Easing.EaseInOut(jumpLerpBlend, EasingType.Quadratic);
 
                     bodyPositionJump = Vector3.Lerp(bodyPositionJumpMin, bodyPositionJumpMax, jumpLerpBlend);

@@ -161,7 +161,7 @@ namespace MIVATOR
         void FixedUpdate()
         {
             // are links setup?
-            if (!verifySetup) { SetupLinks(); SetupStates(); }
+            if (!verifySetup) { SetupLinks(); if (verifySetup) SetupStates(); }
 
 
             if (verifySetup)
@@ -226,7 +226,7 @@ namespace MIVATOR
             }
 
 
-            MiscEventHandler();
+            if (verifySetup) MiscEventHandler();
 
         }
 
@@ -1887,11 +1887,9 @@ namespace MIVATOR
 
         void SetCOG()
         {
-             // The last child rigidbody is overwritten with LeanCenter's own rigidbody before the
-             // mass-weighted average is taken. This assumes the array is not empty.
+             // LeanCenter's own rigidbody and those below it, LeanCenter's first.
              Rigidbody[] r = c.LeanCenter.GetComponentsInChildren<Rigidbody>();
 
-            r[r.Length - 1] = this.c.LeanCenter.GetComponent<Rigidbody>();
             Vector3 position;
 
             position = Vector3.zero;

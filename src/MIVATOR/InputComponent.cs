@@ -193,14 +193,14 @@ namespace MIVATOR
         public void ShowControls()
         {
             _ControlCanvas.interactable = true;
-            _ControlCanvas.alpha = 0f;
+            _ControlCanvas.alpha = UserPrefs.LoadData("UserPrefsData").uiVisibility;
 
         }
 
         public void HideControls()
         {
             _ControlCanvas.interactable = false;
-            _ControlCanvas.alpha = UserPrefs.LoadData("UserPrefsData").uiVisibility;
+            _ControlCanvas.alpha = 0f;
         }
 
 
@@ -501,11 +501,18 @@ namespace MIVATOR
             _ETCStopButton.onPressed.AddListener(buttonStateByName["stopButton"].onButtonPressEvent);
             _ETCStopButton.onUp.AddListener(buttonStateByName["stopButton"].OnButtonUpEvent);
 
-            // Static EasyTouch events feeding the static swipeState; nothing here unsubscribes.
+            // Static EasyTouch events feeding the static swipeState; OnDestroy unsubscribes.
             EasyTouch.On_Swipe += swipeState.On_Swipe;
             EasyTouch.On_SwipeStart += swipeState.On_SwipeStart;
             EasyTouch.On_SwipeEnd += swipeState.On_SwipeEnd;
 
+        }
+
+        private void OnDestroy()
+        {
+            EasyTouch.On_Swipe -= swipeState.On_Swipe;
+            EasyTouch.On_SwipeStart -= swipeState.On_SwipeStart;
+            EasyTouch.On_SwipeEnd -= swipeState.On_SwipeEnd;
         }
 
         public void EnableGameplayControls(bool state)

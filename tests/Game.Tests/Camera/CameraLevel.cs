@@ -7,7 +7,7 @@ namespace Game.Tests.Camera
     /// <summary>
     /// A level scene for the camera: a straight 40 m track along +z whose spline carries a CameraDirector, a rider
     /// (CharacterLookup with the path centre, wheels and ragdoll root that the camera reads; its own rendering upkeep
-    /// is off) and the camera that GamePrefabs builds. Ride moves the rider along the track as its physics would.
+    /// is off) and the camera that GamePrefabs builds, unless one is given. Ride moves the rider along the track as its physics would.
     /// </summary>
     internal sealed class CameraLevel
     {
@@ -16,7 +16,11 @@ namespace Game.Tests.Camera
         public readonly CameraDirector Director;
         public readonly CameraMan CameraMan;
 
-        public CameraLevel(params CameraMan.CameraDirectorCollection[] ranges)
+        public CameraLevel(params CameraMan.CameraDirectorCollection[] ranges) : this(null, ranges)
+        {
+        }
+
+        public CameraLevel(CameraMan camera, params CameraMan.CameraDirectorCollection[] ranges)
         {
             GamePrefabs.Register();
             var track = new GameObject("Track");
@@ -49,7 +53,7 @@ namespace Game.Tests.Camera
             Rider.PathCenter.transform.position = new Vector3(0f, 1f, 2f);
             Path.GetNearestTransformOnPath(0f, Rider.PathCenter, 0f, out _, out _, out _);
 
-            CameraMan = GamePrefabs.BuildCamera();
+            CameraMan = camera ?? GamePrefabs.BuildCamera();
         }
 
         static GameObject part(GameObject rider, string name, params System.Type[] components)

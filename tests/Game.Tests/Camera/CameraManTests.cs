@@ -9,8 +9,11 @@ namespace Game.Tests.Camera
         [Fact]
         public void FollowsTheRiderAndBlendsIntoTheNextRangesRig()
         {
-            var level = new CameraLevel(CameraLevel.Range(0f, 0.5f, 60f, 0f), CameraLevel.Range(0.5f, 1f, 40f, 1f));
-            var camera = level.CameraMan;
+            // The camera starts before its track and rider exist and waits for them.
+            GamePrefabs.Register();
+            var camera = GamePrefabs.BuildCamera();
+            EngineHost.Run(0.1f);
+            var level = new CameraLevel(camera, CameraLevel.Range(0f, 0.5f, 60f, 0f), CameraLevel.Range(0.5f, 1f, 40f, 1f));
             level.Ride(20, 10f);
 
             // Beside the rider (the rig's yaw turns it to the side of the track), looking at it, at the near-to-far offset.
@@ -35,6 +38,19 @@ namespace Game.Tests.Camera
             level.Ride(26, 10f);
             Assert.Equal(40f, camera.cameraComponent.fieldOfView, 3);
             Assert.Same(next, Assert.Single(camera.CameraRigStack));
+        }
+
+        [Fact]
+        public void TheGroundBelowLiftsTheCameraOnce()
+        {
+            var level = new CameraLevel();
+            var ground = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            ground.transform.position = new Vector3(0f, 0.5f, 20f);
+            ground.transform.localScale = new Vector3(40f, 1f, 80f);
+            level.Ride(1, 0f);
+
+            // The rig's root, 1.5 up, is lifted to 1 above the probe's hit on the top at 1, and the view starts there.
+            Assert.Equal(2f, level.View.position.y, 3);
         }
 
         [Fact]

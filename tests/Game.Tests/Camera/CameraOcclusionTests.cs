@@ -24,6 +24,9 @@ namespace Game.Tests.Camera
             level.Ride(1, 0f);
             Assert.Same(seeThrough, wall.GetComponent<Renderer>().material);
 
+            // A collider without a renderer in the way is passed over.
+            var bare = new GameObject("Bare", typeof(BoxCollider)) { layer = LayerMask.NameToLayer("Ground") };
+            bare.transform.position = between;
             wall.transform.position += new Vector3(0f, 10f, 0f);
             level.Ride(1, 0f);
             Assert.Same(brick, wall.GetComponent<Renderer>().material);

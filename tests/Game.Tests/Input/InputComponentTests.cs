@@ -65,6 +65,14 @@ namespace Game.Tests.Input
             Assert.Equal(1.25f, swipe.deltaPosition.x, 4);
             EasyTouch.SwipeEnd();
             Assert.False(swipe.isInBounds || swipe.onSwipe);
+
+            var controls = input.MainCanvas.GetComponent<CanvasGroup>();
+            input.HideControls();
+            Assert.False(controls.interactable);
+            Assert.Equal(0f, controls.alpha);
+            input.ShowControls();
+            Assert.True(controls.interactable);
+            Assert.Equal(1f, controls.alpha);
         }
 
         [Fact]

@@ -32,6 +32,8 @@ namespace Game.Tests.Riding
             var c = Ride.Level();
             Ride.Go.Press();
             Ride.For(2f);
+            // The centre of gravity weighs the frame (70 kg), both wheels (2 kg each) and the torso (5 kg, 0.9 m up).
+            Splines.CurveTests.Near(new Vector3(0f, 4.5f / 79f, 0f), c.COGReference.transform.localPosition);
             Ride.Go.Release();
             var path = PathComponent.Instance;
             Assert.InRange(path.GetSpeed(), 4f, 7f);
