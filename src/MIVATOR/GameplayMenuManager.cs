@@ -30,19 +30,18 @@ namespace MIVATOR{
             EnableReplayButton();
             SetUIVisibility();
             mainGameplayCamera = Camera.main;
+        }
 
+        public void OnEnable() {
             if(StoryManager.Instance != null){
                 
                 StoryManager.Instance.onPauseChange += onPauseChangeEvent;
             }
         }
 
-        public void OnEnable() {
-        }
-
         /// <summary>
-        /// Unsubscribes so the StoryManager does not call into a destroyed menu; the matching
-        /// subscribe happens in Start, not OnEnable.
+        /// Unsubscribes so the StoryManager does not call into a disabled or destroyed menu; OnEnable
+        /// subscribes again.
         /// </summary>
         public void OnDisable() {
             if(StoryManager.Instance != null){

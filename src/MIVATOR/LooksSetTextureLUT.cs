@@ -22,6 +22,10 @@ namespace MIVATOR {
 			rImage.material = material;
 			material.SetTexture ("_LUT", LookupTexture);
 		}
+		public void OnDestroy () {
+			// HideAndDontSave keeps the material past a scene change, so it goes with its button.
+			Destroy (material);
+		}
 		public void onClick () {
 			Debug.Log ("Setting LUT");
 			Beautify.instance.lutTexture = LookupTexture;

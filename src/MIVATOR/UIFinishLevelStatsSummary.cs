@@ -77,17 +77,17 @@ public class UIFinishLevelStatsSummary : MonoBehaviour {
 	public SummaryData data = null;
 
 	/// <summary>
-	/// Every group is switched on first, so the per-type branches below only re-enable groups and
-	/// never hide any. With null data the text fields keep their previous values.
+	/// Every group is switched off first, so the per-type branches below show only the groups of
+	/// their type. With null data the text fields keep their previous values.
 	/// </summary>
 	public void setData(StatsDisplayType displayTypeVar, SummaryData dataVar = null)
 	{
 		challengeTypeTextObject	.gameObject.	SetActive(true);
-		timeGroup			.	SetActive(		true		);
-		crashGroup			.	SetActive(		true		);
-		trickGroup			.	SetActive(		true		);
-		rankGroup			.	gameObject.		SetActive(	true		);
-		resultGroup			.	gameObject.		SetActive(	true		);
+		timeGroup			.	SetActive(		false		);
+		crashGroup			.	SetActive(		false		);
+		trickGroup			.	SetActive(		false		);
+		rankGroup			.	gameObject.		SetActive(	false		);
+		resultGroup			.	gameObject.		SetActive(	false		);
 
 		if(dataVar != null)
 		{	

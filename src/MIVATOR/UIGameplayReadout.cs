@@ -120,6 +120,12 @@ namespace MIVATOR
 
 		void OnDisable()
 		{
+			// A pending setup stops with the object, so OnEnable starts it again.
+			if (setupCoroutine != null)
+			{
+				StopCoroutine(setupCoroutine);
+				setupCoroutine = null;
+			}
 			if (readoutType == StoryManagerCoreClasses.ChallengeTypes.Trick)
 			{
 				if (UnitySingleton<PlayerObserver>.Instance != null)
@@ -185,12 +191,13 @@ namespace MIVATOR
 		}
 
 		/// <summary>
-		/// The time is sampled on every third frame and the colours on every tenth, keyed on
-		/// frameCount. The trick counter animates on every physics step.
+		/// The time is sampled on every third physics step, once the observer exists, and the colours
+		/// on every tenth. The trick counter animates on every physics step.
 		/// </summary>
 		void FixedUpdate()
 		{
-			if (Time.frameCount % 3 == 0)
+			timeStep++;
+			if (timeStep % 3 == 0 && UnitySingleton<PlayerObserver>.Instance != null)
 			{
 				_timer = UnitySingleton<PlayerObserver>.Instance.getCurrentTime();
 				// Looks four seconds ahead so the first warning colour appears before the bronze
@@ -201,7 +208,7 @@ namespace MIVATOR
 					TextUpdate();
 				}
 			}
-			if (Time.frameCount % 10 == 0)
+			if (timeStep % 10 == 0)
 			{
 				TextColors();
 			}

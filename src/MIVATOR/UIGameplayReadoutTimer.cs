@@ -68,13 +68,14 @@ public class UIGameplayReadoutTimer : MonoBehaviour {
 	}
 	void FixedUpdate()
 	{
-		if(Time.frameCount % 3 == 0)
+		timeStep++;
+		if (timeStep % 3 == 0 && UnitySingleton<PlayerObserver>.Instance != null)
 		{
 			_timer =  UnitySingleton<PlayerObserver>.Instance.getCurrentTime();
 			_warningTimer =  _timer + 4.0f;
 			TextUpdate();
 		}
-		if (Time.frameCount % 10 == 0)
+		if (timeStep % 10 == 0)
 		{
 			TextColors();
 		}

@@ -64,6 +64,12 @@ namespace MIVATOR
 
 		void OnDisable()
 		{
+			// A pending setup stops with the object, so OnEnable starts it again.
+			if (setupCoroutine != null)
+			{
+				StopCoroutine(setupCoroutine);
+				setupCoroutine = null;
+			}
 			if (UnitySingleton<PlayerObserver>.Instance != null)
 			{
 				UnitySingleton<PlayerObserver>.Instance.onTrickPointChange -= onTrickPointChange;
@@ -109,7 +115,7 @@ namespace MIVATOR
 
 		void FixedUpdate()
 		{
-			if (Time.frameCount % 3 == 0)
+			if (Time.frameCount % 3 == 0 && UnitySingleton<PlayerObserver>.Instance != null)
 			{
 				_timer =  UnitySingleton<PlayerObserver>.Instance.getCurrentTime();
 				_warningTimer =  _timer + 4.0f;

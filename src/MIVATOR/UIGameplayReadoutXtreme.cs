@@ -51,6 +51,12 @@ namespace MIVATOR
 		
 		void OnDisable()
 		{
+			// A pending setup stops with the object, so OnEnable starts it again.
+			if (setupCoroutine != null)
+			{
+				StopCoroutine(setupCoroutine);
+				setupCoroutine = null;
+			}
 			if (UnitySingleton<PlayerObserver>.Instance != null)
 			{
 				UnitySingleton<PlayerObserver>.Instance.onCrashEvent -= OnCrash;

@@ -60,7 +60,7 @@ namespace MIVATOR {
         textObject.text = stringBuilder.ToString();
       }
 
-      if (!Mathf.Approximately(valueDisplayed, targetValue)) {
+      if (!Mathf.Approximately(valueDisplayed, targetValue) && valueDisplayed < targetValue) {
         // Scale swings between 1 and 1.3 while counting.
         scaleValue = 1 + Mathf.PingPong(Time.time * updateRate / 2, 0.3f);
       } else {

@@ -60,7 +60,7 @@ namespace MIVATOR
             for(int i = 0; i < splitText.Count; i++)
             {
                 // if the new word doesn't fit on the current line, we need to pad it, and then add a new line
-                if(newSplitText[lineIndex].Length + splitText[i].Length > characterGrid.x)
+                if(newSplitText[lineIndex].Length > 0 && newSplitText[lineIndex].Length + splitText[i].Length > characterGrid.x)
                 {
                     // The line is padded with spaces to the full width, so the next word starts at
                     // the first cell of the next row.
@@ -78,13 +78,16 @@ namespace MIVATOR
                 else
                 {
 
-                    // need to pad th current one out
-                    newSplitText[lineIndex] = newSplitText[lineIndex].PadRight((int)characterGrid.x, '*');
                     // This branch is reached only when a single word is longer than the grid
-                    // width. It is placed whole on a new line, so that line overruns the row
-                    // width.
-                    lineIndex++;
-                    newSplitText.Add(string.Empty);
+                    // width. It is placed whole on a line of its own, so that line overruns the
+                    // row width; a line that is still empty takes it as it is.
+                    if (newSplitText[lineIndex].Length > 0)
+                    {
+                        // need to pad th current one out
+                        newSplitText[lineIndex] = newSplitText[lineIndex].PadRight((int)characterGrid.x, '*');
+                        lineIndex++;
+                        newSplitText.Add(string.Empty);
+                    }
                     newSplitText[lineIndex] += splitText[i];
 
                 }
@@ -118,8 +121,8 @@ namespace MIVATOR
 
         IEnumerator animateText()
         {
-            // read the adct values from the text
-            string currentString = readText();
+            // read the current values from the text, without the row breaks that prepString adds
+            string currentString = readText().Replace("\n", string.Empty);
 
             // pad both out
             textTarget = textTarget.PadRight(characterCount, ' ');

@@ -42,7 +42,13 @@ namespace MIVATOR
             SrcCamera.Render();
             Cleanup();
 
-            Sprite screenGrabSprite = snapShotImage(frame);
+            // The previous grab's texture and sprite are released as the new one replaces them.
+            if (screenGrabSprite != null)
+            {
+                Destroy(screenGrabSprite.texture);
+                Destroy(screenGrabSprite);
+            }
+            screenGrabSprite = snapShotImage(frame);
 
             buttonImage.sprite = screenGrabSprite;
 
@@ -56,8 +62,7 @@ namespace MIVATOR
 
             Vector2 resolution = new Vector2(100, 100);
 
-            // A new texture is created on every call and is never destroyed, so each refresh adds
-            // another texture.
+            // A new texture is created on every call; the coroutine releases the previous one.
             Texture2D snappedImage = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 
             Debug.Log("frame.rect:" + frame.rect);

@@ -115,6 +115,13 @@ namespace MIVATOR
             EasyTouch.On_SwipeEnd += swipeState.On_SwipeEnd;
         }
 
+        void OnDestroy()
+        {
+            EasyTouch.On_Swipe -= swipeState.On_Swipe;
+            EasyTouch.On_SwipeStart -= swipeState.On_SwipeStart;
+            EasyTouch.On_SwipeEnd -= swipeState.On_SwipeEnd;
+        }
+
         public SwipeState getSwipeState()
         {
             return swipeState;

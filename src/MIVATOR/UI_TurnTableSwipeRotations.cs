@@ -100,7 +100,7 @@ namespace MIVATOR
             }
 
             // The clamp stops at 0, keeping the lerp factor at or below 1.
-            spinFade = Mathf.Clamp(spinFade - Time.fixedDeltaTime, 0, 1);
+            spinFade = Mathf.Clamp(spinFade - Time.deltaTime, 0, 1);
             turnTable.transform.localEulerAngles = startRotation + rotationOffset;
         }
     }

@@ -28,6 +28,8 @@ namespace Game.Tests.Camera
             thumbnail.updateButton();
             EngineHost.Step();
             Assert.NotSame(grab, thumbnail.buttonImage.sprite);
+            // The earlier grab is released with its texture.
+            Assert.True(grab == null && grab.texture == null);
 
             look.GetComponent<Button>().onClick.Invoke();
             Assert.Same(look.LookupTexture, camera.GetComponent<Beautify>().lutTexture);

@@ -180,8 +180,12 @@ namespace Game.Tests.Screens
             Assert.Equal("Gold", Get<Image>("FinishLevel/Highlights/ChallengeIcon").sprite.name);
             Assert.True(Shown("FinishLevel/Highlights/PersonalBest"));
             Assert.True(Shown("FinishLevel/Highlights/Brakeless"));
+            var stats = Object.FindObjectOfType<UIFinishLevelStatsSummary>();
             Assert.Equal(new[] { "Time", "00:25:00", "0", "0", "593750", "Gold" },
-                new[] { "Challenge", "Time/Text", "Crashes/Text", "Tricks/Text", "Rank/Text", "Result/Text" }.Select(p => Text("FinishLevel/Stats/" + p)));
+                new[] { stats.challengeTypeTextObject, stats.timeTextObject, stats.crashTextObject, stats.trickTextObject, stats.rankTextObject, stats.resultTextObject }.Select(t => t.text));
+            // A Time run shows its time alone.
+            Assert.Equal(new[] { true, false, false, false, false },
+                new[] { "Time", "Crashes", "Tricks", "Rank", "Result" }.Select(p => Shown("FinishLevel/Stats/" + p)));
 
             FinishTrackTests.Ride(story, 40f);
             Assert.Equal("Bronze", Get<Image>("FinishLevel/Highlights/ChallengeIcon").sprite.name);

@@ -142,6 +142,18 @@ namespace Game.Tests.Widgets
             Assert.NotEqual("Go BMX".PadRight(14), board.textObject.text);
             EngineHost.Run(1.5f);
             Assert.Equal("Go BMX".PadRight(14), board.textObject.text);
+
+            // On two rows the shown text holds a row break, which is no cell: showing the same text again rolls nothing.
+            var rows = Inactive<UI_FlipboardTextAnim>("Rows");
+            rows.textObject = UI<TextMeshProUGUI>("RowsText");
+            rows.characterGrid = new Vector2(4, 2);
+            rows.gameObject.SetActive(true);
+            rows.setText("ABCD EFGH");
+            EngineHost.Run(1.6f);
+            Assert.Equal("ABCD\nEFGH", rows.textObject.text);
+            rows.setText("ABCD EFGH");
+            EngineHost.Step();
+            Assert.Equal("ABCD\nEFGH", rows.textObject.text);
         }
 
         [Fact]
