@@ -202,8 +202,7 @@ namespace Teldalix.SuperSplines.Branching {
             // The segment is taken at the old position so the test below catches the step leaving
             // it.
             var segment = Spline.GetSplineSegment(paramBefore, false);
-            var inRange = segment.IsParameterInRange(nextParameter);
-            if (inRange) {
+            if (segment.IsParameterInRange(nextParameter)) {
                 return;
             }
 
@@ -268,33 +267,33 @@ namespace Teldalix.SuperSplines.Branching {
             foreach (var spline in node.HostSplines) {
                 for (int o = 0; o < node.GetOccurrenceCount(spline); o++)
                 {
-                    var other = node[spline, o];
+                    var occurrence = node[spline, o];
                     // This is the exact spline and occurrence just reached; carrying on along it
                     // keeps the current direction.
                     var isMatchingSpline = spline == nodeParameters.Spline && o == nodeParameters.OccurrenceIndex;
-                    var hasNextSegment = !other.IsFirstSplineNode;
-                    var hasPreviousSegment = !other.IsLastSplineNode;
+                    var hasPreviousSegment = !occurrence.IsFirstSplineNode;
+                    var hasNextSegment = !occurrence.IsLastSplineNode;
 
                     if (isMatchingSpline)
                     {
                         // Going straight on needs segments on both sides of the node, unless the
                         // spline is closed and wraps around.
                         if (hasNextSegment && hasPreviousSegment || spline.IsClosed) {
-                            _branchChoiceBuffer.Add(new Branch(other, Direction));
+                            _branchChoiceBuffer.Add(new Branch(occurrence, Direction));
                         }
                         continue;
                     }
                     
                     // A node that is not a spline's first node has a segment before it, so leaving
                     // along that spline means moving against the direction of travel.
-                    if (hasNextSegment) {
-                        _branchChoiceBuffer.Add(new Branch(other, InvertDirection(moveDirection)));
+                    if (hasPreviousSegment) {
+                        _branchChoiceBuffer.Add(new Branch(occurrence, InvertDirection(moveDirection)));
                     }
 
                     // A node that is not the last node has a segment after it, so the spline can
                     // be followed in the direction of travel.
-                    if (hasPreviousSegment) {
-                        _branchChoiceBuffer.Add(new Branch(other, moveDirection));
+                    if (hasNextSegment) {
+                        _branchChoiceBuffer.Add(new Branch(occurrence, moveDirection));
                     }
                 }
             }
