@@ -101,37 +101,35 @@ namespace Teldalix.SuperSplines.Meshes
             // SegmentCount is at least 1 here, so the division is defined.
             var param = Mathf.Clamp01((float) segment / SegmentCount);
 
-            var v1 = Curve.transform.InverseTransformPoint(Curve.GetPosition(param));
-            var uv1 = new Vector2(UMain.Evaluate(param), VMain.Evaluate(param));
+            var curveVertex = Curve.transform.InverseTransformPoint(Curve.GetPosition(param));
+            var curveUV = new Vector2(UMain.Evaluate(param), VMain.Evaluate(param));
 
             switch (SurfaceMode)
             {
                 case SurfaceMode.CentricClosed:
                     // FillStart 0 keeps the point on the curve; 1 moves it onto the centre.
-                    var v = Vector3.Lerp(v1, _innerVertex, FillStart);
+                    var rimVertex = Vector3.Lerp(curveVertex, _innerVertex, FillStart);
 
-                    var t1 = Vector3.Cross(v1 - _innerVertex, Curve.transform.InverseTransformDirection(Curve.GetTangent(param)));
-                    var n1 = t1.normalized;
+                    var rimNormal = Vector3.Cross(curveVertex - _innerVertex, Curve.transform.InverseTransformDirection(Curve.GetTangent(param))).normalized;
 
                     _surfaceInfo.IsMainSpline = true;
-                    AddVertex(v, n1, uv1, param, bufferOut);
+                    AddVertex(rimVertex, rimNormal, curveUV, param, bufferOut);
                     break;
 
                 case SurfaceMode.Centric:
-                    var v0 = Vector3.Lerp(v1, _innerVertex, FillStart);
-                    var v2 = Vector3.Lerp(v1, _innerVertex, FillEnd);
+                    var startVertex = Vector3.Lerp(curveVertex, _innerVertex, FillStart);
+                    var endVertex = Vector3.Lerp(curveVertex, _innerVertex, FillEnd);
 
-                    var t2 = Vector3.Cross(v1 - _innerVertex, Curve.transform.InverseTransformDirection(Curve.GetTangent(param)));
-                    var n2 = t2.normalized;
+                    var stripNormal = Vector3.Cross(curveVertex - _innerVertex, Curve.transform.InverseTransformDirection(Curve.GetTangent(param))).normalized;
 
-                    var uv2 = new Vector2(UInner.Evaluate(param), VInner.Evaluate(param));
+                    var innerUV = new Vector2(UInner.Evaluate(param), VInner.Evaluate(param));
 
                     _surfaceInfo.IsMainSpline = true;
-                    AddVertex(v0, n2, uv1, param, bufferOut);
+                    AddVertex(startVertex, stripNormal, curveUV, param, bufferOut);
                     // Modifiers read IsMainSpline during AddVertex, so it must be set before each
                     // call.
                     _surfaceInfo.IsMainSpline = false;
-                    AddVertex(v2, n2, uv2, param, bufferOut);
+                    AddVertex(endVertex, stripNormal, innerUV, param, bufferOut);
 
                     break;
 
@@ -145,31 +143,29 @@ namespace Teldalix.SuperSplines.Meshes
 
                     // Secondary positions are taken into the main curve's local space so both rows
                     // share one space.
-                    var v2_ = Curve.transform.InverseTransformPoint(SecondaryCurve.GetPosition(innerParam));
+                    var secondaryVertex = Curve.transform.InverseTransformPoint(SecondaryCurve.GetPosition(innerParam));
 
-                    var v0_ = Vector3.Lerp(v1, v2_, FillStart);
-                    // v0_ must be computed before v2_ is overwritten, since both lerp from the
-                    // original secondary point.
-                    v2_ = Vector3.Lerp(v1, v2_, FillEnd);
+                    var mainVertex = Vector3.Lerp(curveVertex, secondaryVertex, FillStart);
+                    // mainVertex must be computed before secondaryVertex is overwritten, since both
+                    // lerp from the original secondary point.
+                    secondaryVertex = Vector3.Lerp(curveVertex, secondaryVertex, FillEnd);
 
-                    var cross = v0_ - v2_;
-                    var v3 = Curve.transform.InverseTransformDirection(Curve.GetTangent(param));
+                    var across = mainVertex - secondaryVertex;
+                    var mainTangent = Curve.transform.InverseTransformDirection(Curve.GetTangent(param));
 
-                    var t3 = Vector3.Cross(cross, v3);
-                    var n3 = t3.normalized;
+                    var mainNormal = Vector3.Cross(across, mainTangent).normalized;
 
-                    var v4 = Curve.transform.InverseTransformDirection(SecondaryCurve.GetTangent(innerParam));
+                    var secondaryTangent = Curve.transform.InverseTransformDirection(SecondaryCurve.GetTangent(innerParam));
 
-                    var t4 = Vector3.Cross(cross, v4);
-                    var n4 = t4.normalized;
+                    var secondaryNormal = Vector3.Cross(across, secondaryTangent).normalized;
 
                     // Inner UVs follow the main curve's param, not innerParam.
-                    var uv2_ = new Vector2(UInner.Evaluate(param), VInner.Evaluate(param));
+                    var secondaryUV = new Vector2(UInner.Evaluate(param), VInner.Evaluate(param));
 
                     _surfaceInfo.IsMainSpline = true;
-                    AddVertex(v0_, n3, uv1, param, bufferOut);
+                    AddVertex(mainVertex, mainNormal, curveUV, param, bufferOut);
                     _surfaceInfo.IsMainSpline = false;
-                    AddVertex(v2_, n4, uv2_, param, bufferOut);
+                    AddVertex(secondaryVertex, secondaryNormal, secondaryUV, param, bufferOut);
 
                     break;
             }
@@ -247,7 +243,7 @@ namespace Teldalix.SuperSplines.Meshes
         {
             for (var i = 0; i < MeshTargets.Count; i++)
             {
-                var geos = new MeshBuffer.GeometryInfo();
+                var info = new MeshBuffer.GeometryInfo();
 
                 var segments = MeshTargets[i].GetSegmentCount(SegmentCount);
 
@@ -256,24 +252,24 @@ namespace Teldalix.SuperSplines.Meshes
                     case SurfaceMode.CentricClosed:
                         // One rim vertex per row plus the centre. TriangleCount is an index count,
                         // three per triangle: 24 segments give 26 vertices and 72 indices.
-                        geos.VertexCount = segments + 2;
-                        geos.TriangleCount = segments*3;
+                        info.VertexCount = segments + 2;
+                        info.TriangleCount = segments*3;
                         break;
 
                     default:
                         // Two vertices per row and two triangles per segment: 24 segments give 50
                         // vertices and 144 indices.
-                        geos.VertexCount = (segments + 1) * 2;
-                        geos.TriangleCount = segments * 3 * 2;
+                        info.VertexCount = (segments + 1) * 2;
+                        info.TriangleCount = segments * 3 * 2;
                         break;
                 }
 
-                geos.HasNormals = true;
-                geos.HasTexCoord = GenerateUVs;
-                geos.HasTangents = GenerateTangents && GenerateUVs;
-                geos.HasColors = GenerateColors;
+                info.HasNormals = true;
+                info.HasTexCoord = GenerateUVs;
+                info.HasTangents = GenerateTangents && GenerateUVs;
+                info.HasColors = GenerateColors;
 
-                Meshes[i].Resize(geos);
+                Meshes[i].Resize(info);
             }
         }
 
