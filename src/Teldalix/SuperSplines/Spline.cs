@@ -66,10 +66,10 @@ namespace Teldalix.SuperSplines {
             var t = segment.GetT(fraction);
             var first = segment.GetDerivative(t);
             var second = segment.GetSecondDerivative(t);
-            var speed = first.sqrMagnitude;
-            if (speed < 1e-10f) return Vector3.zero;
+            var squaredSpeed = first.sqrMagnitude;
+            if (squaredSpeed < 1e-10f) return Vector3.zero;
             // The part of the acceleration across the direction of travel, over the squared speed.
-            return (second - first * (Vector3.Dot(second, first) / speed)) / speed;
+            return (second - first * (Vector3.Dot(second, first) / squaredSpeed)) / squaredSpeed;
         }
 
         public override Vector3 GetNormal(float parameter) {

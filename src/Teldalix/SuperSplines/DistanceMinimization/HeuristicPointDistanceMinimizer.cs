@@ -76,7 +76,7 @@ namespace Teldalix.SuperSplines.DistanceMinimization
             
                 var curMin = float.PositiveInfinity;
                 // Stays -1 only if the metric never returns a value below infinity, such as NaN.
-                var order = -1f;
+                var bestParam = -1f;
                 for (var i = 0; i < samples; i++)
                 {
                     var param = (i + 1) / (samples + 1f);
@@ -86,13 +86,13 @@ namespace Teldalix.SuperSplines.DistanceMinimization
                     if (d >= curMin) continue;
                 
                     curMin = d;
-                    order = param;
+                    bestParam = param;
                 } 
             
                 var state = _closestPointStates.Add();
                 // The bracket can go past the segment ends; bounds are not clamped here.
-                state.Min = order - interval;
-                state.Max = order + interval;
+                state.Min = bestParam - interval;
+                state.Max = bestParam + interval;
                 state.DLower = metric(curve.GetPosition(state.Min));
                 state.DUpper = metric(curve.GetPosition(state.Max));
                 state.Distance = curMin;

@@ -89,9 +89,9 @@ namespace Teldalix.SuperSplines.DistanceMinimization
             for (var i = 0; i < _refineSteps; i++)
             {
                 // Halving the window each step; for example width 0.1 gives 0.1, 0.05, 0.025.
-                var width_ = width * Mathf.Pow(2, -i);
-                var start = min - width_;
-                var end = min + width_;
+                var stepWidth = width * Mathf.Pow(2, -i);
+                var start = min - stepWidth;
+                var end = min + stepWidth;
                 var mid = (start + end) / 2;
                 var p = new QuadraticPolynomial(start, mid, end,
                     metric(spline.GetPosition(start)),
@@ -112,10 +112,10 @@ namespace Teldalix.SuperSplines.DistanceMinimization
             }
         }
     
-        private float GetDistance(float f)
+        private float GetDistance(float parameter)
         {
             // Reads the curve and metric stored by Minimize, so it is only valid during a call.
-            return _currentMetric(_currentCurve.GetPosition(f));
+            return _currentMetric(_currentCurve.GetPosition(parameter));
         }
     }
 }

@@ -16,6 +16,6 @@ namespace Teldalix.SuperSplines.Extensions {
         /// <summary>
         /// Returns true when the list is null or its length differs from size.
         /// </summary>
-        public static bool IsCorrectLength<T>(this IList<T> array, int size) => array == null || (array.Count != size);
+        public static bool IsWrongLength<T>(this IList<T> array, int size) => array == null || (array.Count != size);
     }
 }
