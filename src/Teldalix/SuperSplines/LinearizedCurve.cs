@@ -40,7 +40,7 @@ namespace Teldalix.SuperSplines
             }
         }
 
-        public event EventHandler? CurveUpdated;
+        public event EventHandler CurveUpdated;
         
         public bool LinearizeOrientation
         {
