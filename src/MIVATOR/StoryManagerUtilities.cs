@@ -72,8 +72,7 @@ namespace MIVATOR
         static public void onFinishTrack()
         {
             string sceneName;
-            Scene scene = SceneManager.GetActiveScene();
-            sceneName = scene.name;
+            sceneName = SceneManager.GetActiveScene().name;
 
             StoryManagerCoreClasses.LevelDataItem levelData = StoryManager.GetLevelDataFromSceneName(sceneName);
 
@@ -120,7 +119,7 @@ namespace MIVATOR
     
             // The reward is looked up by track type, challenge and medal, so a failed run still
             // gets the Complete reward.
-            StoryManagerCoreClasses.Reward oldReward = StoryManager.GetRewardsForChallenge(levelData.track.trackType, challenge.challengeType, medalAchieved).reward;
+            StoryManagerCoreClasses.Reward medalReward = StoryManager.GetRewardsForChallenge(levelData.track.trackType, challenge.challengeType, medalAchieved).reward;
             GhostRaceUtilities.GhostRaceData ghostDataVar = null;
 
             // converting and faking challenge parameters
@@ -130,7 +129,7 @@ namespace MIVATOR
             newChallengeData.numberParameter        = challenge.numberParameter;
 
             newChallengeData.state  = StoryManagerCoreClasses.CompletionState.Complete; 
-            newChallengeData.reward = oldReward;
+            newChallengeData.reward = medalReward;
 
             // reward payment
             newChallengeData.tricks = trickPointsVar;
@@ -306,7 +305,7 @@ namespace MIVATOR
             float scoreTrick = Mathf.Clamp01(Mathf.Pow(trickPointsVar / 1000f, 2));
             // the score is multiplied by 1 million so it
             // does not get rounded down too much.
-            float scoreTime = 0f;
+            float score = 0f;
 
             // flat score, primarily for time challenges over reverse or trick
             if ((challengeVar == StoryManagerCoreClasses.ChallengeTypes.Time) ||
@@ -320,7 +319,7 @@ namespace MIVATOR
 
                 // The weights sum to 1 and the time part counts most; for Trick and Xtreme only
                 // the weights change.
-                scoreTime = (P * scorePenalties) + (B * scoreBrakes) + (C * scoreTrick) + (T * rankTime);
+                score = (P * scorePenalties) + (B * scoreBrakes) + (C * scoreTrick) + (T * rankTime);
 
                 // incremental scoring
                 if (penalties > 6)
@@ -328,7 +327,7 @@ namespace MIVATOR
                     // Past 6 crashes the whole score drops tenfold per extra crash: 8 crashes
                     // multiplies it by 0.01.
                     int incrementalPenalty = Mathf.Max(0, penalties-6);
-                    scoreTime *= Mathf.Pow(0.1f, incrementalPenalty);
+                    score *= Mathf.Pow(0.1f, incrementalPenalty);
                 }
             }
 
@@ -341,13 +340,13 @@ namespace MIVATOR
                 float C =  0.7f;
                 float T =  0.1f;
 
-                scoreTime = (P * scorePenalties) + (B * scoreBrakes) + (C * scoreTrick) + (T * rankTime);
+                score = (P * scorePenalties) + (B * scoreBrakes) + (C * scoreTrick) + (T * rankTime);
 
                 // incremental scoring
                 if (penalties > 6)
                 {
                     int incrementalPenalty = Mathf.Max(0, penalties-6);
-                    scoreTime *= Mathf.Pow(0.1f, incrementalPenalty);
+                    score *= Mathf.Pow(0.1f, incrementalPenalty);
                 }
             }
 
@@ -360,29 +359,29 @@ namespace MIVATOR
                 float C =  0.1f;
                 float T =  0.1f;
 
-                scoreTime = (P * scorePenalties) + (B * scoreBrakes) + (C * scoreTrick) + (T * rankTime);
+                score = (P * scorePenalties) + (B * scoreBrakes) + (C * scoreTrick) + (T * rankTime);
 
                 // xtreme is not completed if over 120 
                 if (finishTime >= 120f)
                 {
                     // An Xtreme run of 120 seconds or more scores 0 whatever else happened.
-                    scoreTime = 0f;
+                    score = 0f;
                 }
 
                 // incremental scoring
                 if (penalties > 6)
                 {
                     int incrementalPenalty = Mathf.Max(0, penalties - 6);
-                    scoreTime *= Mathf.Pow(0.1f, incrementalPenalty);
+                    score *= Mathf.Pow(0.1f, incrementalPenalty);
                 }
             }
 
 
             // Challenge types other than these four keep 0. The scaled value is what gets stored
             // as rank and compared for personal bests, e.g. 0.5 becomes 500000.
-            scoreTime *= 1000000f;
+            score *= 1000000f;
 
-            return scoreTime;
+            return score;
         }
 
         /// <summary>
