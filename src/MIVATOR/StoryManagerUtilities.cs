@@ -558,7 +558,7 @@ namespace MIVATOR
         static public StoryManagerCoreClasses.IndexID getPreviouslyClickedTrack(StoryManagerCoreClasses.TrackItem trackItemVar)
         {
             // Defaults to index 1 when nothing is stored for that key.
-            return (StoryManagerCoreClasses.IndexID)PlayerPrefs.GetInt(prefsTrackIDLookup(trackItemVar), 1);
+            return (StoryManagerCoreClasses.IndexID)PlayerPrefs.GetInt(prefsTrackIDLookup(trackItemVar), (int)StoryManagerCoreClasses.IndexID._001);
         }
 
         /// <summary>
