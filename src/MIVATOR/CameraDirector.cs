@@ -16,11 +16,11 @@ namespace MIVATOR {
 			}
 
 			for (int i = 0; i < CameraVarsCollection.Count; i++) {
-				var temp = new List<float> ();
-				temp.Add (CameraVarsCollection [i].inParameter);
-				temp.Add (CameraVarsCollection [i].outParameter);
-				temp.Sort ();
-				if (p >= temp [0] && p <= temp [1]) {
+				var range = new List<float> ();
+				range.Add (CameraVarsCollection [i].inParameter);
+				range.Add (CameraVarsCollection [i].outParameter);
+				range.Sort ();
+				if (p >= range [0] && p <= range [1]) {
 					return CameraVarsCollection [i];
 				}
 			}

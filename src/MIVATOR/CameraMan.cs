@@ -502,28 +502,28 @@ namespace MIVATOR
         //create dictionary using the camerarig types
         private void CreateRigLookupDict()
         {
-            foreach (CameraMan_BaseClass c in cameraRigLookupList)
+            foreach (CameraMan_BaseClass rig in cameraRigLookupList)
             {
                 // Each rigType may appear only once in cameraRigLookupList. Dictionary.Add throws
                 // on a repeat key, including on a repeated call with the same list.
-                cameraRigLookup.Add(c.settings.rigType, c);
+                cameraRigLookup.Add(rig.settings.rigType, rig);
             }
         }
 
         public CameraMan_BaseClass GetCameraRigTemplate(CameraTypes key)
         {
-            CameraMan_BaseClass c = null;
+            CameraMan_BaseClass rig = null;
 
-            if (cameraRigLookup.TryGetValue(key, out c))
+            if (cameraRigLookup.TryGetValue(key, out rig))
             {
-                return c;
+                return rig;
             }
             else
             {
                 //default
-                cameraRigLookup.TryGetValue(CameraTypes.Default, out c);
+                cameraRigLookup.TryGetValue(CameraTypes.Default, out rig);
                 Debug.Log("warning, cant find rig, " + key);
-                return c;
+                return rig;
             }
         }
 
@@ -670,22 +670,22 @@ namespace MIVATOR
             }
         }
 
-        private void AddCameraRig(CameraRigSettings var, float transitionTime)
+        private void AddCameraRig(CameraRigSettings settings, float transitionTime)
         {
-            GameObject rig = Instantiate(GetCameraRigTemplate(var.rigType).gameObject, transform);
+            GameObject rig = Instantiate(GetCameraRigTemplate(settings.rigType).gameObject, transform);
             // The Time.time suffix tells clones of the same template apart.
             rig.name = rig.name + "_" + Time.time;
             CameraMan_BaseClass cameraRig = rig.GetComponent<CameraMan_BaseClass>();
             CameraRigStack.Add(cameraRig);
             // The rig and the CameraDirectorCollection hold the same CameraRigSettings object,
             // assigned by reference.
-            cameraRig.settings = var;
+            cameraRig.settings = settings;
             cameraRig.setTransitionTime(transitionTime); //effectively overrides the default setting in the objects settings for non-immediate transitions
             cameraRig.shared = shared;
             cameraRig.setActiveRig();
         }
 
-        public void onCameraShakeEvent(float var)
+        public void onCameraShakeEvent(float magnitude)
         {
             if (cameraShakeVars.enabled == false)
                 return;
@@ -696,15 +696,15 @@ namespace MIVATOR
                 // A value of 1 or more shakes for 1.5 s at that magnitude. A value in 0.5..1 lasts
                 // as long as the value, capped at 0.75 s, so 0.6 lasts 0.6 s. A value of 0.5 or
                 // less sets magnitude 0 and keeps the previous duration.
-                if (var >= 1f)
+                if (magnitude >= 1f)
                 {
-                    cameraShakeNode.magnitudeMult = var;
+                    cameraShakeNode.magnitudeMult = magnitude;
                     cameraShakeNode.duration = 1.5f;
                 }
-                else if (var > 0.5f)
+                else if (magnitude > 0.5f)
                 {
-                    cameraShakeNode.duration = Mathf.Clamp(var, 0, .75f);
-                    cameraShakeNode.magnitudeMult = var;
+                    cameraShakeNode.duration = Mathf.Clamp(magnitude, 0, .75f);
+                    cameraShakeNode.magnitudeMult = magnitude;
                 }
                 else
                 {

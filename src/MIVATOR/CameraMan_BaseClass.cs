@@ -80,9 +80,9 @@ namespace MIVATOR
 			}
 		}
 
-		public void setFieldOfView (float var)
+		public void setFieldOfView (float fieldOfView)
 		{	
-			settings.fieldOfView = var;
+			settings.fieldOfView = fieldOfView;
 		}
 		
 		public void setTransitionTime (float t)

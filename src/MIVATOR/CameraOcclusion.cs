@@ -69,15 +69,15 @@ namespace MIVATOR
 			
 			foreach (GameObject hitGameObject in hitsGameObjects)
 			{
-				Material swapMaterial;
+				Material originalMaterial;
 				rendererLookup  = hitGameObject.GetComponent<Renderer>();  
 				
 				// The original is read and stored only on the first hit. Later steps would read
 				// swapInMaterial, and reading a renderer's material makes a copy of it.
 				if ( ! materialLookup.ContainsKey (hitGameObject))
 				{
-					swapMaterial    = rendererLookup.material;
-					materialLookup.Add(hitGameObject, swapMaterial);
+					originalMaterial    = rendererLookup.material;
+					materialLookup.Add(hitGameObject, originalMaterial);
 				}
 				rendererLookup.material = swapInMaterial;
 			}

@@ -49,7 +49,7 @@ namespace MIVATOR
         public delegate void OnCrashResetEvent();
 
         public event OnCameraShake onCameraShake;
-        public delegate void OnCameraShake(float var);
+        public delegate void OnCameraShake(float magnitude);
 
         public int trickPointCount;
 
