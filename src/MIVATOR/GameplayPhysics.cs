@@ -66,13 +66,13 @@ namespace MIVATOR
         private float bigAirThreshold = 1.5f;
 
 
-        public delegate void OnBrakeSound(float var);
+        public delegate void OnBrakeSound(float level);
         public event OnBrakeSound onBrakeSound;
 
-        public delegate void OnWheelImpact(float var);
+        public delegate void OnWheelImpact(float intensity);
         public event OnWheelImpact onWheelImpact;
 
-        public delegate void OnWheelsRolling(float var);
+        public delegate void OnWheelsRolling(float level);
         public event OnWheelsRolling onWheelsRolling;
 
 
@@ -336,7 +336,7 @@ namespace MIVATOR
         private float spinTrackingLeanAngle;
         private float spinTrackingAngle;
         private float spinTrackingAngleDiff;
-        private float spinrackingAngleDiffPrevious;
+        private float spinTrackingAngleDiffPrevious;
         private float spinTrackingLeanAnglePrevious;
         private bool hasSpun;
 
@@ -585,11 +585,11 @@ namespace MIVATOR
 
         }
 
-        Vector3 perptemp;
-        float dirtemp;
+        Vector3 perp;
+        float dir;
 
-        float spinFrictiontmp;
-        float spinDurationtmp;
+        float spinFriction;
+        float spinDuration;
 
         private void UpdateFacingAngle(bool forceUpdate)
         {
@@ -632,14 +632,14 @@ namespace MIVATOR
         /// </summary>
         float AngleDir(Vector3 fwd, Vector3 targetDir, Vector3 up)
         {
-            perptemp = Vector3.Cross(fwd, targetDir);
-            dirtemp = Vector3.Dot(perptemp, up);
+            perp = Vector3.Cross(fwd, targetDir);
+            dir = Vector3.Dot(perp, up);
 
-            if (dirtemp > 0.0f)
+            if (dir > 0.0f)
             {
                 return 1.0f;
             }
-            else if (dirtemp < 0.0f)
+            else if (dir < 0.0f)
             {
                 return -1.0f;
             }
@@ -653,8 +653,8 @@ namespace MIVATOR
         private void Spin()
         {
 
-            spinFrictiontmp = c.Phys.Spin.SpinFriction.value();
-            spinDurationtmp = c.Phys.Spin.SpinDuration.value();
+            spinFriction = c.Phys.Spin.SpinFriction.value();
+            spinDuration = c.Phys.Spin.SpinDuration.value();
 
 
             _onSwipe = false;
@@ -686,17 +686,17 @@ namespace MIVATOR
                          */
 
 
-                        spin_fadeMeasure = spinDurationtmp;
+                        spin_fadeMeasure = spinDuration;
 
                         // Projects the per-step swipe velocity over the whole fade duration.
                         // Example: velocity 2 with a 0.02 s step and a duration of 0.5 gives 2 /
                         // 0.02 * 0.5 = 50 degrees.
-                        spin_rawSpinProjection = spin_velocity / Time.fixedDeltaTime * spinDurationtmp;
+                        spin_rawSpinProjection = spin_velocity / Time.fixedDeltaTime * spinDuration;
                         // The projected rest angle is reduced by friction raised to the duration.
                         // With friction 0.5 and duration 0.5 the projection is scaled by about
                         // 0.71. The sign is subtracted to match the '-=' applied to the offset
                         // above.
-                        spin_projectedRotationOffset = spin_previousSplineTrackAngle - (spin_rawSpinProjection * Mathf.Pow(spinFrictiontmp, spinDurationtmp));
+                        spin_projectedRotationOffset = spin_previousSplineTrackAngle - (spin_rawSpinProjection * Mathf.Pow(spinFriction, spinDuration));
                         // The spin target is rounded to the nearest half turn, so an airborne spin
                         // always settles facing either forward or backward along the path.
                         spin_projectedRotationOffset_snap = Mathf.Round(spin_projectedRotationOffset / 180f) * 180f;
@@ -715,8 +715,8 @@ namespace MIVATOR
 
                         // This is an ease-out weight that rises from 0 to 1 as the fade runs down.
                         // Example: with a duration of 0.5 and 0.25 left, it is 1 - 0.25 = 0.75.
-                        float smoothLerptmp = 1f - Mathf.Pow((spin_fadeMeasure / spinDurationtmp), 2f);
-                        pathRotationOffset.y = Mathf.Lerp(spin_previousSplineTrackAngle, spin_projectedRotationOffset_snap, smoothLerptmp);
+                        float smoothLerp = 1f - Mathf.Pow((spin_fadeMeasure / spinDuration), 2f);
+                        pathRotationOffset.y = Mathf.Lerp(spin_previousSplineTrackAngle, spin_projectedRotationOffset_snap, smoothLerp);
 
                         /*
                          * Correct the direction that the rider is facing based on the remainder of the euler difference
@@ -810,9 +810,9 @@ namespace MIVATOR
             pathPosition = p;
         }
 
-        Quaternion currentLeanAngletmp;
-        Vector3 localAngularVelocitytmp;
-        float localAngularVelocityMagtmp;
+        Quaternion currentLeanAngle;
+        Vector3 localAngularVelocity;
+        float localAngularVelocityMagnitude;
         private void SnapToPath()
         {
 
@@ -835,10 +835,10 @@ namespace MIVATOR
             // The lean rotation is captured before PathCenter moves. It is restored below when
             // special align mode is on or has just changed, so the lean doesn't jerk with the path
             // snap.
-            currentLeanAngletmp = c.LeanCenter.transform.rotation;
-            localAngularVelocitytmp = c.LeanCenter.transform.InverseTransformDirection(c.GetRigidBody(c.LeanCenter).angularVelocity);
-            localAngularVelocityMagtmp = localAngularVelocitytmp.magnitude;
-            localAngularVelocitytmp = localAngularVelocitytmp.normalized;
+            currentLeanAngle = c.LeanCenter.transform.rotation;
+            localAngularVelocity = c.LeanCenter.transform.InverseTransformDirection(c.GetRigidBody(c.LeanCenter).angularVelocity);
+            localAngularVelocityMagnitude = localAngularVelocity.magnitude;
+            localAngularVelocity = localAngularVelocity.normalized;
 
 
 
@@ -861,8 +861,8 @@ namespace MIVATOR
 
                 if (pathComponent.specialPathAlignMode != pathComponent.specialPathAlignModePrevious ||  pathComponent.specialPathAlignMode)
                 {
-                    c.LeanCenter.transform.rotation = currentLeanAngletmp;
-                    c.GetRigidBody(c.LeanCenter).MoveRotation(currentLeanAngletmp);
+                    c.LeanCenter.transform.rotation = currentLeanAngle;
+                    c.GetRigidBody(c.LeanCenter).MoveRotation(currentLeanAngle);
                 }
 
             }
@@ -896,10 +896,10 @@ namespace MIVATOR
 
         #region GO
 
-        float forcetmp;
-        float initialForcetmp;
-        float accelTimetmp;
-        float topSpeedtmp;
+        float force;
+        float initialForce;
+        float accelTime;
+        float topSpeed;
 
         private float goMaxClampAngle = 45f;
         private float goMinClampAngle = 5f;
@@ -924,26 +924,26 @@ namespace MIVATOR
             }
 
 
-            forcetmp = c.Phys.Go.Force.value();
-            initialForcetmp = c.Phys.Go.InitialForceMultiplier.value();
-            accelTimetmp = c.Phys.Go.AccelTime.value();
-            topSpeedtmp = c.Phys.Go.TopSpeed.value();
+            force = c.Phys.Go.Force.value();
+            initialForce = c.Phys.Go.InitialForceMultiplier.value();
+            accelTime = c.Phys.Go.AccelTime.value();
+            topSpeed = c.Phys.Go.TopSpeed.value();
 
 
             if (!stopButton.isDown && goButton.isDown && c.GetIsWheelOnGround(c.RearWheel).GetState())
             {
                 // Pedal force ramps with hold time over AccelTime, from InitialForceMultiplier up
                 // to Force. Example: AccelTime 1 and a 0.5 s hold gives the midpoint.
-                pedalForce = Mathf.Clamp(goTimer, 0f, accelTimetmp);
-                pedalForce = pedalForce / accelTimetmp;
-                pedalForce = ComponentExtensions.Remap(pedalForce, 0f, 1f, initialForcetmp, forcetmp);
+                pedalForce = Mathf.Clamp(goTimer, 0f, accelTime);
+                pedalForce = pedalForce / accelTime;
+                pedalForce = ComponentExtensions.Remap(pedalForce, 0f, 1f, initialForce, force);
                 pedalForce = pedalForce * Time.fixedDeltaTime;
             }
             else
             {
                 // With Go off or the rear wheel airborne, a force of 1% of Force is still set. It
                 // is only applied below, where Go must be held.
-                pedalForce = forcetmp * 0.01f;
+                pedalForce = force * 0.01f;
             }
 
 
@@ -962,7 +962,7 @@ namespace MIVATOR
             }
 
 
-            if (!stopButton.isDown && goButton.isDown && pathComponent.GetSpeed() < topSpeedtmp)
+            if (!stopButton.isDown && goButton.isDown && pathComponent.GetSpeed() < topSpeed)
             {
                 // Uphill slopes from 5 to 45 degrees cut pedal torque from full down to 40%. Flat
                 // or downhill ground keeps the multiplier at 1.
@@ -1021,15 +1021,15 @@ namespace MIVATOR
         }
 
 
-        public void setStickyBrakes(bool var)
+        public void setStickyBrakes(bool state)
         {
-            stickyBrakes = var;
+            stickyBrakes = state;
             stickyBrakesOnChangeTime = Time.unscaledTime;
         }
 
 
-        float coefficienttmp;
-        float pinchThresholdtmp;
+        float brakeCoefficient;
+        float pinchThreshold;
         float ditheredBraking;
         bool releaseBrakes;
         public delegate void OnBrakePress();
@@ -1050,8 +1050,8 @@ namespace MIVATOR
             }
 
 
-            coefficienttmp = c.Phys.Stop.BrakeCoefficient.value();
-            pinchThresholdtmp = c.Phys.Stop.PinchThreshold.value();
+            brakeCoefficient = c.Phys.Stop.BrakeCoefficient.value();
+            pinchThreshold = c.Phys.Stop.PinchThreshold.value();
             ditheredBraking = c.Phys.Stop.DitheredLockBraking.value();
             releaseBrakes = false;
 
@@ -1114,8 +1114,8 @@ namespace MIVATOR
 
                         // Spin is damped by coefficient × dt each step and clamped to 0..1, so a
                         // large coefficient stops the wheels dead instead of reversing them.
-                        c.GetRigidBody(c.FrontWheel).angularVelocity *= 1f - Mathf.Clamp01(coefficienttmp * Time.fixedDeltaTime); // front wheel rotation speed
-                        c.GetRigidBody(c.RearWheel).angularVelocity *= 1f - Mathf.Clamp01(coefficienttmp * Time.fixedDeltaTime);
+                        c.GetRigidBody(c.FrontWheel).angularVelocity *= 1f - Mathf.Clamp01(brakeCoefficient * Time.fixedDeltaTime); // front wheel rotation speed
+                        c.GetRigidBody(c.RearWheel).angularVelocity *= 1f - Mathf.Clamp01(brakeCoefficient * Time.fixedDeltaTime);
 
 
                         // The rear-velocity cut and the axle freezes apply only when
@@ -1127,7 +1127,7 @@ namespace MIVATOR
                             {
                                 // The rear wheel is also slowed linearly, which lets the bike stop
                                 // on slopes where spin damping alone would not.
-                                c.GetRigidBody(c.RearWheel).velocity *= 1f - Mathf.Clamp01(coefficienttmp * Time.fixedDeltaTime); // rear wheel translation speed
+                                c.GetRigidBody(c.RearWheel).velocity *= 1f - Mathf.Clamp01(brakeCoefficient * Time.fixedDeltaTime); // rear wheel translation speed
 
                                 c.GetRigidBody(c.RearWheel).constraints = RigidbodyConstraints.FreezeRotationX; //rear lock
                             }
@@ -1391,36 +1391,36 @@ namespace MIVATOR
                                     if (c.GetIsWheelOnGround(c.RearWheel).GetStateLazy(lazyDelay) || c.GetIsWheelOnGround(c.FrontWheel).GetStateLazy(lazyDelay) || c.GetIsWheelOnGround(c.BashGuard).GetStateLazy(lazyDelay))
                                     {
 
-                                        float jumpMultipliertmp = 1f;
+                                        float jumpMultiplier = 1f;
 
                                         if (c.GetIsWheelOnGround(c.FrontWheel).GetStateLazy(lazyDelay) && c.GetIsWheelOnGround(c.RearWheel).GetStateLazy(lazyDelay))
                                         {
 
-                                            jumpMultipliertmp = jumpMultipliertmp * 0.9f;
+                                            jumpMultiplier = jumpMultiplier * 0.9f;
 
                                         }
                                         else if (c.GetIsWheelOnGround(c.RearWheel).GetStateLazy(lazyDelay))
                                         {
 
-                                            jumpMultipliertmp = jumpMultipliertmp * 1f;
+                                            jumpMultiplier = jumpMultiplier * 1f;
 
                                         }
                                         else if (c.GetIsWheelOnGround(c.FrontWheel).GetStateLazy(lazyDelay))
                                         {
 
-                                            jumpMultipliertmp = jumpMultipliertmp * 0.6f;
+                                            jumpMultiplier = jumpMultiplier * 0.6f;
 
                                         }
                                         else if (c.GetIsWheelOnGround(c.BashGuard).GetStateLazy(lazyDelay))
                                         {
 
-                                            jumpMultipliertmp = jumpMultipliertmp * 1f;
+                                            jumpMultiplier = jumpMultiplier * 1f;
 
                                         }
                                         else
                                         {
 
-                                            jumpMultipliertmp = jumpMultipliertmp * 1f;
+                                            jumpMultiplier = jumpMultiplier * 1f;
 
                                         }
 
@@ -1429,7 +1429,7 @@ namespace MIVATOR
                                         // 0.6 to 1. Example: magnitude 0.6 gives 0.36, which maps
                                         // to about 0.76. With both wheels down, 0.9 × 0.36 = 0.324
                                         // maps to about 0.76 instead.
-                                        potentialJumpPower = jumpMultipliertmp * Mathf.Pow(jumpMagnitudePrevious, 2f);
+                                        potentialJumpPower = jumpMultiplier * Mathf.Pow(jumpMagnitudePrevious, 2f);
 
                                         potentialJumpPower = ComponentExtensions.Remap(potentialJumpPower, 0.1f, 0.8f, jump_minPower, jump_maxPower);
                                         // This clamp keeps power at or below 1 for strong pulls.
@@ -1767,20 +1767,20 @@ namespace MIVATOR
 
         }
 
-        private void onBrakeSoundEvent(float var)
+        private void onBrakeSoundEvent(float level)
         {
-            if (onBrakeSound != null) { onBrakeSound(var); }
+            if (onBrakeSound != null) { onBrakeSound(level); }
         }
 
-        private void onWheelImpactEvent(float var)
+        private void onWheelImpactEvent(float intensity)
         {
 
-            if (onWheelImpact != null) { onWheelImpact(var); }
+            if (onWheelImpact != null) { onWheelImpact(intensity); }
         }
 
-        private void onWheelsRollingEvent(float var)
+        private void onWheelsRollingEvent(float level)
         {
-            if (onWheelsRolling != null) { onWheelsRolling(var); }
+            if (onWheelsRolling != null) { onWheelsRolling(level); }
 
         }
 
@@ -1888,17 +1888,17 @@ namespace MIVATOR
         void SetCOG()
         {
              // LeanCenter's own rigidbody and those below it, LeanCenter's first.
-             Rigidbody[] r = c.LeanCenter.GetComponentsInChildren<Rigidbody>();
+             Rigidbody[] bodies = c.LeanCenter.GetComponentsInChildren<Rigidbody>();
 
             Vector3 position;
 
             position = Vector3.zero;
             combinedMass = 0f;
-            foreach (Rigidbody rr in r)
+            foreach (Rigidbody body in bodies)
             {
-                float rig = ((Component)rr).GetComponent<Rigidbody>().mass;
-                position += rr.worldCenterOfMass * rig;
-                combinedMass += rig;
+                float mass = body.GetComponent<Rigidbody>().mass;
+                position += body.worldCenterOfMass * mass;
+                combinedMass += mass;
             }
 
             // The centre of gravity is the mass-weighted mean of the rigidbody centres.
@@ -1937,14 +1937,12 @@ namespace MIVATOR
 
             if (!debugCurvesLookup.ContainsKey(key))
             {
-                string tempKey = key;
+                DebugCurveData debugCurveData = new DebugCurveData();
+                debugCurveData.description = key;
+                debugCurveData.curve = new AnimationCurve();
+                debugCurveData.curve.keys = null;
 
-                DebugCurveData debugCurveDataTemp = new DebugCurveData();
-                debugCurveDataTemp.description = tempKey;
-                debugCurveDataTemp.curve = new AnimationCurve();
-                debugCurveDataTemp.curve.keys = null;
-
-                debugCurves.Add(debugCurveDataTemp);
+                debugCurves.Add(debugCurveData);
                 debugCurvesLookup[key] = debugCurves.Count - 1;
             }
 
