@@ -430,7 +430,7 @@ namespace MIVATOR
                 if (joystickProxy.magnitude > 0 && y < 0)
                 {
                     potentialJumpPowerPrevious = SineEase(joystickProxy.magnitude);
-                    y = (float)Mathf.Lerp(0, y * 1, potentialJumpPowerPrevious);
+                    y = Mathf.Lerp(0, y * 1, potentialJumpPowerPrevious);
                     if (c.GetJumpState() == false)
                     {
                         yCharge = y;
@@ -578,18 +578,18 @@ namespace MIVATOR
 
                 jumpDelayTimer = jumpDelayTimer + Time.fixedDeltaTime;
 
-                var easingJump1 = 0.05f;
-                var easingJump2 = 0.2f;
+                var jumpBlendInTime = 0.05f;
+                var jumpBlendOutTime = 0.2f;
 
-                if (jumpDelayTimer <= easingJump1)
+                if (jumpDelayTimer <= jumpBlendInTime)
                 {
-                    jumpAnimBlend = ComponentExtensions.Remap(Mathf.Clamp(jumpDelayTimer, 0.0f, easingJump1), 0, easingJump1, 0.0f, 1f);
+                    jumpAnimBlend = ComponentExtensions.Remap(Mathf.Clamp(jumpDelayTimer, 0.0f, jumpBlendInTime), 0, jumpBlendInTime, 0.0f, 1f);
                 }
                 else
                 {
                     jumpSettleTimer = jumpSettleTimer + Time.fixedDeltaTime;
 
-                    jumpAnimBlend = ComponentExtensions.Remap(Mathf.Clamp(jumpSettleTimer, 0.0f, easingJump2), 0, easingJump2, 1f, 0.0f);
+                    jumpAnimBlend = ComponentExtensions.Remap(Mathf.Clamp(jumpSettleTimer, 0.0f, jumpBlendOutTime), 0, jumpBlendOutTime, 1f, 0.0f);
                 }
             }
         }
