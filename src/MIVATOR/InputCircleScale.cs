@@ -13,9 +13,9 @@ namespace MIVATOR
         private bool verifySetup = false;
         private float x;
         private float y;
-        private float _x;
-        private float _y;
-        private float pm;
+        private float heldX;
+        private float heldY;
+        private float heldMagnitude;
         private float pyv;
         float px = 100;
 
@@ -103,8 +103,8 @@ namespace MIVATOR
             {
                 x = Mathf.Abs(leftJoystick.x);
                 y = Mathf.Abs(leftJoystick.y);
-                _x = leftJoystick.x;
-                _y = leftJoystick.y;
+                heldX = leftJoystick.x;
+                heldY = leftJoystick.y;
             }
             else
             {
@@ -117,10 +117,10 @@ namespace MIVATOR
             scaleVector = new Vector2(x, y);
 
             scaleMagnitude = scaleVector.magnitude;
-            // pm keeps the last held magnitude so the settle curves start from the size at
-            // release.
+            // heldMagnitude keeps the last magnitude while held, so the settle curves start from
+            // the size at release.
             if (Mathf.Approximately(leftJoystick.touchUpTime, 0f))
-                pm = scaleMagnitude;
+                heldMagnitude = scaleMagnitude;
 
             //Timer - this code analyzes whether we are in change mode - making the UI respond to joystick movement, or settle mode, where joystick movement has ended and the UI controllers are returning to their default states
 
@@ -137,11 +137,11 @@ namespace MIVATOR
                 settleTimerRemapped = settleTimer.Remap(0f, settleTimeMax, 0, 1f);
 
                 //Curve controlled scaling of scale sprite
-                if (_y < 0f)
+                if (heldY < 0f)
                 {
                     // The recoil only plays when the stick was last held below centre; otherwise
                     // the scale stays where release left it.
-                    settleCurveLookup = recoilAnim.Evaluate(settleTimerRemapped) * pm;
+                    settleCurveLookup = recoilAnim.Evaluate(settleTimerRemapped) * heldMagnitude;
 
                     spriteTransform.localScale = new Vector3(settleCurveLookup, settleCurveLookup, 1f);
                 }
@@ -150,7 +150,7 @@ namespace MIVATOR
                 if (settleTimer >= settleTimeMax)
                     spriteImage.color = inactiveColor;
 
-                fadeCurveLookup = fadeAnim.Evaluate(settleTimerRemapped) * pm;
+                fadeCurveLookup = fadeAnim.Evaluate(settleTimerRemapped) * heldMagnitude;
 
                 // Alpha is the alpha captured while held, times the fade curve, times the release
                 // magnitude.

@@ -250,28 +250,23 @@ namespace MIVATOR
             private Vector2 _direction;
             public JoystickState()
             {
-                float f = 0;
-                xRaw = f;
-                this.x = f;
+                xRaw = 0;
+                this.x = 0;
 
-                f = 0;
-                yRaw = f;
-                y = f;
+                yRaw = 0;
+                y = 0;
 
                 xAbs = 0;
                 yAbs = 0;
                 touchUpTime = 0f;
                 stateTime = InputComponent.time;
                 deltaTime = 0;
-                f = 0;
-                deltaY = f;
-                deltaX = f;
-                f = 0;
-                ySpeed = f;
-                xSpeed = f;
-                int i = 1;
-                flipV = i;
-                flipH = i;
+                deltaY = 0;
+                deltaX = 0;
+                ySpeed = 0;
+                xSpeed = 0;
+                flipV = 1;
+                flipH = 1;
                 _direction = new Vector2(0f, 0f);
             }
 
