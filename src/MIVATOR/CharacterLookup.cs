@@ -584,7 +584,7 @@ namespace MIVATOR
         float xrayVisTimeSinceChange;
         
         /// <summary>
-        /// frames is never advanced in the shown code, so the modulo test passes every frame.
+        /// frames is never advanced, so the modulo test passes every frame.
         /// </summary>
         public void Update()
         {
