@@ -80,8 +80,8 @@ namespace MIVATOR
         public void onTrickPointChangeEvent() {
             trickPointCount = 0;
 
-            float flipVar = 20f;
-            trickPointCount += (int)(flipCount * flipVar);
+            float flip = 20f;
+            trickPointCount += (int)(flipCount * flip);
 
             float spin = 5f;
             trickPointCount += (int)(spinCount * spin); 

@@ -52,8 +52,7 @@ namespace MIVATOR
 
 	    private Vector3 getCalibratedAcceleration()
 	    {
-	    	Vector3 accelerationCalibrated = calibrationQuaternion * Input.acceleration;
-	        return accelerationCalibrated;
+	    	return calibrationQuaternion * Input.acceleration;
 	    }
 	}
 }

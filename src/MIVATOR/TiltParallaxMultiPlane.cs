@@ -64,20 +64,19 @@ namespace MIVATOR
 
 		private Vector3 getNormalizedInputAccel()
 		{
-    		Vector3 tempAccelerationRaw = Input.acceleration;
+    		Vector3 acceleration = Input.acceleration;
 			// Readings past 1 g are scaled down to length 1 so shakes don't move the layers
 			// further than a full tilt; weaker readings stay as they are.
-			if (tempAccelerationRaw.sqrMagnitude > 1f)
+			if (acceleration.sqrMagnitude > 1f)
 			{
-				tempAccelerationRaw.Normalize();
+				acceleration.Normalize();
 			}
-			return tempAccelerationRaw;
+			return acceleration;
 		}
 
 	    private Vector3 getCalibratedAcceleration()
 	    {
-	    	Vector3 accelerationCalibrated = calibrationQuaternion * getNormalizedInputAccel();
-	        return accelerationCalibrated;
+	    	return calibrationQuaternion * getNormalizedInputAccel();
 	    }
 	}
 }
