@@ -49,7 +49,7 @@ namespace MIVATOR
         public delegate void OnCrashResetEvent();
 
         public event OnCameraShake onCameraShake;
-        public delegate void OnCameraShake(float var);
+        public delegate void OnCameraShake(float magnitude);
 
         public int trickPointCount;
 
@@ -80,8 +80,8 @@ namespace MIVATOR
         public void onTrickPointChangeEvent() {
             trickPointCount = 0;
 
-            float flipVar = 20f;
-            trickPointCount += (int)(flipCount * flipVar);
+            float flip = 20f;
+            trickPointCount += (int)(flipCount * flip);
 
             float spin = 5f;
             trickPointCount += (int)(spinCount * spin); 
