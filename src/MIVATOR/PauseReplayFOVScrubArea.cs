@@ -12,7 +12,7 @@ public class PauseReplayFOVScrubArea : MonoBehaviour {
 
 	// maximum and minimum FOV that can be set
 	float minFOV=10;
-	float maxPOV = 130;
+	float maxFOV = 130;
 	#region Inspector
 	// this should be the height/width of marker parent rect
 	RectTransform uiControl;
@@ -74,7 +74,7 @@ public class PauseReplayFOVScrubArea : MonoBehaviour {
 		// Decay values are deltas added to the FOV. The clamp keeps the result within 10 to 130.
 		currentFOV+=var;
 		// clamp within values
-		currentFOV=Mathf.Clamp(currentFOV,minFOV,maxPOV);
+		currentFOV=Mathf.Clamp(currentFOV,minFOV,maxFOV);
 		UnitySingleton<PauseCameraHandler>.Instance.OnSliderChangeFOV(currentFOV);
 		updateMarkers();
 		}
@@ -85,7 +85,7 @@ public class PauseReplayFOVScrubArea : MonoBehaviour {
 		if( Time.timeScale == 0 ){
 
 			// set marker position
-			float xPos = (((currentFOV-minFOV)/(maxPOV-minFOV))-0.5f)*markerParentWidth;
+			float xPos = (((currentFOV-minFOV)/(maxFOV-minFOV))-0.5f)*markerParentWidth;
 			markerControl.localPosition = new Vector2( xPos , 0       );
 			
 			}

@@ -268,12 +268,12 @@ public class PauseReplayLookup : MonoBehaviour {
 				if( replayData.metaData.ContainsKey( name ) ) {
 					
 					// retrieve the data
-					Dictionary<float, bool> kftransform = replayData.metaData[name];
+					Dictionary<float, bool> kfcrash = replayData.metaData[name];
 					
-					if(kftransform.Count() >= 1) {
+					if(kfcrash.Count() >= 1) {
 						float gap=0.1f;
 						// iterate through all object keyframes
-						foreach( KeyValuePair<float, bool> keyFrame in kftransform ) {
+						foreach( KeyValuePair<float, bool> keyFrame in kfcrash ) {
 
 							// set an animation keyframe
 							crashed.AddKey( new Keyframe(keyFrame.Key - gap * 2f, 1f,float.PositiveInfinity,float.PositiveInfinity));

@@ -141,7 +141,7 @@ public class PauseReplayRigidBodyHandler : MonoBehaviour {
 	// store these but we don't want to create these mass variables on the fly. 
 	Vector3 queryPosition;
 	Quaternion queryRotation;
-	string tmpStr;
+	string namePath;
 	/// <summary>
 	/// Twelve samples per second of real time.
 	/// </summary>
@@ -191,19 +191,19 @@ public class PauseReplayRigidBodyHandler : MonoBehaviour {
 			isKinematicStates = new Dictionary<int,bool>();
 			// Create a container for the curve if it hasn't been made yet
 			for(int i=0;i<rigidBodyList.Count();i++){
-				tmpStr = namePathLookup[i];
+				namePath = namePathLookup[i];
 				pathAnimCurveLookup[i] = new AnimCurveSet();
 				
 				// add these to the animation clip during construction, i'll add keyframes as we
 				// record.
-				rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localPosition.x", pathAnimCurveLookup[i].positionCurveX);
-				rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localPosition.y", pathAnimCurveLookup[i].positionCurveY);
-				rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localPosition.z", pathAnimCurveLookup[i].positionCurveZ);
+				rootAnimClip.SetCurve(namePath, typeof(Transform), "localPosition.x", pathAnimCurveLookup[i].positionCurveX);
+				rootAnimClip.SetCurve(namePath, typeof(Transform), "localPosition.y", pathAnimCurveLookup[i].positionCurveY);
+				rootAnimClip.SetCurve(namePath, typeof(Transform), "localPosition.z", pathAnimCurveLookup[i].positionCurveZ);
 				
-				rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localRotation.x", pathAnimCurveLookup[i].rotationCurveX);
-				rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localRotation.y", pathAnimCurveLookup[i].rotationCurveY);
-				rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localRotation.z", pathAnimCurveLookup[i].rotationCurveZ);
-				rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localRotation.w", pathAnimCurveLookup[i].rotationCurveW);
+				rootAnimClip.SetCurve(namePath, typeof(Transform), "localRotation.x", pathAnimCurveLookup[i].rotationCurveX);
+				rootAnimClip.SetCurve(namePath, typeof(Transform), "localRotation.y", pathAnimCurveLookup[i].rotationCurveY);
+				rootAnimClip.SetCurve(namePath, typeof(Transform), "localRotation.z", pathAnimCurveLookup[i].rotationCurveZ);
+				rootAnimClip.SetCurve(namePath, typeof(Transform), "localRotation.w", pathAnimCurveLookup[i].rotationCurveW);
 				
 				// Prepare is kinematic/
 				isKinematicStates[rigidBodyList[i].GetInstanceID()]=rigidBodyList[i].isKinematic;
@@ -337,21 +337,21 @@ public class PauseReplayRigidBodyHandler : MonoBehaviour {
 		if(Time.time>nextUpdateTime && observer.currentRaceTime > 0 ){
 			float refTime;
 			for(int i=0;i<rigidBodyList.Count();i++){
-				tmpStr = namePathLookup[i];
+				namePath = namePathLookup[i];
 				// Keyed by race time so keys line up with the observer's time used in playback.
 				refTime = observer.currentRaceTime;
 
 				// generate dictionaries as needed when we hit new time index.
-				if(!objectCurveData.ContainsKey(tmpStr)){
-					objectCurveData[tmpStr] = new TimeTransformDict();
+				if(!objectCurveData.ContainsKey(namePath)){
+					objectCurveData[namePath] = new TimeTransformDict();
 					}
 				// A repeated race time overwrites the same entry.
-				if(!objectCurveData[tmpStr].ContainsKey(refTime)){
-					objectCurveData[tmpStr][refTime] = new TransformData();
+				if(!objectCurveData[namePath].ContainsKey(refTime)){
+					objectCurveData[namePath][refTime] = new TransformData();
 					}
 
 				// set the data
-				objectCurveData[tmpStr][refTime].SetTransformData(rigidBodyList[i].gameObject);
+				objectCurveData[namePath][refTime].SetTransformData(rigidBodyList[i].gameObject);
 				}
 			nextUpdateTime = Time.time + recordingInterval;
 			}
@@ -360,8 +360,8 @@ public class PauseReplayRigidBodyHandler : MonoBehaviour {
 	void postRecord(){
 		// Loop through the values and add them to the animationCurve
 		for(int i=0;i<rigidBodyList.Count();i++){
-			tmpStr = namePathLookup[i];
-			if(!objectCurveData.ContainsKey(tmpStr)){
+			namePath = namePathLookup[i];
+			if(!objectCurveData.ContainsKey(namePath)){
 				continue;
 				}
 			
@@ -369,9 +369,9 @@ public class PauseReplayRigidBodyHandler : MonoBehaviour {
 			// generate key frame value here 
 			// analysis is that this lookup is messing us up a bit, but channing a lot of
 			// calculation in the update loop.
-			foreach( KeyValuePair<float,TransformData> k in objectCurveData[tmpStr]){
-				queryPosition = objectCurveData[tmpStr][k.Key].position.Get();
-				queryRotation = objectCurveData[tmpStr][k.Key].rotation.Get();
+			foreach( KeyValuePair<float,TransformData> k in objectCurveData[namePath]){
+				queryPosition = objectCurveData[namePath][k.Key].position.Get();
+				queryRotation = objectCurveData[namePath][k.Key].rotation.Get();
 				
 				pathAnimCurveLookup[i].positionCurveX.AddKey(k.Key, queryPosition.x );
 				pathAnimCurveLookup[i].positionCurveY.AddKey(k.Key, queryPosition.y );
@@ -385,17 +385,17 @@ public class PauseReplayRigidBodyHandler : MonoBehaviour {
 		
 		// update the curves
 		for(int i=0;i<rigidBodyList.Count();i++){
-			tmpStr = namePathLookup[i];
+			namePath = namePathLookup[i];
 			// add these to the animation clip during construction, i'll add keyframes as we
 			// record.
-			rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localPosition.x", pathAnimCurveLookup[i].positionCurveX);
-			rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localPosition.y", pathAnimCurveLookup[i].positionCurveY);
-			rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localPosition.z", pathAnimCurveLookup[i].positionCurveZ);
+			rootAnimClip.SetCurve(namePath, typeof(Transform), "localPosition.x", pathAnimCurveLookup[i].positionCurveX);
+			rootAnimClip.SetCurve(namePath, typeof(Transform), "localPosition.y", pathAnimCurveLookup[i].positionCurveY);
+			rootAnimClip.SetCurve(namePath, typeof(Transform), "localPosition.z", pathAnimCurveLookup[i].positionCurveZ);
 			
-			rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localRotation.x", pathAnimCurveLookup[i].rotationCurveX);
-			rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localRotation.y", pathAnimCurveLookup[i].rotationCurveY);
-			rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localRotation.z", pathAnimCurveLookup[i].rotationCurveZ);
-			rootAnimClip.SetCurve(tmpStr, typeof(Transform), "localRotation.w", pathAnimCurveLookup[i].rotationCurveW);
+			rootAnimClip.SetCurve(namePath, typeof(Transform), "localRotation.x", pathAnimCurveLookup[i].rotationCurveX);
+			rootAnimClip.SetCurve(namePath, typeof(Transform), "localRotation.y", pathAnimCurveLookup[i].rotationCurveY);
+			rootAnimClip.SetCurve(namePath, typeof(Transform), "localRotation.z", pathAnimCurveLookup[i].rotationCurveZ);
+			rootAnimClip.SetCurve(namePath, typeof(Transform), "localRotation.w", pathAnimCurveLookup[i].rotationCurveW);
 			}
 		
 		// The clip is registered as "anim" again so playback samples the updated curves.

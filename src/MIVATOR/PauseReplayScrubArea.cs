@@ -91,15 +91,15 @@ namespace MIVATOR
             {
                 // Drag is scaled by frame time and reversed, so a left swipe moves time forward.
                 // Momentum then continues through decayFloat.
-                float tmpMultiplier = 3 * Time.unscaledDeltaTime;
+                float dragScale = 3 * Time.unscaledDeltaTime;
 
-                float tmpValue = -1 * (touchInput.deltaPosition.x / uiControl.rect.width) * tmpMultiplier;
+                float dragValue = -1 * (touchInput.deltaPosition.x / uiControl.rect.width) * dragScale;
 
                 // altTime is the value cached by the last updateMarkers call. Once it passes max
                 // time plus a 0.1 margin, further drag gives zero momentum.
                 if (altTime < maxTime + 0.1f)
                 {
-                    decayFloat.setValue(tmpValue);
+                    decayFloat.setValue(dragValue);
 
                 }
                 else

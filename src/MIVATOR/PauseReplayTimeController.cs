@@ -39,7 +39,7 @@ namespace MIVATOR
 
             TimeDisplay
         }
-        float tmpFloat;
+        float timeDelta;
         public InputHelperClass.MouseWrapperClass touchInput;
         public void Start()
         {
@@ -76,13 +76,13 @@ namespace MIVATOR
             setDisplayText(playbackDuration);
         }
 
-        public static void setDisplayText(float var)
+        public static void setDisplayText(float time)
         {
 
 
         }
 
-        public static void setDisplayText(float var, float var2)
+        public static void setDisplayText(float start, float end)
         {
 
 
@@ -123,14 +123,14 @@ namespace MIVATOR
                     {
                         // Drag distance as a fraction of the control width, scaled by multiplier.
                         // With a width of 400 and a drag of 40, a multiplier of 10 gives 1 second.
-                        tmpFloat = (touchInput.deltaPosition.x / uiControl.rect.width) * multiplier;
+                        timeDelta = (touchInput.deltaPosition.x / uiControl.rect.width) * multiplier;
                         // Start and end move by the same amount, so the clip slides whole.
                         // Clamping can still shorten it at either end of the recording.
-                        playbackStart += tmpFloat;
-                        playbackEnd += tmpFloat;
+                        playbackStart += timeDelta;
+                        playbackEnd += timeDelta;
                         validateTimes();
 
-                        PlayerObserver.Instance.addAltTimeOffset(-tmpFloat);
+                        PlayerObserver.Instance.addAltTimeOffset(-timeDelta);
                         setDisplayText(playbackCurrentTime);
                     }
                 }
@@ -140,8 +140,8 @@ namespace MIVATOR
                     {
                         // Holding and moving steps by real frame time with sign set by direction.
                         // Unscaled time is used because the scaled delta is zero while paused.
-                        tmpFloat = (Time.unscaledDeltaTime) * ((ControlType.PlayForward == controlType) ? 1 : -1);
-                        playbackCurrentTime += tmpFloat;
+                        timeDelta = (Time.unscaledDeltaTime) * ((ControlType.PlayForward == controlType) ? 1 : -1);
+                        playbackCurrentTime += timeDelta;
                         validateTimes();
 
                         PlayerObserver.Instance.setAltTimeManually(playbackCurrentTime);
@@ -155,20 +155,20 @@ namespace MIVATOR
 
                         // Unlike Scrub, this also scales by frame time, so in/out points move far
                         // more slowly than a full scrub.
-                        float tmp = (touchInput.deltaPosition.x / uiControl.rect.width) * Time.unscaledDeltaTime * multiplier;
+                        float pointOffset = (touchInput.deltaPosition.x / uiControl.rect.width) * Time.unscaledDeltaTime * multiplier;
 
                         if (controlType == ControlType.SetIn)
                         {
-                            playbackStart += tmp;
-                            tmp = playbackStart;
+                            playbackStart += pointOffset;
+                            pointOffset = playbackStart;
                         }
                         else
                         {
-                            playbackEnd += tmp;
-                            tmp = playbackEnd;
+                            playbackEnd += pointOffset;
+                            pointOffset = playbackEnd;
                         }
                         // validateTimes may swap start and end, so the edited point is read again
-                        // afterwards instead of using the value stored in tmp.
+                        // afterwards instead of using the value stored in pointOffset.
                         validateTimes();
 
                         if (controlType == ControlType.SetIn)
@@ -206,22 +206,22 @@ namespace MIVATOR
             playbackStart = Mathf.Max(0, playbackCurrentTime - playbackDuration / 2);
             playbackEnd = Mathf.Min(playbackEnd, playbackCurrentTime + playbackDuration / 2);
 
-            float tmpDuration = playbackEnd - playbackStart;
+            float windowDuration = playbackEnd - playbackStart;
 
-            if (tmpDuration < playbackDuration)
+            if (windowDuration < playbackDuration)
             {
-                float tmp = playbackDuration - tmpDuration;
+                float shortfall = playbackDuration - windowDuration;
                 // Shortfall at the start moves the end forward, up to the max time. At current time
                 // 1 the end goes from 3.5 to 5.
-                playbackEnd = Mathf.Min(PlayerObserver.Instance.getMaxTime(), playbackEnd + tmp);
-                tmpDuration = playbackEnd - playbackStart;
-                tmp = playbackDuration - tmpDuration;
+                playbackEnd = Mathf.Min(PlayerObserver.Instance.getMaxTime(), playbackEnd + shortfall);
+                windowDuration = playbackEnd - playbackStart;
+                shortfall = playbackDuration - windowDuration;
 
-                if (tmpDuration < playbackDuration)
+                if (windowDuration < playbackDuration)
                 {
                     // Shortfall left at the end of the recording is moved to the start. With max
                     // time 10 and current time 9, end is 10 and start goes from 6.5 to 5.
-                    playbackStart = Mathf.Max(0, playbackStart - tmp);
+                    playbackStart = Mathf.Max(0, playbackStart - shortfall);
                 }
             }
         }
@@ -236,9 +236,9 @@ namespace MIVATOR
             playbackStart = Mathf.Clamp(playbackStart, 0, PlayerObserver.Instance.getMaxTime());
             if (playbackStart > playbackEnd)
             {
-                float tmp = playbackStart;
+                float start = playbackStart;
                 playbackStart = playbackEnd;
-                playbackEnd = tmp;
+                playbackEnd = start;
             }
             playbackCurrentTime = Mathf.Clamp(playbackCurrentTime, 0, PlayerObserver.Instance.getMaxTime());
         }
