@@ -22,11 +22,11 @@ public class UIRangeSliderWidget : MonoBehaviour
     outSlider.onValueChanged.RemoveAllListeners();
     outSlider.onValueChanged.AddListener((a) => onOutSliderChange());
 
-    UnityEngine.Debug.Log("this,.width:" + (float)GetComponent<RectTransform>().rect.width);
-    UnityEngine.Debug.Log("handle,.width:" + (float)inSlider.handleRect.rect.width);
+    UnityEngine.Debug.Log("this,.width:" + GetComponent<RectTransform>().rect.width);
+    UnityEngine.Debug.Log("handle,.width:" + inSlider.handleRect.rect.width);
     // Minimum gap between the handles, as a fraction of widget width, is twice the handle width. A
     // 20 px handle on a 400 px widget gives 0.1.
-    handleRelativeWidth = (float)inSlider.handleRect.rect.width / (float)GetComponent<RectTransform>().rect.width * 2f;
+    handleRelativeWidth = inSlider.handleRect.rect.width / GetComponent<RectTransform>().rect.width * 2f;
   }
 
   public void onInSliderChange()

@@ -71,7 +71,7 @@ namespace MIVATOR
 
                 // Maps replay time to a 0 to 1 ratio, then to a position centred on the parent. At
                 // ratio 0.75 with width 200, x is 50.
-                positionRatio = Mathf.Clamp01((float)(altTime / maxTime));
+                positionRatio = Mathf.Clamp01(altTime / maxTime);
                 markerControl.localPosition = new Vector2((positionRatio - 0.5f) * markerParentWidth, 0);
             }
         }

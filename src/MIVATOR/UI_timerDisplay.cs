@@ -64,8 +64,7 @@ namespace MIVATOR
         public void SetTimeThresholds()
         {
             string sceneName;
-            Scene scene = SceneManager.GetActiveScene();
-            sceneName = scene.name;
+            sceneName = SceneManager.GetActiveScene().name;
 
             // The level must exist for the active scene's name, or reading medalThresholds below
             // throws.
