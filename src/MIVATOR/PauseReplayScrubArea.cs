@@ -71,7 +71,7 @@ namespace MIVATOR
 
                 // Maps replay time to a 0 to 1 ratio, then to a position centred on the parent. At
                 // ratio 0.75 with width 200, x is 50.
-                positionRatio = Mathf.Clamp01((float)(altTime / maxTime));
+                positionRatio = Mathf.Clamp01(altTime / maxTime);
                 markerControl.localPosition = new Vector2((positionRatio - 0.5f) * markerParentWidth, 0);
             }
         }
@@ -91,15 +91,15 @@ namespace MIVATOR
             {
                 // Drag is scaled by frame time and reversed, so a left swipe moves time forward.
                 // Momentum then continues through decayFloat.
-                float tmpMultiplier = 3 * Time.unscaledDeltaTime;
+                float dragScale = 3 * Time.unscaledDeltaTime;
 
-                float tmpValue = -1 * (touchInput.deltaPosition.x / uiControl.rect.width) * tmpMultiplier;
+                float dragValue = -1 * (touchInput.deltaPosition.x / uiControl.rect.width) * dragScale;
 
                 // altTime is the value cached by the last updateMarkers call. Once it passes max
                 // time plus a 0.1 margin, further drag gives zero momentum.
                 if (altTime < maxTime + 0.1f)
                 {
-                    decayFloat.setValue(tmpValue);
+                    decayFloat.setValue(dragValue);
 
                 }
                 else
