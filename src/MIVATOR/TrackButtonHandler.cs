@@ -21,10 +21,10 @@ namespace MIVATOR
 		{
 			for (int i = 0; i < mapButtonCustomizations.Count; i++)
 			{
-				MapButtonCustomizations tempObject = mapButtonCustomizations[i];
+				MapButtonCustomizations entry = mapButtonCustomizations[i];
 				// Data is assigned before refresh so the button redraws with the new settings.
-				tempObject.mapButton.buttonData = tempObject.customizations;
-				tempObject.mapButton.refresh();
+				entry.mapButton.buttonData = entry.customizations;
+				entry.mapButton.refresh();
 			}
 		}
 	}

@@ -32,16 +32,16 @@ namespace MIVATOR
 		/// Formats seconds as mm:ss.hh, e.g. 75.5 becomes "01:15.50"; zero or less shows
 		/// "--:--.--".
 		/// </summary>
-		string formatTime(float var)
+		string formatTime(float timeVar)
 		{
 			string newTime = "--:--.--";
 
-			if (var > 0f) 
+			if (timeVar > 0f) 
 			{
 				// The int casts truncate, so the hundredths are cut rather than rounded.
-				float minutes = (int) (var / 60f);
-				float seconds = (int) (var % 60f);
-				float fraction = (int) (var * 100f % 100f);
+				float minutes = (int) (timeVar / 60f);
+				float seconds = (int) (timeVar % 60f);
+				float fraction = (int) (timeVar * 100f % 100f);
 
 				newTime = string.Format ("{0:00}:{1:00}.{2:00}", minutes, seconds, fraction);
 			}
@@ -49,9 +49,9 @@ namespace MIVATOR
 			return newTime;
 		}
 
-		public void setData(StoryManagerCoreClasses.LevelDataItem var) 
+		public void setData(StoryManagerCoreClasses.LevelDataItem dataVar) 
 		{
-			data = var;
+			data = dataVar;
 
 			BuildItem();
 		}

@@ -19,35 +19,35 @@ namespace MIVATOR
 		[Header("Location")]
 		public StoryManagerCoreClasses.LocationMap location;
 
-		public void setLocation(StoryManagerCoreClasses.LocationMap var) {
+		public void setLocation(StoryManagerCoreClasses.LocationMap locationVar) {
 
-			location = var;
+			location = locationVar;
 			// Puts a space before every capital that is not at a word start, so an enum name like
 			// "NorthWoods" shows as "North Woods".
 			setDescription(System.Text.RegularExpressions.Regex.Replace(location.ToString(), "(\\B[A-Z])", " $1"));
 
 		}
 
-		public void setDescription(string var) {
+		public void setDescription(string descriptionVar) {
 
-			pageDescriptionTextComponent.text = var;
+			pageDescriptionTextComponent.text = descriptionVar;
 		}
 
 		public void AddTrackButton(StoryManagerCoreClasses.LevelDataItem data) {
 			
 			// Items are added under contentsFrame in call order.
-			GameObject thing =  Instantiate(item,contentsFrame);
-			TrackItemDynamicUI itemComponent = thing.GetComponent<TrackItemDynamicUI>();
+			GameObject entry =  Instantiate(item,contentsFrame);
+			TrackItemDynamicUI itemComponent = entry.GetComponent<TrackItemDynamicUI>();
 
 			itemComponent.setData(data);
 
 			// Names the item after the level's scene so it can be found by scene name.
-			thing.name = data.scene;
+			entry.name = data.scene;
 		}
 
 		public void AddSpacer() {
 
-			GameObject thing =  Instantiate(spacer,contentsFrame);
+			Instantiate(spacer,contentsFrame);
 		}
 	}
 }
