@@ -192,8 +192,7 @@ namespace MIVATOR
 				if(challengeData.achievement.challengeResult >= StoryManagerCoreClasses.ChallengeTypeParameter.Complete)
 				{
 					encouragementTextString = LocalizationManager.LookUpString("topyourhighestscore");
-					int tricksVar = challengeData.achievement.tricks;
-					encouragementValueTextString = tricksVar.ToString();
+					encouragementValueTextString = challengeData.achievement.tricks.ToString();
 				}
 
 				else
@@ -317,26 +316,26 @@ namespace MIVATOR
 			// assumes the enum grows in that order.
 			fallbackChallenge = StoryManagerCoreClasses.ChallengeTypes.Time;
 
-			bool tempBool = GetLockStatusForChallengeBG(levelDataItem.track, StoryManagerCoreClasses.ChallengeTypes.Trick);
-			if(tempBool == false)
+			bool locked = GetLockStatusForChallengeBG(levelDataItem.track, StoryManagerCoreClasses.ChallengeTypes.Trick);
+			if(locked == false)
 			{
 				// Locks are only ever hidden here, never shown, so the scene must start with them
 				// active.
-				StyleLock.SetActive(tempBool);
+				StyleLock.SetActive(locked);
 				fallbackChallenge = StoryManagerCoreClasses.ChallengeTypes.Trick;
 			}
 
-			tempBool = GetLockStatusForChallengeBG(levelDataItem.track, StoryManagerCoreClasses.ChallengeTypes.Reverse);
-			if(tempBool == false)
+			locked = GetLockStatusForChallengeBG(levelDataItem.track, StoryManagerCoreClasses.ChallengeTypes.Reverse);
+			if(locked == false)
 			{
-				ReverseLock.SetActive(tempBool);
+				ReverseLock.SetActive(locked);
 				fallbackChallenge = StoryManagerCoreClasses.ChallengeTypes.Reverse;
 			}
 
-			tempBool = GetLockStatusForChallengeBG(levelDataItem.track, StoryManagerCoreClasses.ChallengeTypes.Xtreme);
-			if(tempBool == false)
+			locked = GetLockStatusForChallengeBG(levelDataItem.track, StoryManagerCoreClasses.ChallengeTypes.Xtreme);
+			if(locked == false)
 			{
-				XtremeLock.SetActive(tempBool);
+				XtremeLock.SetActive(locked);
 				fallbackChallenge = StoryManagerCoreClasses.ChallengeTypes.Xtreme;
 			}
 
@@ -449,25 +448,21 @@ namespace MIVATOR
 				challengeTypeVar = fallbackChallenge;
 			}
 
-			StoryManagerCoreClasses.ChallengeParameters t = new StoryManagerCoreClasses.ChallengeParameters();
-			t.challengeType = challengeTypeVar;
-			t.challengeTypeParameter = StoryManagerCoreClasses.ChallengeTypeParameter.Complete;
+			StoryManagerCoreClasses.ChallengeParameters challenge = new StoryManagerCoreClasses.ChallengeParameters();
+			challenge.challengeType = challengeTypeVar;
+			challenge.challengeTypeParameter = StoryManagerCoreClasses.ChallengeTypeParameter.Complete;
 
-			setActiveChallenge(t);
+			setActiveChallenge(challenge);
 			IndicateActiveChallenge();
 		}
 
 		public string getTime(float t)
 		{
-		    float temp = t;
-
-		    float minutes = (int)(temp / 60);
-		    float seconds = (int)(temp % 60);
-		    // Shows hundredths, not milliseconds: 75.25 gives "01:15:25".
-		    float milliseconds = (int)((temp * 100) % 100);
-		    string result = string.Format("{0:00}:{1:00}:{2:00}", minutes, seconds, milliseconds);
-
-		    return result;
+		    float minutes = (int)(t / 60);
+		    float seconds = (int)(t % 60);
+		    // Shows hundredths: 75.25 gives "01:15:25".
+		    float hundredths = (int)((t * 100) % 100);
+		    return string.Format("{0:00}:{1:00}:{2:00}", minutes, seconds, hundredths);
 		}
 
 	}
