@@ -102,8 +102,8 @@ namespace MIVATOR
         return;
       }
 
-      string text1 = storeItem.credits.ToString();
-      string text2 = "Get";
+      string valueString = storeItem.credits.ToString();
+      string buttonString = "Get";
 
       if (product.availableToPurchase)
       {
@@ -111,17 +111,17 @@ namespace MIVATOR
         // amounts.
         if (product.metadata.localizedTitle.Contains("250") || product.metadata.localizedTitle.Contains("750") || product.metadata.localizedTitle.Contains("2000"))
         {
-          text1 = product.metadata.localizedTitle;
+          valueString = product.metadata.localizedTitle;
         }
         else
         {
           Debug.Log("Localized title has returned blank");
         }
-        text2 = product.metadata.localizedPriceString;
+        buttonString = product.metadata.localizedPriceString;
       }
 
-      valueText.text = text1;
-      buttonText.text = text2;
+      valueText.text = valueString;
+      buttonText.text = buttonString;
     }
 
     public void OnClick()
