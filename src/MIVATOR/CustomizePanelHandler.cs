@@ -74,7 +74,7 @@ namespace MIVATOR
             for (int i = 0; i < packages.Count; i++)
             {
                 bool pass = false;
-                CustomizationManager.CustomizeItemGroupSimple _in = packages[i];
+                CustomizationManager.CustomizeItemGroupSimple package = packages[i];
                 // None lets every package through.
                 if (displayFilters.Contains(CustomizationManager.CustomizationType.None))
                 {
@@ -84,9 +84,9 @@ namespace MIVATOR
                 if (!pass)
                 {
                     var _customizationTypes = new List<CustomizationManager.CustomizationType>();
-                    for(int j=0; j<_in.itemsList.Count(); j++)
+                    for(int j=0; j<package.itemsList.Count(); j++)
                     {
-                        var item = _in.itemsList[j];
+                        var item = package.itemsList[j];
                         _customizationTypes.Add(item.customizationType);
                     }
 
@@ -105,7 +105,7 @@ namespace MIVATOR
                     UICustomizeButton newButton = newButtonTransform.GetComponent<UICustomizeButton>();
                    
                     newButton.gameObject.SetActive(true);
-                    newButton.SetData(_in);
+                    newButton.SetData(package);
                 }
             }
         }

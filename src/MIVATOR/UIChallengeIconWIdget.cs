@@ -140,8 +140,7 @@ public class UIChallengeIconWIdget : MonoBehaviour
 
 
         // Requires an Image on the same GameObject; otherwise assigning the sprite throws.
-        Image imageRef = GetComponent<Image>();
-        imageRef.sprite = spriteToUse;
+        GetComponent<Image>().sprite = spriteToUse;
     }
 
 }

@@ -114,9 +114,8 @@ namespace MIVATOR
 			/// </summary>
 			public static double GetCurrentTimeStamp()
 			{
-				var d0 = new System.DateTime(1970, 01, 01, 0, 0, 0, System.DateTimeKind.Utc);
-				double timeStamp = (System.DateTime.UtcNow - d0).TotalSeconds;
-				return timeStamp;
+				var epoch = new System.DateTime(1970, 01, 01, 0, 0, 0, System.DateTimeKind.Utc);
+				return (System.DateTime.UtcNow - epoch).TotalSeconds;
 			}
 		}
 		#endregion

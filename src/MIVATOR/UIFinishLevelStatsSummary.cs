@@ -55,8 +55,7 @@ public class UIFinishLevelStatsSummary : MonoBehaviour {
 			float minutes 					= (int)(timeVar / 60.0f);
 			float seconds 					= (int)(timeVar % 60.0f);
 			float fraction 					= (int)(timeVar * 100.0f % 100.0f);
-			string timeString				= string.Format("{0:00}:{1:00}:{2:00}", minutes, seconds, fraction);
-			return timeString;
+			return string.Format("{0:00}:{1:00}:{2:00}", minutes, seconds, fraction);
 		}
 	}
 

@@ -45,7 +45,7 @@ namespace MIVATOR
 
       // Starts at 1, so enum value 0 never gets a toggle. Index i is the enum value and also the
       // index of its name.
-      for (int i = (int)1; i < Enum.GetNames(typeof(LocalizationManager.AvailableLanguages)).ToList<string>().Count; i++) {
+      for (int i = 1; i < Enum.GetNames(typeof(LocalizationManager.AvailableLanguages)).ToList<string>().Count; i++) {
         if (UnitySingleton<LocalizationManager>.Instance.displayLanguages.Contains((LocalizationManager.AvailableLanguages)i))
         {
           Transform t = Instantiate(toggleButtonTemplate.transform, toggleButtonTemplate.transform.parent);
@@ -61,9 +61,9 @@ namespace MIVATOR
           int indexVar = i;
           tog.onValueChanged.AddListener((a) => OnChange(indexVar, true));
 
-          TextMeshProUGUI tempText = t.GetComponentInChildren<TextMeshProUGUI>();
+          TextMeshProUGUI label = t.GetComponentInChildren<TextMeshProUGUI>();
           // Each language name is looked up in that language itself.
-          tempText.text = LocalizationManager.LookUpString(languageStringList[i].ToString(), (LocalizationManager.AvailableLanguages)i, true);
+          label.text = LocalizationManager.LookUpString(languageStringList[i].ToString(), (LocalizationManager.AvailableLanguages)i, true);
         }
       }
     }

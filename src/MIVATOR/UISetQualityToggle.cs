@@ -39,7 +39,7 @@ namespace MIVATOR
     public void onClick()
     {
       // Cycles 0 → 1 → 2 → 0.
-      qualitySetting = (int)Wrap(qualitySetting + 1, qualityList.Count());
+      qualitySetting = Wrap(qualitySetting + 1, qualityList.Count());
       QualityManager.setQuality(qualitySetting);
 
       updateDisplay();

@@ -12,9 +12,9 @@ namespace MIVATOR
         public void Awake()
         {
             // Needs a Button on the same object, or the next line throws.
-            Button t = GetComponent<Button>();
-			t.onClick.RemoveAllListeners();
-			t.onClick.AddListener(delegate{	onClick();	 });
+            Button button = GetComponent<Button>();
+			button.onClick.RemoveAllListeners();
+			button.onClick.AddListener(delegate{	onClick();	 });
 		}
 		public void onClick()
         {
