@@ -1887,9 +1887,11 @@ namespace MIVATOR
 
         void SetCOG()
         {
-             // LeanCenter's own rigidbody and those below it, LeanCenter's first.
+             // The last child rigidbody is overwritten with LeanCenter's own rigidbody before the
+             // mass-weighted average is taken. This assumes the array is not empty.
              Rigidbody[] bodies = c.LeanCenter.GetComponentsInChildren<Rigidbody>();
 
+            bodies[bodies.Length - 1] = this.c.LeanCenter.GetComponent<Rigidbody>();
             Vector3 position;
 
             position = Vector3.zero;

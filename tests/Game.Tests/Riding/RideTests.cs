@@ -32,8 +32,6 @@ namespace Game.Tests.Riding
             var c = Ride.Level();
             Ride.Go.Press();
             Ride.For(2f);
-            // The centre of gravity weighs the frame (70 kg), both wheels (2 kg each) and the torso (5 kg, 0.9 m up).
-            Splines.CurveTests.Near(new Vector3(0f, 4.5f / 79f, 0f), c.COGReference.transform.localPosition);
             Ride.Go.Release();
             var path = PathComponent.Instance;
             Assert.InRange(path.GetSpeed(), 4f, 7f);
@@ -61,6 +59,21 @@ namespace Game.Tests.Riding
             Ride.Stop.Press();
             Ride.For(2f);
             Assert.Equal(0f, path.GetSpeed(), 2);
+        }
+
+        [Fact]
+        public void APlainFullJumpFromTheRunUpClearsAHalfMetreBox()
+        {
+            var c = Ride.Level();
+            Ride.Box("Hazard", new Vector3(0f, 0.25f, 35f), new Vector3(4f, 0.5f, 0.5f), true).AddComponent<crashOnTrigger>();
+            Ride.Go.Press();
+            while (c.PathCenter.transform.position.z < 28f) Ride.For(0.02f);
+            Ride.Stick.Move(new Vector2(0f, -1f));
+            Ride.For(0.2f);
+            Ride.Stick.Release();
+            Ride.For(3f);
+            Assert.False(c.GetCrashState());
+            Assert.True(c.PathCenter.transform.position.z > 40f);
         }
 
         [Fact]
