@@ -68,9 +68,7 @@ namespace Game.Tests.Riding
             Ride.Box("Hazard", new Vector3(0f, 0.25f, 35f), new Vector3(4f, 0.5f, 0.5f), true).AddComponent<crashOnTrigger>();
             Ride.Go.Press();
             while (c.PathCenter.transform.position.z < 28f) Ride.For(0.02f);
-            Ride.Stick.Move(new Vector2(0f, -1f));
-            Ride.For(0.2f);
-            Ride.Stick.Release();
+            Ride.Jump();
             Ride.For(3f);
             Assert.False(c.GetCrashState());
             Assert.True(c.PathCenter.transform.position.z > 40f);
